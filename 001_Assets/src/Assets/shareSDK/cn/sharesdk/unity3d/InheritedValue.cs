@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace cn.sharesdk.unity3d
+{
+	public class InheritedValue
+	{
+		public static readonly InheritedValue VALUE = new InheritedValue();
+	}
+}

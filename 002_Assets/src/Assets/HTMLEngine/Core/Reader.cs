@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace HTMLEngine.Core
+{
+    internal delegate bool ReaderDelegate(Reader reader);   
+}

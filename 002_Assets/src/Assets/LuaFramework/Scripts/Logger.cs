@@ -1,0 +1,12 @@
+using System.Diagnostics;
+
+namespace HTMLEngine
+{
+    public enum HtLogLevel
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+    }
+}

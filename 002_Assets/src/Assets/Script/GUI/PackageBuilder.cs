@@ -1,0 +1,6 @@
+using UnityEngine;
+using Hashtable = System.Collections.Hashtable;
+using DateTime = System.DateTime;
+
+public class PackageBuilder : MonoBehaviour {
+}

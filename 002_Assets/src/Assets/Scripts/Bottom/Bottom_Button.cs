@@ -1,0 +1,5 @@
+using UnityEngine;
+using UISystem;
+
+public class Bottom_Button : MonoBehaviour {
+}

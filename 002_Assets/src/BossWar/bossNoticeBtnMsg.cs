@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class bossNoticeBtnMsg : MonoBehaviour
+{
+
+    void OnClick ()
+    {
+        SendMessageUpwards ( "OnClickBossWar", SendMessageOptions.RequireReceiver );
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ThieveNoticeBtnMsg : MonoBehaviour
+{
+    void OnClick()
+    {
+        SendMessageUpwards("OnClickThieveWar");
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace HTMLEngine
+{
+    internal delegate void ObjectPoolHandler(PoolableObject obj);
+}
