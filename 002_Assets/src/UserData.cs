@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Timers;
 using LitJson;
 using UnityEngine;
-using KXSGCodec;
-using Connector;
 
 public class UserData : MonoBehaviour
 {

@@ -22,7 +22,7 @@ public class White_Dialog : StepDialog
 	{
 		s_White_Dialog = this;
 		
-		base.Init(param);
+		base.Init(param, name);
 		if( m_strId != null ){
 			m_objContent.stringID = m_strId;
 		}

@@ -1,4 +1,3 @@
-using Connector;
 using UnityEngine;
 //===============================================
 //作用：Card栏的UI设置

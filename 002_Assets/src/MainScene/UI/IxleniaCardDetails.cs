@@ -65,17 +65,17 @@ public class IxleniaCardDetails : MessageBox
         });
     }
 
-    public static void CreateBaseCardID(string id, string btnUp, string btnDown, OnClickBtn callback, bool showExp)
+    public static void CreateBaseCardID(string id, string btnUp = null, string btnDown = null, OnClickBtn callback = null, bool showExp = false)
     {
         CreateBaseCardID(id, 0, 0, btnUp, btnDown, callback, showExp);
     }
 
-    public static void CreateBaseRuneID(string id, string btnUp, string btnDown, OnClickBtn callback, bool showExp)
+    public static void CreateBaseRuneID(string id, string btnUp = null, string btnDown = null, OnClickBtn callback = null, bool showExp = false)
     {
         CreateBaseRuneID(id, 0, 0, btnUp, btnDown, callback, showExp);
     }
 
-    public static void CreateBaseCardID(string id, int level, int exp, string btnUp, string btnDown, OnClickBtn callback,bool showExp)
+    public static void CreateBaseCardID(string id, int level, int exp, string btnUp = null, string btnDown = null, OnClickBtn callback = null,bool showExp = false)
     {
         CreateBaseCardID(id, level, exp, btnUp, btnDown, showExp, RightImage.NullImage, callback);
     }
@@ -112,7 +112,7 @@ public class IxleniaCardDetails : MessageBox
         });
     }
 
-    public static void CreateBaseFragID(string id, OnClickBtn callback)
+    public static void CreateBaseFragID(string id, OnClickBtn callback = null)
     {
         UISystem.Instance.CreateMessageBox(m_cstrPrefabSelf, delegate(GameObject layer)
         {
@@ -122,7 +122,7 @@ public class IxleniaCardDetails : MessageBox
         });
     }
 
-    public static void CreateBaseRuneID(string id, int level, int exp, string btnUp, string btnDown, OnClickBtn callback,bool showExp)
+    public static void CreateBaseRuneID(string id, int level, int exp, string btnUp = null, string btnDown = null, OnClickBtn callback = null,bool showExp = false)
     {
         UISystem.Instance.CreateMessageBox(m_cstrPrefabSelf, delegate(GameObject layer)
         {

@@ -8,6 +8,7 @@ public enum CardSortType
     OrderByHp,
     OrderByCost,
     OrderByLevel,
+    OrderByNothing,
 }
 
 public enum RuneSortType
@@ -15,6 +16,7 @@ public enum RuneSortType
     OrderByGetTime,
     OrderByLevel,
     OrderByStar,
+    OrderByNothing,
 }
 #endregion
 
@@ -33,6 +35,10 @@ public enum CardMask
     Star_4 = 1 << 7,
     Star_5 = Star_1 | Star_2 | Star_3 | Star_4,
     Star_All = 0xff0,
+
+    None = 0,
+    FLAG_ALL = Race_All | Star_All,
+    ALL_RACE = Race_All | Star_All,
 }
 
 public enum RuneMask
@@ -49,6 +55,9 @@ public enum RuneMask
     Star_4 = 1 << 7,
     Star_5 = 1 << 8,
     Star_All = 0xff0,
+
+    All = Property_All | Star_All,
+    RuneMask_BlueAndPurpleAndGolden = Property_All | Star_3 | Star_4 | Star_5,
 }
 #endregion
 public enum GuideCondition

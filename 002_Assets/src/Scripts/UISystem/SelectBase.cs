@@ -1,4 +1,3 @@
-using Common;
 using UnityEngine;
 
 public class SelectBase : MonoBehaviour 
@@ -185,10 +184,10 @@ public class SelectBase : MonoBehaviour
 	{
 		SelectList.CardRuneForm eForm	= (m_bShowEquipCard && m_InterfaceType == InterfaceType.eCard) ? 
 										  SelectList.CardRuneForm.eFormGroup : SelectList.CardRuneForm.eFormAll;
-		bool bSort						= m_SelectElementData.m_eCardSortType == UICardSortType.OrderByAttackDown	||
-										  m_SelectElementData.m_eCardSortType == UICardSortType.OrderByCostDown		||
-										  m_SelectElementData.m_eCardSortType == UICardSortType.OrderByHpDown		||
-										  m_SelectElementData.m_eCardSortType == UICardSortType.OrderByLevelDown;
+		bool bSort						= m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByAttackDown	||
+										  m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByCostDown		||
+										  m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByHpDown		||
+										  m_SelectElementData.m_eCardSortType == Common.UICardSortType.OrderByLevelDown;
 		
 		m_SelectList.RefreshList(eForm, bSort);
 		base.gameObject.BroadcastMessage("OnGUIStar", m_SelectElementData.m_eCardStar, SendMessageOptions.RequireReceiver);
@@ -199,8 +198,8 @@ public class SelectBase : MonoBehaviour
 	{
 		SelectList.CardRuneForm eForm	= (m_bShowEquipRune && m_InterfaceType == InterfaceType.eRune) ? 
 										  SelectList.CardRuneForm.eFormGroup : SelectList.CardRuneForm.eFormAll;
-		bool bSort						= m_SelectElementData.m_eRuneSortType == UIRuneSortType.OrderByLevelDown	||
-										  m_SelectElementData.m_eRuneSortType == UIRuneSortType.OrderByStarDown;
+		bool bSort						= m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByLevelDown	||
+										  m_SelectElementData.m_eRuneSortType == Common.UIRuneSortType.OrderByStarDown;
 
 		m_SelectList.RefreshList(eForm, bSort);
 		base.gameObject.BroadcastMessage("OnGUIStar", m_SelectElementData.m_eRuneStar, SendMessageOptions.RequireReceiver);
@@ -220,26 +219,26 @@ public class SelectBase : MonoBehaviour
 				SelectGroup group = layer.GetComponent<SelectGroup>();
 				if (m_bIsEditCards)
 				{
-					group.AddElement("cardArrange_1", (int)UICardSortType.OrderByGetTime);
-					group.AddElement("cardArrange_6", (int)UICardSortType.OrderByAttackUp);
-					group.AddElement("cardArrange_7", (int)UICardSortType.OrderByHpUp);
-					group.AddElement("cardArrange_8", (int)UICardSortType.OrderByCostUp);
-					group.AddElement("cardArrange_8_5", (int)UICardSortType.OrderByLevelUp);
-					group.AddElement("cardArrange_9", (int)UICardSortType.OrderByAttackDown);
-					group.AddElement("cardArrange_10", (int)UICardSortType.OrderByHpDown);
-					group.AddElement("cardArrange_2", (int)UICardSortType.OrderByCostDown);
-					group.AddElement("cardArrange_3", (int)UICardSortType.OrderByLevelDown);
+					group.AddElement("cardArrange_1", (int)Common.UICardSortType.OrderByGetTime);
+					group.AddElement("cardArrange_6", (int)Common.UICardSortType.OrderByAttackUp);
+					group.AddElement("cardArrange_7", (int)Common.UICardSortType.OrderByHpUp);
+					group.AddElement("cardArrange_8", (int)Common.UICardSortType.OrderByCostUp);
+					group.AddElement("cardArrange_8_5", (int)Common.UICardSortType.OrderByLevelUp);
+					group.AddElement("cardArrange_9", (int)Common.UICardSortType.OrderByAttackDown);
+					group.AddElement("cardArrange_10", (int)Common.UICardSortType.OrderByHpDown);
+					group.AddElement("cardArrange_2", (int)Common.UICardSortType.OrderByCostDown);
+					group.AddElement("cardArrange_3", (int)Common.UICardSortType.OrderByLevelDown);
 					
 					group.setSelectElement((int)m_SelectElementData.m_eCardSortType);
 					group.ShowGroup(this.OnClickCardSoftElement);
 				}
 				else
 				{
-					group.AddElement("cardArrange_1", (int)UIRuneSortType.OrderByGetTime);
-					group.AddElement("cardArrange_11", (int)UIRuneSortType.OrderByStarUp);
-					group.AddElement("cardArrange_12", (int)UIRuneSortType.OrderByLevelUp);
-					group.AddElement("cardArrange_4", (int)UIRuneSortType.OrderByStarDown);
-					group.AddElement("cardArrange_5", (int)UIRuneSortType.OrderByLevelDown);
+					group.AddElement("cardArrange_1", (int)Common.UIRuneSortType.OrderByGetTime);
+					group.AddElement("cardArrange_11", (int)Common.UIRuneSortType.OrderByStarUp);
+					group.AddElement("cardArrange_12", (int)Common.UIRuneSortType.OrderByLevelUp);
+					group.AddElement("cardArrange_4", (int)Common.UIRuneSortType.OrderByStarDown);
+					group.AddElement("cardArrange_5", (int)Common.UIRuneSortType.OrderByLevelDown);
 					
 					group.setSelectElement((int)m_SelectElementData.m_eRuneSortType);
 					group.ShowGroup(this.OnClickRuneSoftElement);
@@ -252,7 +251,7 @@ public class SelectBase : MonoBehaviour
 	{
 		if (m_bIsEditCards)
 		{
-			m_SelectElementData.m_eCardSortType = (UICardSortType)id;
+			m_SelectElementData.m_eCardSortType = (Common.UICardSortType)id;
 			setCardSoft();
 			ReShowCardsRunes();
 		}
@@ -262,30 +261,30 @@ public class SelectBase : MonoBehaviour
 	{
 		switch(m_SelectElementData.m_eCardSortType)
 		{
-		case UICardSortType.OrderByAttackUp:
-		case UICardSortType.OrderByAttackDown:
+		case Common.UICardSortType.OrderByAttackUp:
+		case Common.UICardSortType.OrderByAttackDown:
 			UserData.Instance.Cards.SetCardsSortType(CardSortType.OrderByAttack);
 			UserData.Instance.CardGroup.SetCardsSortType(CardSortType.OrderByAttack);
 			break;
-		case UICardSortType.OrderByHpUp:
-		case UICardSortType.OrderByHpDown:
+		case Common.UICardSortType.OrderByHpUp:
+		case Common.UICardSortType.OrderByHpDown:
 			UserData.Instance.Cards.SetCardsSortType(CardSortType.OrderByHp);
 			UserData.Instance.CardGroup.SetCardsSortType(CardSortType.OrderByHp);
 			break;
-		case UICardSortType.OrderByCostUp:
-		case UICardSortType.OrderByCostDown:
+		case Common.UICardSortType.OrderByCostUp:
+		case Common.UICardSortType.OrderByCostDown:
 			UserData.Instance.Cards.SetCardsSortType(CardSortType.OrderByCost);
 			UserData.Instance.CardGroup.SetCardsSortType(CardSortType.OrderByCost);
 			break;
-		case UICardSortType.OrderByLevelUp:
-		case UICardSortType.OrderByLevelDown:
+		case Common.UICardSortType.OrderByLevelUp:
+		case Common.UICardSortType.OrderByLevelDown:
 			UserData.Instance.Cards.SetCardsSortType(CardSortType.OrderByLevel);
 			UserData.Instance.CardGroup.SetCardsSortType(CardSortType.OrderByLevel);
 			break;
 		default:
 			UserData.Instance.Cards.SetCardsSortType(CardSortType.OrderByGetTime);
 			UserData.Instance.CardGroup.SetCardsSortType(CardSortType.OrderByGetTime);
-			m_SelectElementData.m_eCardSortType = UICardSortType.OrderByGetTime;
+			m_SelectElementData.m_eCardSortType = Common.UICardSortType.OrderByGetTime;
 			break;
 		}
 	}
@@ -294,7 +293,7 @@ public class SelectBase : MonoBehaviour
 	{
 		if (m_bIsEditCards == false)
 		{
-			m_SelectElementData.m_eRuneSortType = (UIRuneSortType)id;
+			m_SelectElementData.m_eRuneSortType = (Common.UIRuneSortType)id;
 			setRuneSoft();
 			ReShowCardsRunes();
 		}
@@ -304,20 +303,20 @@ public class SelectBase : MonoBehaviour
 	{
 		switch(m_SelectElementData.m_eRuneSortType)
 		{
-		case UIRuneSortType.OrderByStarUp:
-		case UIRuneSortType.OrderByStarDown:
+		case Common.UIRuneSortType.OrderByStarUp:
+		case Common.UIRuneSortType.OrderByStarDown:
 			UserData.Instance.Runes.SetRunesSortType(RuneSortType.OrderByStar);
 			UserData.Instance.CardGroup.SetRunesSortType(RuneSortType.OrderByStar);
 			break;
-		case UIRuneSortType.OrderByLevelUp:
-		case UIRuneSortType.OrderByLevelDown:
+		case Common.UIRuneSortType.OrderByLevelUp:
+		case Common.UIRuneSortType.OrderByLevelDown:
 			UserData.Instance.Runes.SetRunesSortType(RuneSortType.OrderByLevel);
 			UserData.Instance.CardGroup.SetRunesSortType(RuneSortType.OrderByLevel);
 			break;
 		default:
 			UserData.Instance.Runes.SetRunesSortType(RuneSortType.OrderByGetTime);
 			UserData.Instance.CardGroup.SetRunesSortType(RuneSortType.OrderByGetTime);
-			m_SelectElementData.m_eRuneSortType = UIRuneSortType.OrderByGetTime;
+			m_SelectElementData.m_eRuneSortType = Common.UIRuneSortType.OrderByGetTime;
 			break;
 		}
 	}
@@ -329,12 +328,12 @@ public class SelectBase : MonoBehaviour
 		    {
 				SelectGroup group = layer.GetComponent<SelectGroup>();
 
-				group.AddElement("allStartLv",	(int)UIStar.All);								//all
-				group.AddElement("startLv_1",	(int)UIStar.OnlyLv1);							//1
-				group.AddElement("startLv_2",	(int)UIStar.OnlyLv2);							//2
-				group.AddElement("startLv_3",	(int)UIStar.OnlyLv3);							//3
-				group.AddElement("startLv_4",	(int)UIStar.OnlyLv4);							//4
-				group.AddElement("startLv_5",	(int)UIStar.OnlyLv5);							//5
+				group.AddElement("allStartLv",	(int)Common.UIStar.All);								//all
+				group.AddElement("startLv_1",	(int)Common.UIStar.OnlyLv1);							//1
+				group.AddElement("startLv_2",	(int)Common.UIStar.OnlyLv2);							//2
+				group.AddElement("startLv_3",	(int)Common.UIStar.OnlyLv3);							//3
+				group.AddElement("startLv_4",	(int)Common.UIStar.OnlyLv4);							//4
+				group.AddElement("startLv_5",	(int)Common.UIStar.OnlyLv5);							//5
 		    	if (m_bIsEditCards)
 		    	{
 					group.setSelectElement((int)m_SelectElementData.m_eCardStar);
@@ -353,11 +352,11 @@ public class SelectBase : MonoBehaviour
     {
 		if (m_bIsEditCards)
 		{
-			m_SelectElementData.m_eCardStar = (UIStar)id;
+			m_SelectElementData.m_eCardStar = (Common.UIStar)id;
 		}
 		else
 		{
-			m_SelectElementData.m_eRuneStar = (UIStar)id;
+			m_SelectElementData.m_eRuneStar = (Common.UIStar)id;
 		}
 		ReShowCardsRunes();
 		m_bEquipAll				= false;
@@ -372,22 +371,22 @@ public class SelectBase : MonoBehaviour
 				SelectGroup group = layer.GetComponent<SelectGroup>();
 				if (m_bIsEditCards)
 				{
-					group.AddElement("all_races",	(int)UICardRace.All);							//all
-					group.AddElement("kindom",		(int)UICardRace.HumanRace);						//人族
-					group.AddElement("senlin",		(int)UICardRace.ElfinRace);						//精灵
-					group.AddElement("hell",		(int)UICardRace.DemonRace);						//地狱
-					group.AddElement("manghuan",	(int)UICardRace.BargRace);						//莽荒
+					group.AddElement("all_races",	(int)Common.UICardRace.All);							//all
+					group.AddElement("kindom",		(int)Common.UICardRace.HumanRace);						//人族
+					group.AddElement("senlin",		(int)Common.UICardRace.ElfinRace);						//精灵
+					group.AddElement("hell",		(int)Common.UICardRace.DemonRace);						//地狱
+					group.AddElement("manghuan",	(int)Common.UICardRace.BargRace);						//莽荒
 					
 					group.setSelectElement((int)m_SelectElementData.m_eCardRace);
 					group.ShowGroup(this.OnClickCardRaceElement);
 				}
 				else
 				{
-					group.AddElement("all_qua",		(int)UIRuneProperty.All);						//all
-					group.AddElement("g_qua",		(int)UIRuneProperty.Gluonic);					//格鲁尼克
-					group.AddElement("w_qua",		(int)UIRuneProperty.Wolf);						//狼
-					group.AddElement("wi_qua",		(int)UIRuneProperty.Wisdom);					//智慧
-					group.AddElement("f_qua",		(int)UIRuneProperty.Fire);						//火焰
+					group.AddElement("all_qua",		(int)Common.UIRuneProperty.All);						//all
+					group.AddElement("g_qua",		(int)Common.UIRuneProperty.Gluonic);					//格鲁尼克
+					group.AddElement("w_qua",		(int)Common.UIRuneProperty.Wolf);						//狼
+					group.AddElement("wi_qua",		(int)Common.UIRuneProperty.Wisdom);					//智慧
+					group.AddElement("f_qua",		(int)Common.UIRuneProperty.Fire);						//火焰
 					
 					group.setSelectElement((int)m_SelectElementData.m_eRuneProperty);
 					group.ShowGroup(this.OnClickRunePropertyElement);
@@ -400,7 +399,7 @@ public class SelectBase : MonoBehaviour
     {
 		if (m_bIsEditCards)
 		{
-			m_SelectElementData.m_eCardRace = (UICardRace)id;
+			m_SelectElementData.m_eCardRace = (Common.UICardRace)id;
 			ReShowCardsRunes();
 			m_bEquipAll				= false;
 			m_AllSelect.isChecked	= false;
@@ -411,7 +410,7 @@ public class SelectBase : MonoBehaviour
 	{
 		if (m_bIsEditCards == false)
 		{
-			m_SelectElementData.m_eRuneProperty = (UIRuneProperty)id;
+			m_SelectElementData.m_eRuneProperty = (Common.UIRuneProperty)id;
 			ReShowCardsRunes();
 			m_bEquipAll				= false;
 			m_AllSelect.isChecked	= false;
@@ -480,7 +479,7 @@ public class SelectBase : MonoBehaviour
 	{
 		if (m_bIsEditCards)
 		{
-			if (m_SelectElementData.m_eCardStar == UIStar.All)
+			if (m_SelectElementData.m_eCardStar == Common.UIStar.All)
 			{
 				return true;
 			}
@@ -496,7 +495,7 @@ public class SelectBase : MonoBehaviour
 		}
 		else
 		{
-			if (m_SelectElementData.m_eRuneStar == UIStar.All)
+			if (m_SelectElementData.m_eRuneStar == Common.UIStar.All)
 			{
 				return true;
 			}
@@ -515,7 +514,7 @@ public class SelectBase : MonoBehaviour
 
 	private bool isSelectRace(string userID)
 	{
-		if (m_SelectElementData.m_eCardRace == UICardRace.All)
+		if (m_SelectElementData.m_eCardRace == Common.UICardRace.All)
 		{
 			return true;
 		}
@@ -533,7 +532,7 @@ public class SelectBase : MonoBehaviour
 	
 	private bool isSelectProperty(string userID)
 	{
-		if (m_SelectElementData.m_eRuneProperty == UIRuneProperty.All)
+		if (m_SelectElementData.m_eRuneProperty == Common.UIRuneProperty.All)
 		{
 			return true;
 		}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using SEngine;
-using Connector;
 
 public class StoreCard : MonoBehaviour {
 

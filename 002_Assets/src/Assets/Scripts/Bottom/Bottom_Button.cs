@@ -1,5 +1,4 @@
 using UnityEngine;
-using UISystem;
 
 public class Bottom_Button : MonoBehaviour {
 }

@@ -4,6 +4,11 @@ using LitJson;
 
 public class MapDataBase : Singleton<MapDataBase> {
 
+	public enum STAGE_TYPE
+	{
+		GAME_OVER = 4,
+	}
+
 	public class MapData
 	{
 		private int m_n32StarMax;

@@ -390,7 +390,7 @@ public class LoginRegisterUI : MonoBehaviour
 			UISystem.Instance.OnLoadOK(gameObject);
 			if(ret.Body != null && ret.Body.Contains("type") && ret.Body["type"].ToString().Equals("2"))
 			{
-				Renbemex.UserPassportData.deleteLoginGameKey();
+				UserPassportData.deleteLoginGameKey();
 				DebugLog.Log("OnLogin Failed -- deleteLoginGameKey");
 			}
 		}

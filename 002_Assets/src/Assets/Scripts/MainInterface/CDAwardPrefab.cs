@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using System;
-using UISystem;
 using System.Collections.Generic;
 
 public class CDAwardPrefab : MonoBehaviour {

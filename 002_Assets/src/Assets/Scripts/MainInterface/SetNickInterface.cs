@@ -1,5 +1,4 @@
 using UnityEngine;
-using UISystem;
 using LitJson;
 
 public class SetNickInterface : MonoBehaviour 

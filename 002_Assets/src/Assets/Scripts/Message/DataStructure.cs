@@ -14,6 +14,13 @@ public class Common
         TherrStar,
         FourStar,
         FiveStar,
+
+        All = AllStar,
+        OnlyLv1 = OneStar,
+        OnlyLv2 = TwoStar,
+        OnlyLv3 = TherrStar,
+        OnlyLv4 = FourStar,
+        OnlyLv5 = FiveStar,
     }
 
     public enum UIRuneProperty
@@ -23,6 +30,13 @@ public class Common
         WaterProperty,
         WindProperty,
         FireProperty,
+
+        All = AllProperty,
+        AllQuality = AllProperty,
+        Gluonic = SoilProperty,
+        Wolf = WaterProperty,
+        Wisdom = WindProperty,
+        Fire = FireProperty,
     }
 
     public enum UICardRace
@@ -32,6 +46,12 @@ public class Common
         ForestRace,
         SavageRace,
         HellRace,
+
+        All = AllRace,
+        HumanRace = KingdomRace,
+        ElfinRace = ForestRace,
+        DemonRace = HellRace,
+        BargRace = SavageRace,
     }
 
     public enum UICardSortType

@@ -960,7 +960,7 @@ public class UISystem
         ShowLoading();
     }
 
-    private void ShowLoading()
+    public void ShowLoading()
     {
 		if(m_bInLoading)
         {
@@ -1055,7 +1055,7 @@ public class UISystem
 		}
     }
 
-    public void OnLoadOK(GameObject pobjLayer)
+    public void OnLoadOK(GameObject pobjLayer = null)
     {
         if(m_bInChanging)
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SEngine;
 
 public class UIPanelClipCopy : MonoBehaviour {  
 	//需要复制的panel控件

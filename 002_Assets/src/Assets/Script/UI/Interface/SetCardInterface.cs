@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common;
 
 /// <summary>
 /// 比赛卡组设置界面
@@ -25,11 +24,11 @@ public class SetCardInterface : MonoBehaviour
     private string[] m_cardkeys;
     private string m_strPrize;
    
-	private UICardSortType m_eUICardSortType;
-	private UIStar m_eCardUIStar;
-	private UIStar m_eRuneUIStar;
-	private UICardRace m_eUICardRace;
-	private UIRuneProperty m_eUIRuneProperty;
+	private Common.UICardSortType m_eUICardSortType;
+	private Common.UIStar m_eCardUIStar;
+	private Common.UIStar m_eRuneUIStar;
+	private Common.UICardRace m_eUICardRace;
+	private Common.UIRuneProperty m_eUIRuneProperty;
 
 	
 	void Awake()
@@ -124,8 +123,8 @@ public class SetCardInterface : MonoBehaviour
         m_parentCardLoop.Init(OnGUIClickCardEquip, OnGUISeeDetails,m_objCardContainer);
             string[] cardsId = m_objCardContainer.GetUserCardIDs();
             //卡牌降序显示
-		    bool bIsDown = m_eUICardSortType == UICardSortType.OrderByAttackDown || m_eUICardSortType == UICardSortType.OrderByCostDown
-                || m_eUICardSortType == UICardSortType.OrderByHpDown || m_eUICardSortType == UICardSortType.OrderByLevelDown;
+		    bool bIsDown = m_eUICardSortType == Common.UICardSortType.OrderByAttackDown || m_eUICardSortType == Common.UICardSortType.OrderByCostDown
+                || m_eUICardSortType == Common.UICardSortType.OrderByHpDown || m_eUICardSortType == Common.UICardSortType.OrderByLevelDown;
             int nMin = bIsDown ? 0 : cardsId.Length - 1;
             int nMax = bIsDown ? cardsId.Length : -1;
             while (nMin != nMax)
@@ -176,7 +175,7 @@ public class SetCardInterface : MonoBehaviour
     {
         if ( m_bIsEditCards )
         {
-            m_eUICardSortType = (UICardSortType)id;
+            m_eUICardSortType = (Common.UICardSortType)id;
             setCardSoft();
             ReShowCardsRunes();
         }
@@ -186,25 +185,25 @@ public class SetCardInterface : MonoBehaviour
     {
         switch (m_eUICardSortType)
         {
-            case UICardSortType.OrderByAttackUp:
-            case UICardSortType.OrderByAttackDown:
+            case Common.UICardSortType.OrderByAttackUp:
+            case Common.UICardSortType.OrderByAttackDown:
                 m_objCardContainer.SetCardsSortType(CardSortType.OrderByAttack);
                 break;
-            case UICardSortType.OrderByHpUp:
-            case UICardSortType.OrderByHpDown:
+            case Common.UICardSortType.OrderByHpUp:
+            case Common.UICardSortType.OrderByHpDown:
                 m_objCardContainer.SetCardsSortType(CardSortType.OrderByHp);
                 break;
-            case UICardSortType.OrderByCostUp:
-            case UICardSortType.OrderByCostDown:
+            case Common.UICardSortType.OrderByCostUp:
+            case Common.UICardSortType.OrderByCostDown:
                 m_objCardContainer.SetCardsSortType(CardSortType.OrderByCost);
                 break;
-            case UICardSortType.OrderByLevelUp:
-            case UICardSortType.OrderByLevelDown:
+            case Common.UICardSortType.OrderByLevelUp:
+            case Common.UICardSortType.OrderByLevelDown:
                 m_objCardContainer.SetCardsSortType(CardSortType.OrderByLevel);
                 break;
             default:
                 m_objCardContainer.SetCardsSortType(CardSortType.OrderByGetTime);
-                m_eUICardSortType = UICardSortType.OrderByGetTime;
+                m_eUICardSortType = Common.UICardSortType.OrderByGetTime;
                 break;
         }
     }
@@ -237,11 +236,11 @@ public class SetCardInterface : MonoBehaviour
     {
         if (m_bIsEditCards)
         {
-            m_eCardUIStar = (UIStar)id;
+            m_eCardUIStar = (Common.UIStar)id;
         }
         else
         {
-            m_eRuneUIStar = (UIStar)id;
+            m_eRuneUIStar = (Common.UIStar)id;
         }
         ReShowCardsRunes();
     }
@@ -278,7 +277,7 @@ public class SetCardInterface : MonoBehaviour
     {
         if (m_bIsEditCards)
         {
-            m_eUICardRace = (UICardRace)id;
+            m_eUICardRace = (Common.UICardRace)id;
             ReShowCardsRunes();
         }
     }
@@ -286,7 +285,7 @@ public class SetCardInterface : MonoBehaviour
     {
         if (!m_bIsEditCards)
         {
-            m_eUIRuneProperty = (UIRuneProperty)id;
+            m_eUIRuneProperty = (Common.UIRuneProperty)id;
             ReShowCardsRunes();
         }
     }

@@ -21,6 +21,17 @@ public class Protocol
     public static System.DateTime time_zero = new System.DateTime(1970, 1, 1);
     protected static MessageHandler[] message_handler = new MessageHandler[65536];
 
+    public enum TYPE
+    {
+        SC_ReturnCode = (int)ReturnCodeAck.msgID.id,
+        SC_Login_Ack = (int)LoginAck.msgID.id,
+        SC_EnterChannelSucess = (int)EnterChannelSucess.msgID.id,
+        SC_EnterChannelFaile = (int)EnterChannelFailure.msgID.id,
+        SC_ServerToChannel = (int)ServerToChannel.msgID.id,
+        SC_ServerToTarget = (int)ServerToTarget.msgID.id,
+        SC_Ban = (int)Ban.msgID.id,
+    }
+
     public static byte[] StructToBytes(object obj)
     {
         int size = Marshal.SizeOf(obj);

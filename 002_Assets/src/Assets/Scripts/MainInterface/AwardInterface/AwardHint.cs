@@ -1,5 +1,4 @@
 using UnityEngine;
-using UISystem;
 
 //提示开宝箱
 public class AwardHint : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using UISystem;
 using System;
 
 public class AwardPrefab : MonoBehaviour {

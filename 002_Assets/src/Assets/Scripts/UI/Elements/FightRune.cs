@@ -1,10 +1,9 @@
 using UnityEngine;
-using Fighter;
 
 public class FightRune : MonoBehaviour 
 {
 	public UISprite m_pobjSprite;
-	private Rune m_pobjRune;
+	private Fighter.Rune m_pobjRune;
 	private Effect m_pobjEffectEnable;
 	private bool m_bTakeEffect = false;
 	
@@ -13,7 +12,7 @@ public class FightRune : MonoBehaviour
 		transform.GetChild(0).collider.enabled = false;
 	}
 	
-	public void Init(Rune pobjRune)
+	public void Init(Fighter.Rune pobjRune)
 	{
 		m_pobjRune = pobjRune;
         UIButton button = transform.GetComponentInChildren<UIButton>();

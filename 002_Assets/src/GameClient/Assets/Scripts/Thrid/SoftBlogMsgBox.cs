@@ -62,7 +62,7 @@ public class SoftBlogMsgBox : MessageBox
 
     }
 
-    public void Init(string id, string[] values)
+    public void Init(string id, params string[] values)
     {
         Init(id, values, false, 0, string.Empty);
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Games.GlobalDefine;
 using Renbemex;
 
 public class ChangePwdPrefab : MonoBehaviour

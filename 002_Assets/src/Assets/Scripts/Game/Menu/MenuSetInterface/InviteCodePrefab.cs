@@ -1,5 +1,4 @@
 using UnityEngine;
-using Games.GlobalDefine;
 using Renbemex;
 
 public class InviteCodePrefab : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LitJson;
-using IL.IG.Core;
 
 public class RoulettePrizeMsgContent : MessageBoxContent
 {

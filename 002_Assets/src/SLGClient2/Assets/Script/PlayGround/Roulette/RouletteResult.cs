@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using IL.IG.Core;
 using System;
 
 public class RouletteResult : MonoBehaviour

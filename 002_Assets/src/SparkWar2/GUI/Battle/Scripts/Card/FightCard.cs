@@ -1,6 +1,4 @@
 using UnityEngine;
-using Connection.StationMessage;
-using ActionTable;
 
 public class FightCard : MonoBehaviour
 {
@@ -8,7 +6,10 @@ public class FightCard : MonoBehaviour
     {
         Waiting,
         Battle,
-        Dead
+        Dead,
+        Support,
+
+        Card = Waiting,
     }
 
     public UISprite m_pobjSpriteFrame;

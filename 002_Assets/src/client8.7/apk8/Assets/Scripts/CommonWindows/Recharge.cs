@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using LitJson;
 using System.Security.Cryptography;
-using Connect;
-using Platform;
 
 public class Recharge : MonoBehaviour {
 
@@ -2414,7 +2412,7 @@ public class Recharge : MonoBehaviour {
 		}
 	}
 	
-	void OnGetUserInfo (Connect.Response ret)
+	void OnGetUserInfo (Response ret)
 	{
 		m_CashNum.text = UserData.Instance.Info.Cash.ToString();
 	}

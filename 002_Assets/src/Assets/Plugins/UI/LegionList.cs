@@ -1,0 +1,11 @@
+using LitJson;
+
+public class LegionList
+{
+    public JsonData m_pobjData;
+
+    public LegionList(JsonData data)
+    {
+        m_pobjData = data;
+    }
+}

@@ -1,0 +1,4 @@
+public enum CARD_STAR_RAITING
+{
+    CSR_KARMA = 4,
+}

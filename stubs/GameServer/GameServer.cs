@@ -1,0 +1,137 @@
+// Stand-in for the game's servers: the PHP game server and the passport (SPP) service, over HTTP on 127.0.0.1.
+// Not the real servers: per-account state in memory, seeded from world.json, answering the fields the client reads.
+using System.Net;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace StandInServers;
+
+public class Account
+{
+    public string Name;
+    public string Password;
+    public string Uid;
+    public JsonObject State = new JsonObject();
+}
+
+public class Request
+{
+    public string Path;
+    public string Action;
+    public Dictionary<string, string> Form = new Dictionary<string, string>();
+    public Account Account;
+    public string Field(string name) => Form.TryGetValue(name, out var v) ? v : null;
+}
+
+public class GameServer : IDisposable
+{
+    readonly HttpListener m_listener = new HttpListener();
+    readonly Dictionary<string, Func<Request, JsonNode>> m_handlers = new Dictionary<string, Func<Request, JsonNode>>();
+    readonly Dictionary<string, Account> m_sessions = new Dictionary<string, Account>();
+    public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+    public readonly JsonObject World;
+    public string Url { get; private set; }
+
+    public GameServer(string worldPath = null)
+    {
+        worldPath ??= Path.Combine(AppContext.BaseDirectory, "world.json");
+        World = JsonNode.Parse(File.ReadAllText(worldPath)).AsObject();
+        Passport.Register(this);
+    }
+
+    // Registers the answer to "<file>.php?do=<Action>" (key "file.php/Action") or to a plain path ("passport/login").
+    public void Handle(string key, Func<Request, JsonNode> handler) => m_handlers[key] = handler;
+
+    public void Start()
+    {
+        for (int attempt = 0; ; attempt++)
+        {
+            int port = FreePort();
+            Url = $"http://127.0.0.1:{port}/";
+            m_listener.Prefixes.Clear();
+            m_listener.Prefixes.Add(Url);
+            try { m_listener.Start(); break; }
+            catch (HttpListenerException) when (attempt < 5) { }
+        }
+        Task.Run(Loop);
+    }
+
+    static int FreePort()
+    {
+        var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    async Task Loop()
+    {
+        while (m_listener.IsListening)
+        {
+            HttpListenerContext ctx;
+            try { ctx = await m_listener.GetContextAsync(); }
+            catch (Exception) { return; }
+            try { Serve(ctx); }
+            catch (Exception e) { Write(ctx, 500, Error(e.Message)); }
+        }
+    }
+
+    void Serve(HttpListenerContext ctx)
+    {
+        var req = new Request { Path = ctx.Request.Url.AbsolutePath.Trim('/') };
+        foreach (string key in ctx.Request.QueryString.AllKeys)
+            if (key != null) req.Form[key] = ctx.Request.QueryString[key];
+        if (ctx.Request.HasEntityBody)
+        {
+            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string k = WebUtility.UrlDecode(eq < 0 ? pair : pair[..eq]);
+                req.Form[k] = eq < 0 ? "" : WebUtility.UrlDecode(pair[(eq + 1)..]);
+            }
+        }
+        req.Action = req.Field("do");
+        string route = req.Action != null ? req.Path + "/" + req.Action : req.Path;
+        string sid = ctx.Request.Cookies["PHPSESSID"]?.Value;
+        lock (this)
+        {
+            if (sid != null) m_sessions.TryGetValue(sid, out req.Account);
+            if (!m_handlers.TryGetValue(route, out var handler))
+            {
+                Write(ctx, 404, Error("unknown call " + route));
+                return;
+            }
+            JsonNode answer = handler(req);
+            if (req.Account != null && (sid == null || !m_sessions.ContainsKey(sid)))
+            {
+                sid = Guid.NewGuid().ToString("N");
+                m_sessions[sid] = req.Account;
+                ctx.Response.AppendHeader("Set-Cookie", "PHPSESSID=" + sid + "; path=/");
+            }
+            Write(ctx, 200, answer);
+        }
+    }
+
+    static void Write(HttpListenerContext ctx, int code, JsonNode answer)
+    {
+        byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
+        ctx.Response.StatusCode = code;
+        ctx.Response.ContentType = "application/json";
+        ctx.Response.ContentLength64 = bytes.Length;
+        ctx.Response.OutputStream.Write(bytes);
+        ctx.Response.Close();
+    }
+
+    public static JsonNode Ok(JsonNode data) =>
+        new JsonObject { ["status"] = 1, ["data"] = data, ["servertime"] = DateTime.Now.ToString("yyyy-M-d-H-m-s") };
+
+    public static JsonNode Error(string message) => new JsonObject { ["status"] = 0, ["message"] = message };
+
+    public void Dispose()
+    {
+        if (m_listener.IsListening) m_listener.Stop();
+        m_listener.Close();
+    }
+}

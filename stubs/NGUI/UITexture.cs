@@ -1,0 +1,29 @@
+// Stand-in for UITexture (NGUI 2.x): a widget showing a texture with a shader.
+using UnityEngine;
+
+public class UITexture : UIWidget
+{
+    private Texture m_pobjTexture;
+    private Shader m_pobjShader;
+
+    public Texture mainTexture
+    {
+        get { return m_pobjTexture; }
+        set { m_pobjTexture = value; }
+    }
+
+    public Shader shader
+    {
+        get { return m_pobjShader; }
+        set { m_pobjShader = value; }
+    }
+
+    public override void MakePixelPerfect()
+    {
+        if (m_pobjTexture != null)
+        {
+            transform.localScale = new Vector3(m_pobjTexture.width, m_pobjTexture.height, 1f);
+        }
+        base.MakePixelPerfect();
+    }
+}

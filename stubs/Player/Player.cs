@@ -1,0 +1,131 @@
+// The host's part: starts the stand-in servers and the game, and drives it with the Player's commands.
+using System.Text;
+using UnityEngine;
+
+namespace Host;
+
+public class Player : IDisposable
+{
+    public readonly StandInServers.GameServer Server = new StandInServers.GameServer();
+    bool m_bQuit;
+    public bool Quit => m_bQuit || EngineHost.QuitRequested;
+
+    public Player()
+    {
+        Server.Start();
+        Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
+        Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+        EngineHost.Reset();
+        Application.LoadLevel("logo");
+        Wait(0.5f);
+    }
+
+    // Runs one command line; returns what it prints.
+    public string Run(string line)
+    {
+        string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return "";
+        string rest = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "show": return Show();
+            case "click": Click(rest); break;
+            case "call":
+                string[] c = rest.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                Call(c[0], c[1], c.Length > 2 ? c[2] : null);
+                break;
+            case "type":
+                string[] t = rest.Split(' ', 2);
+                Type(t[0], t.Length > 1 ? t[1] : "");
+                break;
+            case "key": Key(Enum.Parse<KeyCode>(rest, true)); break;
+            case "wait": Wait(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
+            case "quit": m_bQuit = true; return "";
+            default: return "unknown command: " + parts[0];
+        }
+        Wait(0.2f);
+        return "";
+    }
+
+    public void Wait(float seconds) => EngineHost.Run(seconds);
+
+    public void Click(string path) => UICamera.Tap(Find(path));
+
+    public void Call(string path, string method, string arg)
+    {
+        GameObject go = Find(path);
+        if (arg == null) go.SendMessage(method);
+        else go.SendMessage(method, arg);
+    }
+
+    public void Type(string path, string text) => Find(path).GetComponent<UIInput>().text = text;
+
+    public void Key(KeyCode key)
+    {
+        EngineHost.PressKey(key);
+        EngineHost.Frame();
+    }
+
+    static IEnumerable<Transform> Layers()
+    {
+        foreach (UICamera cam in UnityEngine.Object.FindObjectsOfType(typeof(UICamera)) as UICamera[])
+            for (int i = 0; i < cam.transform.childCount; i++)
+                yield return cam.transform.GetChild(i);
+    }
+
+    // Finds an active object by its chain of names from a layer.
+    public GameObject Find(string path)
+    {
+        string[] names = path.Split('/');
+        foreach (Transform layer in Layers())
+        {
+            if (layer.name != names[0] || !layer.gameObject.activeInHierarchy) continue;
+            Transform node = layer;
+            for (int i = 1; node != null && i < names.Length; i++)
+                node = Child(node, names[i]);
+            if (node != null) return node.gameObject;
+        }
+        throw new ArgumentException("no active object at " + path);
+    }
+
+    static Transform Child(Transform parent, string name)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            Transform child = parent.GetChild(i);
+            if (child.name == name && child.gameObject.activeInHierarchy) return child;
+        }
+        return null;
+    }
+
+    // The active UI: one line an object, its path from the UI root, then its label's or input's text.
+    public string Show()
+    {
+        var sb = new StringBuilder();
+        foreach (Transform layer in Layers())
+            if (layer.gameObject.activeInHierarchy) Show(layer, layer.name, sb);
+        return sb.ToString();
+    }
+
+    static void Show(Transform node, string path, StringBuilder sb)
+    {
+        UIInput input = node.GetComponents<UIInput>().FirstOrDefault();
+        UILabel label = node.GetComponents<UILabel>().FirstOrDefault();
+        string text = input != null ? input.text : label != null ? label.text : null;
+        sb.Append(path);
+        if (!string.IsNullOrEmpty(text)) sb.Append("  ").Append(text.Replace("\n", "\\n"));
+        sb.Append('\n');
+        for (int i = 0; i < node.childCount; i++)
+        {
+            Transform child = node.GetChild(i);
+            if (child.gameObject.activeInHierarchy) Show(child, path + "/" + child.name, sb);
+        }
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        Server.Dispose();
+    }
+}

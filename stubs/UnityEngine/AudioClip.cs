@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.AudioClip (Unity engine): blank.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+    }
+}

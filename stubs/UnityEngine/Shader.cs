@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Shader (Unity engine): blank.
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+    }
+}

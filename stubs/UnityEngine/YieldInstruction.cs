@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.YieldInstruction (Unity engine).
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+}
