@@ -19,7 +19,7 @@ public class BackKeyTests
         player.Wait(0.2f);
         Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  Are you sure you want to quit the game?", player.Show());
 
-        player.Call("Agree_Cancel_MsgBox", "OnCancelButton", null);
+        player.Click("Agree_Cancel_MsgBox/m_objCancel");
         player.Wait(0.2f);
         Assert.DoesNotContain("Agree_Cancel_MsgBox", player.Show());
         Assert.False(player.Quit);
@@ -31,7 +31,7 @@ public class BackKeyTests
         using var player = AtLogin();
         player.Key(KeyCode.Escape);
         player.Wait(0.2f);
-        player.Call("Agree_Cancel_MsgBox", "OnAgreeButton", null);
+        player.Click("Agree_Cancel_MsgBox/m_objAgree");
         player.Wait(0.2f);
         Assert.True(player.Quit);
     }

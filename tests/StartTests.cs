@@ -18,5 +18,7 @@ public class StartTests
         Assert.Contains("LoginRegisterUI/m_pobjVersion  ver: 1.0.0\\nsupport@example.com", show);
         Assert.Contains("LoginRegisterUI/m_objAccount", show);
         Assert.Contains("LoginRegisterUI/m_objUIID", show);
+        Assert.Equal("Server 2", Renbemex.SPP.ServerName);
+        Assert.Equal(player.Server.Url, Renbemex.SPP.GSHost);
     }
 }

@@ -31,6 +31,7 @@ public class GameServer : IDisposable
     public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
     public readonly JsonObject World;
     public string Url { get; private set; }
+    public int ChatPort { get; set; }
 
     public GameServer(string worldPath = null)
     {
