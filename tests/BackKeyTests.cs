@@ -5,7 +5,7 @@ public class BackKeyTests
 {
     static Host.Player AtLogin()
     {
-        var player = new Host.Player();
+        var player = NewGame.Start();
         player.Click("LogoScene");
         player.Wait(0.5f);
         return player;

@@ -7,7 +7,7 @@ public class StartTests
     [Fact]
     public void LogoShowsTheVersionAndATapOpensTheLoginScreen()
     {
-        using var player = new Host.Player();
+        using var player = NewGame.Start();
         Assert.Contains("LogoScene/m_pobjVersion  ver: 1.0.0", player.Show());
 
         player.Click("LogoScene");

@@ -10,12 +10,13 @@ public class Player : IDisposable
     bool m_bQuit;
     public bool Quit => m_bQuit || EngineHost.QuitRequested;
 
-    public Player()
+    // prefsFolder: where PlayerPrefs are kept (a new device when it is a new folder); the engine's default when null.
+    public Player(string prefsFolder = null)
     {
         Server.Start();
         Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+        if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
         EngineHost.Reset();
         Application.LoadLevel("logo");
         Wait(0.5f);
