@@ -107,12 +107,14 @@ namespace UnityEngine
             return null;
         }
 
-        // On a placeholder (a prefab or scene that is not written), a component asked for and missing is added,
-        // unless the object carries the scripts that prefabs.txt or its path names: then it is what the prefab holds.
+        // On a placeholder (a prefab or scene that is not written), a component asked for and missing is added; on
+        // one that carries the scripts prefabs.txt or its path names, only an engine component (its collider, camera):
+        // the game's scripts it holds are those.
         internal Component LookupOrAdd(Type type)
         {
             Component c = Lookup(type);
-            return c is null && m_bPlaceholder && !m_bScripted && Prefabs.CanAdd(type) ? AddComponent(type) : c;
+            bool add = m_bPlaceholder && (!m_bScripted || type.Assembly == typeof(GameObject).Assembly);
+            return c is null && add && Prefabs.CanAdd(type) ? AddComponent(type) : c;
         }
 
         public T GetComponent<T>() where T : Component
