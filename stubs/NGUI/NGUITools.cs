@@ -12,10 +12,10 @@ public static class NGUITools
     {
         for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
         {
-            T comp = t.GetComponent<T>();
-            if (comp != null)
+            T[] found = t.GetComponents<T>();
+            if (found.Length > 0)
             {
-                return comp;
+                return found[0];
             }
         }
         return null;
