@@ -51,4 +51,24 @@ public class BackKeyTests
         Assert.DoesNotContain("Agree_Cancel_MsgBox", show);
         Assert.Contains("LoginRegisterUI", show);
     }
+
+    [Fact]
+    public void BackKeyOverAMessageBoxCancelsItInsteadOfAskingToQuit()
+    {
+        using var player = AtLogin();
+        int answer = -1;
+        UISystem.Instance.CreateMessageBox("CommonWindows/Agree_Cancel_MsgBox", delegate(GameObject layer)
+        {
+            Agree_Cancel_MsgBox box = layer.GetComponent<Agree_Cancel_MsgBox>();
+            box.Init("app_back");
+            box.SetCallback(ret => answer = ret);
+        });
+        player.Wait(0.2f);
+
+        player.Key(KeyCode.Escape);
+        player.Wait(0.2f);
+        Assert.Equal(0, answer);
+        Assert.DoesNotContain("Agree_Cancel_MsgBox", player.Show());
+        Assert.False(player.Quit);
+    }
 }
