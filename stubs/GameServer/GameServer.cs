@@ -1,17 +1,18 @@
 // Stand-in for the game's servers: the PHP game server and the passport (SPP) service, over HTTP on 127.0.0.1.
 // Not the real servers: per-account state in memory, seeded from world.json, answering the fields the client reads.
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
 
+// A player of the game server. State holds the player's data by area; State["user"] is what GetUserinfo answers.
 public class Account
 {
-    public string Name;
-    public string Password;
     public string Uid;
     public JsonObject State = new JsonObject();
+    public JsonObject User => State["user"].AsObject();
 }
 
 public class Request
@@ -33,11 +34,28 @@ public class GameServer : IDisposable
     public string Url { get; private set; }
     public int ChatPort { get; set; }
 
+    // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.
+    public event Action<Account> AccountCreated;
+
     public GameServer(string worldPath = null)
     {
         worldPath ??= Path.Combine(AppContext.BaseDirectory, "world.json");
         World = JsonNode.Parse(File.ReadAllText(worldPath)).AsObject();
-        Passport.Register(this);
+        DataVersion = (string)World["version"];
+        // Each area of the server is a static class with "static void Register(GameServer)".
+        foreach (Type area in typeof(GameServer).Assembly.GetTypes())
+            area.GetMethod("Register", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(GameServer) })
+                ?.Invoke(null, new object[] { this });
+    }
+
+    public Account NewAccount()
+    {
+        var account = new Account { Uid = (Accounts.Count + 1001).ToString() };
+        account.State["user"] = World["newUser"].DeepClone();
+        account.User["Uid"] = account.Uid;
+        Accounts[account.Uid] = account;
+        AccountCreated?.Invoke(account);
+        return account;
     }
 
     // Registers the answer to "<file>.php?do=<Action>" (key "file.php/Action") or to a plain path ("passport/login").
@@ -104,7 +122,9 @@ public class GameServer : IDisposable
                 Write(ctx, 404, Error("unknown call " + route));
                 return;
             }
-            JsonNode answer = handler(req);
+            // Only the passport and the log-in calls are answered without a session.
+            JsonNode answer = req.Account == null && !req.Path.StartsWith("passport") && req.Path != "login.php"
+                ? Error("not logged in") : handler(req);
             if (req.Account != null && (sid == null || !m_sessions.ContainsKey(sid)))
             {
                 sid = Guid.NewGuid().ToString("N");
@@ -125,8 +145,13 @@ public class GameServer : IDisposable
         ctx.Response.Close();
     }
 
-    public static JsonNode Ok(JsonNode data) =>
-        new JsonObject { ["status"] = 1, ["data"] = data, ["servertime"] = DateTime.Now.ToString("yyyy-M-d-H-m-s") };
+    // The game data's version (world.json), sent with each answer: the client refreshes its tables when it changes.
+    public static string DataVersion;
+
+    public static JsonNode Ok(JsonNode data) => new JsonObject
+    {
+        ["status"] = 1, ["data"] = data, ["version"] = DataVersion, ["servertime"] = DateTime.Now.ToString("yyyy-M-d-H-m-s"),
+    };
 
     public static JsonNode Error(string message) => new JsonObject { ["status"] = 0, ["message"] = message };
 

@@ -1,12 +1,30 @@
 // Stand-in for the publisher's passport (SPP) service: the calls Renbemex.SPP makes, under "passport/".
+// Accounts by name (register, log in) and by device (log in by udid); each carries the PUID its game account has.
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
 
-static class Passport
+public class PassportUser
 {
+    public string PUID;
+    public string Name;
+    public string Password;
+}
+
+public static class Passport
+{
+    static readonly string s_secret = Guid.NewGuid().ToString("N");
+
     public static void Register(GameServer server)
     {
+        var byName = new Dictionary<string, PassportUser>(StringComparer.OrdinalIgnoreCase);
+        var byUdid = new Dictionary<string, PassportUser>();
+        int next = 0;
+        PassportUser NewUser(string name, string password) =>
+            new PassportUser { PUID = (++next + 50000).ToString(), Name = name, Password = password };
+
         // The game servers of world.json, all answered by this host; the last one is recommended.
         server.Handle("passport/serverlist", req =>
         {
@@ -24,7 +42,58 @@ static class Passport
             }
             return Answer(new JsonObject { ["serverlist"] = list, ["commend"] = (string)list[^1]["ServerId"] });
         });
+
+        // A device's account is made at its first call.
+        server.Handle("passport/loginbyudid", req =>
+        {
+            string udid = req.Field("udid");
+            if (string.IsNullOrEmpty(udid)) return Refuse("no device id");
+            if (!byUdid.TryGetValue(udid, out var user)) byUdid[udid] = user = NewUser("", "");
+            return UserInfo(user);
+        });
+
+        server.Handle("passport/login", req =>
+        {
+            if (!byName.TryGetValue(req.Field("userName") ?? "", out var user) || user.Password != req.Field("userPassword"))
+                return Refuse("Wrong account or password.");
+            return UserInfo(user);
+        });
+
+        server.Handle("passport/register", req =>
+        {
+            string name = req.Field("userName"), password = req.Field("userPassword");
+            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(password)) return Refuse("Account and password are needed.");
+            if (byName.ContainsKey(name)) return Refuse("This account is already registered.");
+            var user = byName[name] = NewUser(name, password);
+            return UserInfo(user);
+        });
+
+        server.Handle("passport/findpassword", req =>
+            byName.ContainsKey(req.Field("userName") ?? "") ? Answer(null) : Refuse("No such account."));
+    }
+
+    // The signature the game server checks at SppLogin.
+    public static string Sign(string puid, string time) =>
+        Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(s_secret + puid + time))).ToLowerInvariant();
+
+    static JsonNode UserInfo(PassportUser user)
+    {
+        string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        return Answer(new JsonObject
+        {
+            ["puinfo"] = new JsonObject
+            {
+                ["PUID"] = user.PUID,
+                ["Puname"] = user.Name,
+                ["PSign"] = Sign(user.PUID, time),
+                ["PTime"] = time,
+                ["PWSign"] = Sign(user.PUID + user.Password, time),
+                ["isBind"] = string.IsNullOrEmpty(user.Name) ? "0" : "1",
+            },
+        });
     }
 
     static JsonNode Answer(JsonNode data) => new JsonObject { ["retcode"] = 0, ["data"] = data };
+
+    static JsonNode Refuse(string message) => new JsonObject { ["retcode"] = 1, ["message"] = message };
 }

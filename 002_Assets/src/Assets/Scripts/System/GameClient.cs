@@ -195,6 +195,7 @@ public class GameClient : MonoBehaviour
         {
             Renbemex.SPP.Init(m_strPassPortLoginURL, UDID, m_strClientType, m_strGameName, m_strLocale, m_strOrigin);
         }
+        UserPassportData.Init();
     }
 
     void Update()
