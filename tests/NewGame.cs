@@ -1,5 +1,48 @@
-// A game started on a device of its own (its own PlayerPrefs folder).
+using StandInServers;
+
+// The shared starts of the tests: each game runs on a device of its own (its own PlayerPrefs folder).
 static class NewGame
 {
     public static Host.Player Start() => new Host.Player(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+
+    // Runs frames until the condition holds (or the time is up); returns whether it holds.
+    public static bool Until(this Host.Player player, Func<bool> condition, float seconds = 10f)
+    {
+        for (float waited = 0f; !condition(); waited += 0.1f)
+        {
+            if (waited >= seconds) return false;
+            player.Wait(0.1f);
+        }
+        return true;
+    }
+
+    // A new device logs in by quick login; the new player, asked for a name, takes the one offered.
+    public static Host.Player AtUpdate()
+    {
+        var player = Start();
+        player.Click("LogoScene");
+        player.Wait(0.5f);
+        player.Click("LoginRegisterUI/m_objUIID");
+        player.Until(() => player.Show().Contains("SetNickUI/m_objName"));
+        player.Call("SetNickUI", "OnClickStart", null);
+        player.Until(() => player.Show().StartsWith("UpdateUI"));
+        return player;
+    }
+
+    // A player who has a name logs in and reaches the main scene, its loading ended. seed sets the new account's data
+    // on the stand-in server before its first log-in.
+    public static Host.Player AtMain(Action<Account> seed = null)
+    {
+        var player = Start();
+        player.Server.AccountCreated += account =>
+        {
+            account.User["NickName"] = "Player" + account.Uid;
+            seed?.Invoke(account);
+        };
+        player.Click("LogoScene");
+        player.Wait(0.5f);
+        player.Click("LoginRegisterUI/m_objUIID");
+        player.Until(() => player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
+        return player;
+    }
 }
