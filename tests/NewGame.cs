@@ -3,7 +3,8 @@ using StandInServers;
 // The shared starts of the tests: each game runs on a device of its own (its own PlayerPrefs folder).
 static class NewGame
 {
-    public static Host.Player Start() => new Host.Player(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+    public static Host.Player Start(string device = null) =>
+        new Host.Player(device ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
 
     // Runs frames until the condition holds (or the time is up); returns whether it holds.
     public static bool Until(this Host.Player player, Func<bool> condition, float seconds = 10f)

@@ -32,6 +32,8 @@ public class GameServer : IDisposable
     public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
     public readonly JsonObject World;
     public string Url { get; private set; }
+    // The passport signs its log-ins with this key; the game server checks them with it.
+    public readonly string PassportKey = Guid.NewGuid().ToString("N");
     public int ChatPort { get; set; }
 
     // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.

@@ -13,7 +13,7 @@ static class Login
         server.Handle("login.php/SppLogin", req =>
         {
             string puid = req.Field("PUID") ?? "";
-            if (req.Field("PSign") != Passport.Sign(puid, req.Field("PTime") ?? ""))
+            if (req.Field("PSign") != Passport.Sign(server, puid, req.Field("PTime") ?? ""))
                 return Refused("Your log-in has expired, please log in again.");
             if (!byPuid.TryGetValue(puid, out var account)) byPuid[puid] = account = server.NewAccount();
             req.Account = account;

@@ -15,8 +15,6 @@ public class PassportUser
 
 public static class Passport
 {
-    static readonly string s_secret = Guid.NewGuid().ToString("N");
-
     public static void Register(GameServer server)
     {
         var byName = new Dictionary<string, PassportUser>(StringComparer.OrdinalIgnoreCase);
@@ -49,14 +47,14 @@ public static class Passport
             string udid = req.Field("udid");
             if (string.IsNullOrEmpty(udid)) return Refuse("no device id");
             if (!byUdid.TryGetValue(udid, out var user)) byUdid[udid] = user = NewUser("", "");
-            return UserInfo(user);
+            return UserInfo(server, user);
         });
 
         server.Handle("passport/login", req =>
         {
             if (!byName.TryGetValue(req.Field("userName") ?? "", out var user) || user.Password != req.Field("userPassword"))
                 return Refuse("Wrong account or password.");
-            return UserInfo(user);
+            return UserInfo(server, user);
         });
 
         server.Handle("passport/register", req =>
@@ -65,7 +63,7 @@ public static class Passport
             if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(password)) return Refuse("Account and password are needed.");
             if (byName.ContainsKey(name)) return Refuse("This account is already registered.");
             var user = byName[name] = NewUser(name, password);
-            return UserInfo(user);
+            return UserInfo(server, user);
         });
 
         server.Handle("passport/findpassword", req =>
@@ -73,10 +71,10 @@ public static class Passport
     }
 
     // The signature the game server checks at SppLogin.
-    public static string Sign(string puid, string time) =>
-        Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(s_secret + puid + time))).ToLowerInvariant();
+    public static string Sign(GameServer server, string puid, string time) =>
+        Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(server.PassportKey + puid + time))).ToLowerInvariant();
 
-    static JsonNode UserInfo(PassportUser user)
+    static JsonNode UserInfo(GameServer server, PassportUser user)
     {
         string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         return Answer(new JsonObject
@@ -85,9 +83,9 @@ public static class Passport
             {
                 ["PUID"] = user.PUID,
                 ["Puname"] = user.Name,
-                ["PSign"] = Sign(user.PUID, time),
+                ["PSign"] = Sign(server, user.PUID, time),
                 ["PTime"] = time,
-                ["PWSign"] = Sign(user.PUID + user.Password, time),
+                ["PWSign"] = Sign(server, user.PUID + user.Password, time),
                 ["isBind"] = string.IsNullOrEmpty(user.Name) ? "0" : "1",
             },
         });

@@ -1,4 +1,5 @@
 // The host's part: starts the stand-in servers and the game, and drives it with the Player's commands.
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -18,8 +19,36 @@ public class Player : IDisposable
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
         if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
         EngineHost.Reset();
+        ResetGameStatics();
         Application.LoadLevel("logo");
         Wait(0.5f);
+    }
+
+    // Each game starts as in a new process: the static fields of the game's assembly go back to their first values
+    // (those of Singleton<T> included), so a game does not inherit the last one's when a process runs several.
+    static void ResetGameStatics()
+    {
+        foreach (System.Type type in typeof(GameClient).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters) continue;
+            ResetStatics(type);
+            if (!type.IsAbstract && !type.IsValueType && type.GetConstructor(System.Type.EmptyTypes) != null)
+                ResetStatics(typeof(Singleton<>).MakeGenericType(type));
+        }
+    }
+
+    static void ResetStatics(System.Type type)
+    {
+        foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            if (!field.IsLiteral && !field.IsInitOnly)
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        if (type.TypeInitializer == null) return;
+        // The runtime runs a type initializer once; a call from IL runs it again.
+        var rerun = new System.Reflection.Emit.DynamicMethod("cctor", null, null, type.Module, true);
+        var il = rerun.GetILGenerator();
+        il.Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+        il.Emit(System.Reflection.Emit.OpCodes.Ret);
+        rerun.Invoke(null, null);
     }
 
     // Runs one command line; returns what it prints.
@@ -45,27 +74,39 @@ public class Player : IDisposable
             case "quit": m_bQuit = true; return "";
             default: return "unknown command: " + parts[0];
         }
-        Wait(0.2f);
         return "";
     }
 
     public void Wait(float seconds) => EngineHost.Run(seconds);
 
-    public void Click(string path) => UICamera.Tap(Find(path));
+    // Each command but Show and Wait is followed by a fifth of a second of frames.
+    const float SETTLE = 0.2f;
+
+    public void Click(string path)
+    {
+        UICamera.Tap(Find(path));
+        Wait(SETTLE);
+    }
 
     public void Call(string path, string method, string arg)
     {
         GameObject go = Find(path);
         if (arg == null) go.SendMessage(method);
         else go.SendMessage(method, arg);
+        Wait(SETTLE);
     }
 
-    public void Type(string path, string text) => Find(path).GetComponent<UIInput>().text = text;
+    public void Type(string path, string text)
+    {
+        Find(path).GetComponent<UIInput>().text = text;
+        Wait(SETTLE);
+    }
 
     public void Key(KeyCode key)
     {
         EngineHost.PressKey(key);
         EngineHost.Frame();
+        Wait(SETTLE);
     }
 
     static IEnumerable<Transform> Layers()

@@ -102,7 +102,8 @@ namespace UnityEngine
                     Thread.Sleep(n32Wait);
                 }
             }
-            while (clock.Elapsed.TotalSeconds < seconds && !QuitRequested);
+            // At least the frames of that time at 60 a second, however slow the machine.
+            while ((clock.Elapsed.TotalSeconds < seconds || n32Frames < seconds * 60) && !QuitRequested);
         }
 
         // The key is down during the next frame only.
