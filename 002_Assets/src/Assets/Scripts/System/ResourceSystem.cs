@@ -47,6 +47,7 @@ public class ResourceSystem
     // Every resource ships inside the build, so the update check finds nothing to download.
     public void Check(Callback cb)
     {
+        UpdateUI.s_startUpdate = true;
         DebugLog.Log("Resources checked against " + m_strUpdateUrl + ": up to date");
         m_fProgress = 1f;
         m_eStatus = Status.UptoDate;
