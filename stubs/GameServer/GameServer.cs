@@ -33,6 +33,7 @@ public class GameServer : IDisposable
     public readonly JsonObject World;
     public string Url { get; private set; }
     public int ChatPort { get; set; }
+    public readonly ChatServer Chat = new ChatServer();
 
     // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.
     public event Action<Account> AccountCreated;
@@ -73,6 +74,7 @@ public class GameServer : IDisposable
             catch (HttpListenerException) when (attempt < 5) { }
         }
         Task.Run(Loop);
+        ChatPort = Chat.Start();
     }
 
     static int FreePort()
@@ -159,5 +161,6 @@ public class GameServer : IDisposable
     {
         if (m_listener.IsListening) m_listener.Stop();
         m_listener.Close();
+        Chat.Dispose();
     }
 }

@@ -1,4 +1,5 @@
 // The host's part: starts the stand-in servers and the game, and drives it with the Player's commands.
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -82,20 +83,22 @@ public class Player : IDisposable
         foreach (Transform layer in Layers())
         {
             if (layer.name != names[0] || !layer.gameObject.activeInHierarchy) continue;
-            Transform node = layer;
-            for (int i = 1; node != null && i < names.Length; i++)
-                node = Child(node, names[i]);
+            Transform node = Find(layer, names, 1);
             if (node != null) return node.gameObject;
         }
         throw new ArgumentException("no active object at " + path);
     }
 
-    static Transform Child(Transform parent, string name)
+    // The first active object down names[i..] from parent, trying each child of a name.
+    static Transform Find(Transform parent, string[] names, int i)
     {
-        for (int i = 0; i < parent.childCount; i++)
+        if (i == names.Length) return parent;
+        for (int c = 0; c < parent.childCount; c++)
         {
-            Transform child = parent.GetChild(i);
-            if (child.name == name && child.gameObject.activeInHierarchy) return child;
+            Transform child = parent.GetChild(c);
+            if (child.name != names[i] || !child.gameObject.activeInHierarchy) continue;
+            Transform node = Find(child, names, i + 1);
+            if (node != null) return node;
         }
         return null;
     }
@@ -126,6 +129,12 @@ public class Player : IDisposable
 
     public void Dispose()
     {
+        // The chat's thread and message table are static in the game: they end with it, before the next game starts.
+        var chat = typeof(Protocol).Assembly.GetType("MsgHandler");
+        object handler = typeof(Singleton<>).MakeGenericType(chat).GetProperty("Instance").GetValue(null);
+        chat.GetMethod("Close").Invoke(handler, null);
+        var table = (Array)typeof(Protocol).GetField("message_handler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Array.Clear(table);
         EngineHost.Reset();
         Server.Dispose();
     }
