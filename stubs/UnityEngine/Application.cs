@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application (Unity engine): a desktop player whose files live in a temp folder.
+// Stand-in for UnityEngine.Application (Unity engine): a desktop player whose files live in a temp folder, its
+// persistent data in the device's folder ($UNITY_PLAYERPREFS) when one is given.
 using System.IO;
 
 namespace UnityEngine
@@ -20,9 +21,14 @@ namespace UnityEngine
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
+        // The device's own folder ($UNITY_PLAYERPREFS, as for PlayerPrefs) when one is given.
         public static string persistentDataPath
         {
-            get { return Folder("Persistent"); }
+            get
+            {
+                string device = System.Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+                return string.IsNullOrEmpty(device) ? Folder("Persistent") : Directory.CreateDirectory(Path.Combine(device, "Persistent")).FullName;
+            }
         }
 
         public static string dataPath
