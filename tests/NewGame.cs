@@ -3,7 +3,13 @@ using StandInServers;
 // The shared starts of the tests: each game runs on a device of its own (its own PlayerPrefs folder).
 static class NewGame
 {
-    public static Host.Player Start() => new Host.Player(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+    // device: the folder of a device that played before (a new one when null). The game starts as a new process does,
+    // not with what an earlier game in this process left in MainInterface.s_IsCompletionFlash.
+    public static Host.Player Start(string device = null)
+    {
+        MainInterface.s_IsCompletionFlash = true;
+        return new Host.Player(device ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N")));
+    }
 
     // Runs frames until the condition holds (or the time is up); returns whether it holds.
     public static bool Until(this Host.Player player, Func<bool> condition, float seconds = 10f)
@@ -30,10 +36,10 @@ static class NewGame
     }
 
     // A player who has a name logs in and reaches the main scene, its loading ended. seed sets the new account's data
-    // on the stand-in server before its first log-in.
-    public static Host.Player AtMain(Action<Account> seed = null)
+    // on the stand-in server before its first log-in; device, a device that played before (a returning player).
+    public static Host.Player AtMain(Action<Account> seed = null, string device = null)
     {
-        var player = Start();
+        var player = Start(device);
         player.Server.AccountCreated += account =>
         {
             account.User["NickName"] = "Player" + account.Uid;

@@ -33,6 +33,8 @@ public class GameServer : IDisposable
     public readonly JsonObject World;
     public string Url { get; private set; }
     public int ChatPort { get; set; }
+    // The calls served, in order ("file.php/Action"): what the game sent.
+    public readonly List<string> Calls = new List<string>();
 
     // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.
     public event Action<Account> AccountCreated;
@@ -116,6 +118,7 @@ public class GameServer : IDisposable
         string sid = ctx.Request.Cookies["PHPSESSID"]?.Value;
         lock (this)
         {
+            Calls.Add(route);
             if (sid != null) m_sessions.TryGetValue(sid, out req.Account);
             if (!m_handlers.TryGetValue(route, out var handler))
             {
