@@ -419,6 +419,7 @@ public class ChatCenter : MonoBehaviour
 			return false;
 		}
 		m_n32BanTime = banTime;
+		m_bIsBan = m_n32BanTime > 0;
 
         DebugLog.Log(" ban time " + m_n32BanTime);
 		return true;
@@ -755,7 +756,7 @@ public class ChatCenter : MonoBehaviour
                         itemMsg = "bossAwardLine";
                         string runeID = AwardJson[i]["AwardValue"].ToString();
 						RuneInfo ri = RuneDataBase.Instance.GetRuneForID(runeID);
-						value = "<a href=\"event:card_" + ri.RuneId + "\"><u>[" + ri.RuneName + "]</u></a>";
+						value = "<a href=\"event:rune_" + ri.RuneId + "\"><u>[" + ri.RuneName + "]</u></a>";
                         break;
                     }
             }
