@@ -6,8 +6,8 @@ public class ChatTests
 {
     const string L = "ChatUI/m_pobjGrid/Message(Clone)";
 
-    // The main scene with the chat open. Until the start's main scene answers all it reads (issue 8), it is loaded as
-    // UpdateUI does and the chat logs in as MainInterface.OnGetUserInfo does; legion: the player's legion, as
+    // The main scene with the chat open. Until the main scene's loads are answered (issue 8), the chat is made as
+    // ChatHintsAnimation does and logs in as MainInterface.OnGetUserInfo does; legion: the player's legion, as
     // GetUserLegion answers it (issue 18).
     static Host.Player AtChat(string level = "10", string legion = "0")
     {
@@ -21,16 +21,12 @@ public class ChatTests
         player.Click("LogoScene");
         player.Wait(0.5f);
         player.Click("LoginRegisterUI/m_objUIID");
-        player.Until(() => player.Show().StartsWith("UpdateUI"));
-        GameClient.Instance.LoadScene("main");
-        player.Wait(0.5f);
+        player.Until(() => player.Show().StartsWith("MainInterface"), 20f);
         UserData.Instance.Legion = new UserLegion(LitJson.JsonMapper.ToObject("{\"LegionId\":\"" + legion + "\"}"));
         _ = ChatCenter.Instance;
         Type handler = typeof(Protocol).Assembly.GetType("MsgHandler");
         handler.GetMethod("Connect").Invoke(typeof(Singleton<>).MakeGenericType(handler).GetProperty("Instance").GetValue(null), null);
         player.Click("MainInterface/m_pobjChatHints");
-        // The channel last open is kept (a static of ChatUI) from the game before in this process.
-        player.Call("ChatUI", "OnChannelAll", null);
         player.Until(() => player.Show().Contains(L + "/Text"), 5f);
         return player;
     }
@@ -224,5 +220,32 @@ public class ChatTests
         player.Wait(0.5f);
 
         Assert.Empty(bob.Got("112"));
+    }
+
+    [Fact]
+    public void NamesOfCardsAndRunesBecomeLinksToThem()
+    {
+        using var player = AtChat();
+        using var bob = Bob(player);
+
+        Say(player, "look at [Town Archer] and [Quake] or [nothing]");
+        Assert.True(player.Until(() => player.Show().Contains(L + "/Link1  Quake"), 3f));
+        player.Click(L + "/Link0");
+
+        Assert.Contains("IxleniaCardDetails/m_TipCardMsg/m_labelName  Town Archer", player.Show());
+        Assert.Single(bob.Got("[<a href=\"event:card_2\"><u>Town Archer</u></a>] and [<a href=\"event:rune_3\"><u>Quake</u></a>] or [nothing]"));
+    }
+
+    [Fact]
+    public void ARuneAwardLinksToTheRune()
+    {
+        using var player = AtChat();
+        player.Server.Chat.Push(112, "chat_world", 105, "{\"RankAwards\":[{\"AwardType\":5,\"AwardValue\":3," +
+            "\"NickName\":\"Bob\",\"Uid\":\"2002\",\"Honor\":90}]}");
+        Assert.True(player.Until(() => player.Show().Contains(L + "/Link1  [Quake]"), 3f));
+
+        player.Click(L + "/Link1");
+
+        Assert.Contains("IxleniaCardDetails/m_TipRuneMsg/m_labeOutRuneName  Quake", player.Show());
     }
 }
