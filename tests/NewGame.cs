@@ -40,6 +40,12 @@ static class NewGame
             account.User["NickName"] = "Player" + account.Uid;
             seed?.Invoke(account);
         };
+        return player.ToMain();
+    }
+
+    // From the logo (a new start, or a restart of a returning player's device): log in by the device, reach main.
+    public static Host.Player ToMain(this Host.Player player)
+    {
         player.Click("LogoScene");
         player.Wait(0.5f);
         player.Click("LoginRegisterUI/m_objUIID");
