@@ -1,4 +1,3 @@
-using StandInServers;
 using Xunit;
 
 // Chat: the relay, channels and messages. Bob, the other player, is a plain TCP client of the relay.
@@ -247,5 +246,22 @@ public class ChatTests
         player.Click(L + "/Link1");
 
         Assert.Contains("IxleniaCardDetails/m_TipRuneMsg/m_labeOutRuneName  Quake", player.Show());
+    }
+
+    [Fact]
+    public void AFriendRequestAndAFightFromAPlayersName()
+    {
+        using var player = AtChat();
+        using var bob = Bob(player);
+        bob.Send(110, 101, "chat_world", "hi");
+        player.Until(() => player.Show().Contains(L + "/Link0  Bob"), 3f);
+
+        // Their answers are the friends' (issue 16) and the arena's: here only the calls are seen.
+        player.Click(L + "/Link0");
+        player.Call("UserOperationMsgBox", "OnInviteButton", null);
+        Assert.True(player.Until(() => player.Server.Calls.Contains("friend.php/Apply"), 3f));
+        player.Click(L + "/Link0");
+        player.Call("UserOperationMsgBox", "OnFightButton", null);
+        Assert.True(player.Until(() => player.Server.Calls.Contains("arena.php/FreeFight"), 3f));
     }
 }
