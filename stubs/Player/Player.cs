@@ -17,6 +17,7 @@ public class Player : IDisposable
         Server.Start();
         Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
+        Environment.SetEnvironmentVariable("ONLINE_CONFIG_URL", Server.Url + "sdk/online_config.txt");
         if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
         EngineHost.Reset();
         ResetGameStatics();

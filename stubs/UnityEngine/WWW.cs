@@ -22,6 +22,7 @@ namespace UnityEngine
 
         private readonly Task<Reply> m_pobjTask;
         private Texture2D m_pobjTexture;
+        private readonly int m_n32Frame = Time.frameCount;
 
         public WWW(string url)
             : this(url, null, null)
@@ -102,11 +103,12 @@ namespace UnityEngine
             return reply;
         }
 
-        private Reply Done => m_pobjTask.IsCompleted ? m_pobjTask.Result : null;
+        private Reply Done => isDone ? m_pobjTask.Result : null;
 
         public string url { get; }
 
-        public bool isDone => m_pobjTask.IsCompleted;
+        // As in Unity, a request is answered no sooner than the frame after the one that made it.
+        public bool isDone => m_pobjTask.IsCompleted && Time.frameCount != m_n32Frame;
 
         public float progress => isDone ? 1f : 0f;
 

@@ -83,6 +83,7 @@ public class GameClient : MonoBehaviour
     public string m_strPleasureGroundURL;
     public string m_strAliDoPayUrl;
     public string m_strALIPayListUrl;
+    public string m_strOnlineConfigURL;
 
     public string m_deviceMac;
     public bool configLoaded = false;
@@ -208,8 +209,8 @@ public class GameClient : MonoBehaviour
         }
     }
 
-    // Settings come from Resources/settings; the environment variables GAME_HOST, PASSPORT_URL, MASTER_URL and
-    // PLAYGROUND_URL, when set, replace the server URLs of the file.
+    // Settings come from Resources/settings; the environment variables GAME_HOST, PASSPORT_URL, MASTER_URL,
+    // PLAYGROUND_URL and ONLINE_CONFIG_URL, when set, replace the server URLs of the file.
     private void LoadSettings()
     {
         JsonData settings = FileUtils.ReadResourceTextToJson(SETTINGS_FILE);
@@ -242,6 +243,7 @@ public class GameClient : MonoBehaviour
         m_strPleasureGroundURL = ServerUrl(settings, "m_strPleasureGroundURL", "PLAYGROUND_URL");
         m_strAliDoPayUrl = (string)settings["m_strAliDoPayUrl"];
         m_strALIPayListUrl = (string)settings["m_strALIPayListUrl"];
+        m_strOnlineConfigURL = ServerUrl(settings, "m_strOnlineConfigURL", "ONLINE_CONFIG_URL");
 
         if (!PlayerPrefs.HasKey(PREFS_UDID))
         {

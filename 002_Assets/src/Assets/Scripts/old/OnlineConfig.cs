@@ -21,7 +21,7 @@ class OnlineConfig : Singleton<OnlineConfig>
 
     public void Refresh()
     {
-        string url = "https://channel.game.example/sdk/online_config.txt";
+        string url = GameClient.Instance.m_strOnlineConfigURL;
         HttpClient.Instance.RequestUrl(url, null, ret =>
         {
             if (ret.Success)
