@@ -18,7 +18,7 @@ public class LoginTests
         using var player = AtLogin();
         player.Click("LoginRegisterUI/m_objUIID");
         Assert.True(player.Until(() => player.Show().Contains("SetNickUI/m_objName  ")));
-        Assert.Equal("1", (string)OnlyAccount(player).State["LostPoint"]);
+        Assert.True(player.Until(() => (string)OnlyAccount(player).State["LostPoint"] == "1"));
 
         player.Call("SetNickUI", "OnClickWoman", null);
         string name = player.Find("SetNickUI/m_objName").GetComponent<UIInput>().text;
@@ -74,7 +74,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void AccountLoginOnAPickedServerOpensTheUpdateScene()
+    public void AccountLoginOnAPickedServerReachesTheMainScene()
     {
         using var player = AtLogin();
         Register(player, "bob@example.com", "secret1");
@@ -98,7 +98,7 @@ public class LoginTests
 
         player.Type("AccountLogin_Login/m_objPassword", "secret1");
         player.Call("AccountLogin_Login", "OnClickLogin", null);
-        Assert.True(player.Until(() => player.Show().StartsWith("UpdateUI")));
+        Assert.True(player.Until(() => player.Show().StartsWith("MainInterface")));
         Assert.Equal("1", Renbemex.SPP.SaveServerId);
         Assert.Equal("Bob", (string)OnlyAccount(player).User["NickName"]);
     }
