@@ -2,25 +2,22 @@ using Xunit;
 
 public class OnlineConfigTests
 {
-    // The release's switches come from the stand-in at the login screen: the channel's GuideBattle style 0 (over the
-    // default's 1) takes a new player straight to naming, without the opening battle's scenes behind.
+    // The release's switches come from the stand-in at the login screen: the channel's GiftCode style 1 (over the
+    // default's 0) hides the game menu's gift-code button.
     [Fact]
-    public void TheChannelsServedGuideBattleStyleDecidesANewPlayersOpening()
+    public void TheChannelsServedGiftCodeStyleHidesTheMenusGiftCodeButton()
     {
-        using var player = NewGame.Start();
-        player.Server.World["onlineConfig"]["GuideBattle"]["HXHY_DROID_EN"]["style"] = 0;
-        player.Click("LogoScene");
-        player.Wait(0.5f);
-        player.Click("LoginRegisterUI/m_objUIID");
+        using var player = NewGame.AtMain();
+        player.Call("MainInterface", "OnMenu", null);
 
-        Assert.True(player.Until(() => player.Show().Contains("SetNickUI/m_objName")));
-        Assert.DoesNotContain("UpdateUI", player.Show());
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en/m_btnHelp")));
+        Assert.DoesNotContain("GameMenu_en/m_btnGiftCode", player.Show());
     }
 
-    // The config can't be had (status 0): after three more tries the local file is read, and the log-in goes on
-    // to the main scene.
+    // The config can't be had (status 0): after three more tries the local file is read, none of its switches
+    // applies, and the game goes on with the defaults: the game menu keeps its gift-code button.
     [Fact]
-    public void WithoutTheServedConfigTheLogInGoesOn()
+    public void WithoutTheServedConfigTheGameGoesOnWithTheDefaults()
     {
         using var player = NewGame.Start();
         player.Server.World.Remove("onlineConfig");
@@ -28,7 +25,9 @@ public class OnlineConfigTests
         player.Click("LogoScene");
         player.Wait(0.5f);
         player.Click("LoginRegisterUI/m_objUIID");
+        player.Until(() => player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
+        player.Call("MainInterface", "OnMenu", null);
 
-        Assert.True(player.Until(() => player.Show().StartsWith("MainInterface")));
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en/m_btnGiftCode")));
     }
 }
