@@ -15,16 +15,13 @@ public class ChatTests
         {
             account.User["NickName"] = "Alice";
             account.User["Level"] = level;
-            account.User["FriendApplyNum"] = "0";
         };
-        player.Click("LogoScene");
-        player.Wait(0.5f);
-        player.Click("LoginRegisterUI/m_objUIID");
-        player.Until(() => player.Show().StartsWith("MainInterface"), 20f);
-        UserData.Instance.Legion = new UserLegion(LitJson.JsonMapper.ToObject("{\"LegionId\":\"" + legion + "\"}"));
-        _ = ChatCenter.Instance;
-        Type handler = typeof(Protocol).Assembly.GetType("MsgHandler");
-        handler.GetMethod("Connect").Invoke(typeof(Singleton<>).MakeGenericType(handler).GetProperty("Instance").GetValue(null), null);
+        if (legion != "0")
+            player.Server.Handle("legion.php/GetUserLegion", req => StandInServers.GameServer.Ok(new System.Text.Json.Nodes.JsonObject
+            {
+                ["LegionId"] = legion, ["LegionName"] = "Dawn", ["StrengExpAdd"] = 0, ["Duty"] = 3,
+            }));
+        player.ToMain();
         player.Click("MainInterface/m_pobjChatHints");
         player.Until(() => player.Show().Contains(L + "/Text"), 5f);
         return player;
