@@ -72,7 +72,7 @@ public class HonorRollPrefab : MonoBehaviour
                 int numWin = int.Parse(data["Win"].ToString());
                 int numLose = int.Parse(data["Lose"].ToString());
                 int numTotal = numWin + numLose;
-                if (numWin != 0 && numLose != 0)
+                if (numTotal != 0)
                 {
                     m_lbContent.text += "[-]" + (numWin * 100 / numTotal).ToString() + "%";
                 }
