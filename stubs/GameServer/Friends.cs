@@ -1,7 +1,8 @@
 // Stand-in game server, friends: friend.php (list, players to add, search, applications, delete) and fenergy.php (energy
 // between friends). Per account: State["friends"] = [{Uid, FEnergySurplus (1: that friend's energy waits),
 // FEnergySend (1: one may still send)}], State["friendApplys"] = [Uid of each applicant]; User["FriendApplyNum"] counts
-// them. world.json "friendPlayers": players made as accounts with the first account, each one's tie to every newcomer.
+// them. world.json "friendPlayers": other players, made as accounts when first needed, each with its tie ("with") to a
+// player whose friends are not set yet (in a test, the test sets them).
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
@@ -10,35 +11,40 @@ static class Friends
 {
     public static void Register(GameServer server)
     {
-        List<Account> players = null;
-        bool seeding = false;
         server.AccountCreated += account =>
         {
             account.User["InviteCode"] = (int.Parse(account.Uid) * 7919).ToString("X");
             account.State["LastLogin"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            if (seeding) return;
+        };
+
+        // A player whose friends nobody has set yet meets world.json's friend players (made as accounts the first time).
+        List<Account> players = null;
+        void Meet(Account account)
+        {
+            if (account.State["friends"] != null) return;
+            List(account, "friends");
             JsonArray seeds = server.World["friendPlayers"]?.AsArray() ?? new JsonArray();
-            if (players == null)
+            players ??= seeds.Select(seed =>
             {
-                seeding = true;
-                players = seeds.Select(seed =>
-                {
-                    Account player = server.NewAccount();
-                    foreach (var field in seed["user"].AsObject()) player.User[field.Key] = field.Value.DeepClone();
-                    player.State["LastLogin"] = (string)seed["LastLogin"];
-                    return player;
-                }).ToList();
-                seeding = false;
-            }
+                Account player = server.NewAccount();
+                foreach (var field in seed["user"].AsObject()) player.User[field.Key] = field.Value.DeepClone();
+                player.State["LastLogin"] = (string)seed["LastLogin"];
+                return player;
+            }).ToList();
             for (int i = 0; i < players.Count; i++)
             {
-                string with = (string)seeds[i]["with"] ?? "";
+                string with = (string)seeds[i]["with"];
                 if (with.Contains("friend")) Befriend(account, players[i], with.Contains("energy"));
                 if (with.Contains("application")) Apply(players[i], account);
             }
-        };
+        }
+        void Handle(string key, Func<Request, JsonNode> handler) => server.Handle(key, req =>
+        {
+            Meet(req.Account);
+            return handler(req);
+        });
 
-        server.Handle("friend.php/GetFriends", req =>
+        Handle("friend.php/GetFriends", req =>
         {
             var list = new JsonArray();
             foreach (JsonNode link in List(req.Account, "friends"))
@@ -61,13 +67,13 @@ static class Friends
         });
 
         // Players one may ask: named, neither oneself nor a friend yet.
-        server.Handle("friend.php/GetAddFriends", req => GameServer.Ok(new JsonObject
+        Handle("friend.php/GetAddFriends", req => GameServer.Ok(new JsonObject
         {
             ["AddFriends"] = Rows(server.Accounts.Values.Where(a => a != req.Account && Link(req.Account, a.Uid) == null
                 && !string.IsNullOrEmpty((string)a.User["NickName"]))),
         }));
 
-        server.Handle("friend.php/Search", req =>
+        Handle("friend.php/Search", req =>
         {
             string name = req.Field("NickName") ?? "";
             return GameServer.Ok(new JsonObject
@@ -77,12 +83,12 @@ static class Friends
             });
         });
 
-        server.Handle("friend.php/GetFriendApplys", req => GameServer.Ok(new JsonObject
+        Handle("friend.php/GetFriendApplys", req => GameServer.Ok(new JsonObject
         {
             ["FriendApplys"] = Rows(List(req.Account, "friendApplys").Select(uid => server.Accounts[(string)uid])),
         }));
 
-        server.Handle("friend.php/Apply", req =>
+        Handle("friend.php/Apply", req =>
         {
             if (!server.Accounts.TryGetValue(req.Field("FUid") ?? "", out var other)) return GameServer.Error("No such player.");
             if (other == req.Account) return GameServer.Error("You cannot add yourself.");
@@ -91,7 +97,7 @@ static class Friends
             return GameServer.Ok(null);
         });
 
-        server.Handle("friend.php/DisposeFriendApply", req =>
+        Handle("friend.php/DisposeFriendApply", req =>
         {
             JsonArray applys = List(req.Account, "friendApplys");
             JsonNode apply = applys.FirstOrDefault(uid => (string)uid == req.Field("ApplyUid"));
@@ -108,7 +114,7 @@ static class Friends
             return GameServer.Ok(null);
         });
 
-        server.Handle("friend.php/DelFriend", req =>
+        Handle("friend.php/DelFriend", req =>
         {
             JsonNode link = Link(req.Account, req.Field("FUid"));
             if (link == null) return GameServer.Error("This player is not your friend.");
@@ -119,7 +125,7 @@ static class Friends
         });
 
         // Energy sent to a friend waits on the friend's side until taken; one sending and one taking a friend a day.
-        server.Handle("fenergy.php/SendFEnergy", req =>
+        Handle("fenergy.php/SendFEnergy", req =>
         {
             JsonNode link = Link(req.Account, req.Field("Fid"));
             if (link == null || (int)link["FEnergySend"] == 0) return GameServer.Error("No energy to send to this friend.");
@@ -128,7 +134,7 @@ static class Friends
             return GameServer.Ok(null);
         });
 
-        server.Handle("fenergy.php/GetFEnergy", req =>
+        Handle("fenergy.php/GetFEnergy", req =>
         {
             JsonNode link = Link(req.Account, req.Field("Fid"));
             if (link == null || (int)link["FEnergySurplus"] == 0) return GameServer.Error("No energy from this friend.");
