@@ -124,7 +124,7 @@ static class Friends
             return GameServer.Ok(null);
         });
 
-        // Energy sent to a friend waits on the friend's side until taken; one sending and one taking a friend a day.
+        // Energy sent to a friend waits on the friend's side until taken; each tie sends once.
         Handle("fenergy.php/SendFEnergy", req =>
         {
             JsonNode link = Link(req.Account, req.Field("Fid"));
