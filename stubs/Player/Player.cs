@@ -17,11 +17,27 @@ public class Player : IDisposable
         Server.Start();
         Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
+        Environment.SetEnvironmentVariable("ONLINE_CONFIG_URL", Server.Url + "sdk/online_config.txt");
         if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
-        EngineHost.Reset();
+        Restart();
+    }
+
+    // The game starts (again) at its logo scene, as a new process on this device, the servers still running.
+    public void Restart()
+    {
+        EndGame();
         ResetGameStatics();
         Application.LoadLevel("logo");
         Wait(0.5f);
+    }
+
+    // The chat's thread is the game's: it ends with the game, before the engine is cleared (MsgHandler is internal).
+    static void EndGame()
+    {
+        System.Type chat = typeof(GameClient).Assembly.GetType("MsgHandler");
+        object handler = typeof(Singleton<>).MakeGenericType(chat).GetProperty("Instance").GetValue(null);
+        chat.GetMethod("Close").Invoke(handler, null);
+        EngineHost.Reset();
     }
 
     // Each game starts as in a new process: the static fields of the game's assembly go back to their first values
@@ -169,13 +185,7 @@ public class Player : IDisposable
 
     public void Dispose()
     {
-        // The chat's thread and message table are static in the game: they end with it, before the next game starts.
-        var chat = typeof(Protocol).Assembly.GetType("MsgHandler");
-        object handler = typeof(Singleton<>).MakeGenericType(chat).GetProperty("Instance").GetValue(null);
-        chat.GetMethod("Close").Invoke(handler, null);
-        var table = (Array)typeof(Protocol).GetField("message_handler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Array.Clear(table);
-        EngineHost.Reset();
+        EndGame();
         Server.Dispose();
     }
 }
