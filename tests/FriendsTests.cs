@@ -18,7 +18,6 @@ public class FriendsTests
             if (first != null) return;
             first = account;
             account.State["friends"] = new JsonArray();
-            foreach (var k in new[] { "LoginContinueTimesXX", "UserName", "Energy", "EnergyMax", "Win", "Lose", "Exp", "Coins", "Cash", "SalaryCount", "NewEmail", "Boss", "LeaderShip", "HP", "Avatar" }) account.User[k] = "0"; // TEMP until main lands
             seed?.Invoke(account);
         });
         me = first;
@@ -81,7 +80,7 @@ public class FriendsTests
         Assert.Contains(Row + "/m_objRank  7", show);
         Assert.Contains(F + "/Panel/Grid/00001/m_objName  Bob", show);
         Assert.Contains(F + "/Panel/Grid/00001/m_objRank  -", show);
-        Assert.Contains(F + "/m_objLabelFriendCnt  2/20", show);
+        Assert.Contains(F + "/m_objLabelFriendCnt  2/10", show);
         Assert.Contains(F + "/m_objNoticeButton/m_objLabel_newPrefab(Clone)", show);
     }
 
@@ -200,7 +199,7 @@ public class FriendsTests
         using var player = AtMain(out Account me);
         OpenFriendList(player);
         player.Call(F, "OnClickSearchButton", null);
-        Shows(player, SF + "/m_objLabelFriendCnt  0/20");
+        Shows(player, SF + "/m_objLabelFriendCnt  0/10");
 
         player.Call(SF, "OnClickApplyButton", null);
         Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Record_Friend"));
@@ -230,7 +229,7 @@ public class FriendsTests
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnAgree", null);
         Assert.True(player.Until(() => !player.Show().Contains("/m_objName  Cid")));
-        Assert.Contains(Apply + "/m_objLabelFriendCnt  3/20", player.Show());
+        Assert.Contains(Apply + "/m_objLabelFriendCnt  3/10", player.Show());
         Assert.NotNull(Tie(cid, me));
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnDelete", null);
@@ -279,16 +278,29 @@ public class FriendsTests
         Assert.Contains("FriendDetailInterface/m_objWinRageLabel  75%", show);
         Assert.Contains("FriendDetailInterface/m_objLegionName  Legion: none", show);
         Assert.Contains("FriendDetailInterface/m_objCoins  Coins: 5000", show);
-        Assert.Contains("FriendDetailInterface/m_objFriends  Friends: 1/20", show);
+        Assert.Contains("FriendDetailInterface/m_objFriends  Friends: 1/10", show);
         Assert.Contains("FriendDetailInterface/m_objLastLoginLabel  Last login: " + ann.State["LastLogin"], show);
 
         player.Call("FriendDetailInterface", "OnDeleteFriend", null);
         Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  deletefriendconfirm", player.Show());
         player.Click("Agree_Cancel_MsgBox/m_objAgree");
-        Assert.True(Shows(player, F + "/m_objLabelFriendCnt  1/20"));
+        Assert.True(Shows(player, F + "/m_objLabelFriendCnt  1/10"));
         Assert.DoesNotContain("FriendDetailInterface", player.Show());
         Assert.Contains(Row + "/m_objName  Bob", player.Show());
         Assert.Null(Tie(ann, me));
+    }
+
+    // The battle's answer is the arena's (issue 15): here the call is seen.
+    [Fact]
+    public void FightingAFriendStartsAFreeBattleAgainstThem()
+    {
+        using var player = AtMain(out Account me);
+        Befriend(me, Other(player, "Ann"));
+        OpenFriendList(player);
+
+        player.Call(Row, "OnClickFriend", null);
+        player.Call("FriendDetailInterface", "OnPVPButton", null);
+        Assert.True(player.Until(() => player.Server.Calls.Contains("arena.php/FreeFight"), 3f));
     }
 
     [Fact]
