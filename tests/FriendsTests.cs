@@ -43,7 +43,7 @@ public class FriendsTests
         return other;
     }
 
-    // a and b become friends; sent: b's energy waits for a, and b has sent a its share.
+    // a and b become friends, each able to send once; sent: b has sent a energy, aSent: a has sent b energy.
     static void Befriend(Account a, Account b, bool sent = false, bool aSent = false)
     {
         Ties(a).Add(new JsonObject { ["Uid"] = b.Uid, ["FEnergySurplus"] = sent ? 1 : 0, ["FEnergySend"] = aSent ? 0 : 1 });
@@ -52,8 +52,9 @@ public class FriendsTests
 
     static void Applies(Account from, Account to)
     {
-        ((to.State["friendApplys"] ??= new JsonArray()) as JsonArray).Add(from.Uid);
-        to.User["FriendApplyNum"] = to.State["friendApplys"].AsArray().Count;
+        JsonArray applys = (to.State["friendApplys"] ??= new JsonArray()).AsArray();
+        applys.Add(from.Uid);
+        to.User["FriendApplyNum"] = applys.Count;
     }
 
     static int Energy(Account a) => int.Parse(a.User["Energy"]?.ToString() ?? "0");
