@@ -94,6 +94,7 @@ static class Friends
             if (other == req.Account) return GameServer.Error("You cannot add yourself.");
             if (Link(req.Account, other.Uid) != null) return GameServer.Error("You are friends already.");
             Apply(req.Account, other);
+            server.Chat.Push(113, other.Uid, 100, "friend");
             return GameServer.Ok(null);
         });
 
