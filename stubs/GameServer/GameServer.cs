@@ -129,9 +129,9 @@ public class GameServer : IDisposable
                 Write(ctx, 404, Error("unknown call " + route));
                 return;
             }
-            // Only the passport, the log-in calls and the channel's files (sdk/) are answered without a session.
+            // Only the passport, the log-in calls and the channel's files (sdk/, alipay/) are answered without a session.
             JsonNode answer = req.Account == null && !req.Path.StartsWith("passport") && req.Path != "login.php"
-                && !req.Path.StartsWith("sdk/")
+                && !req.Path.StartsWith("sdk/") && !req.Path.StartsWith("alipay/")
                 ? Error("not logged in") : handler(req);
             if (req.Account != null && (sid == null || !m_sessions.ContainsKey(sid)))
             {

@@ -27,7 +27,11 @@ static class Login
         // Nothing is downloaded: the host itself is the CDN.
         server.Handle("login.php/cdnurl", req => GameServer.Ok(new JsonObject { ["cdnurl"] = server.Url }));
 
-        server.Handle("user.php/GetUserinfo", req => GameServer.Ok(req.Account.User.DeepClone()));
+        server.Handle("user.php/GetUserinfo", req =>
+        {
+            req.Account.User["VipLevel"] = Shop.VipLevel(server, req.Account);
+            return GameServer.Ok(req.Account.User.DeepClone());
+        });
 
         server.Handle("user.php/EditLostPoint", req =>
         {

@@ -241,6 +241,7 @@ public class UIStore : MonoBehaviour
                     if (ret == 2)
                     {
                         m_strCardIDs = null;
+                        m_strFragIDs = null;
                         if (!UserData.Instance.Info.isCardUser)
                         {
                             UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", delegate (GameObject layer1)
@@ -586,7 +587,7 @@ public class UIStore : MonoBehaviour
             }
             if (ret.Body.Contains("chips"))
             {
-                m_strFragIDs += ret.Body["chips"].ToString();
+                m_strFragIDs += (string.IsNullOrEmpty(m_strFragIDs) ? "" : "_") + ret.Body["chips"].ToString();
             }
             if (m_bugType == BugType.Coin && m_n32CoinsCardCount == 0)
             {
@@ -688,7 +689,7 @@ public class UIStore : MonoBehaviour
 			}
 			if(key.Equals("2"))
 			{
-				if(uiGoods.m_cashStatus == UIStoreElement.FreeCardStatus.Charge)
+				if(uiGoods.m_cashStatus == UIStoreElement.FreeCardStatus.Free)
 				{
 				    continue;
 				}
@@ -708,7 +709,7 @@ public class UIStore : MonoBehaviour
 			}
 			else if(key.Equals("3"))
 			{
-				if(uiGoods.m_ticketStatus == UIStoreElement.FreeCardStatus.Charge)
+				if(uiGoods.m_ticketStatus == UIStoreElement.FreeCardStatus.Free)
 			    {
 			        continue;
 			    }

@@ -197,11 +197,9 @@ public class UIStoreContinueBuy : MonoBehaviour
 					m_strCardIDs = m_strCardIDs + (string)ret.Data+"_";
 				}
 
-				m_strFragIDs = null;
-				
 				if(ret.Body.Contains("chips"))
 				{
-					m_strFragIDs +=ret.Body["chips"].ToString();
+					m_strFragIDs += (string.IsNullOrEmpty(m_strFragIDs) ? "" : "_") + ret.Body["chips"].ToString();
 				}
 				
 				if(m_n32CoinsCardCount == 0)
@@ -249,6 +247,7 @@ public class UIStoreContinueBuy : MonoBehaviour
 			}
 			UISystem.Instance.ShowLoading (gameObject);
 			m_strCardIDs = null;
+			m_strFragIDs = null;
 			for (int i = 1;i<=10;i++)
 			{
 				BuyTenCards ();

@@ -375,12 +375,13 @@ public class IxleniaCardDetails : MessageBox
         }
         else
         {
-            if (string.IsNullOrEmpty(frags))
+            if (string.IsNullOrEmpty(frags) || ids != "")
             {
-                m_bLastCard = true;
-                m_strIDs = ids;
+                m_bLastCard = string.IsNullOrEmpty(frags);
+                m_bIsShowCards = true;
+                m_strIDs = m_bLastCard ? ids : "";
                 m_strFrags = frags;
-                m_TipCardMsg.setCardID(m_strIDs, 0, 0, RightImage.NullImage);
+                m_TipCardMsg.setCardID(ids, 0, 0, RightImage.NullImage);
                 m_TipCardMsg.gameObject.SetActive(true);
                 m_TipRuneMsg.gameObject.SetActive(false);
             }

@@ -210,7 +210,8 @@ public class GameClient : MonoBehaviour
     }
 
     // Settings come from Resources/settings; the environment variables GAME_HOST, PASSPORT_URL, MASTER_URL,
-    // PLAYGROUND_URL and ONLINE_CONFIG_URL, when set, replace the server URLs of the file.
+    // PLAYGROUND_URL and ONLINE_CONFIG_URL, when set, replace the server URLs of the file (the pay URLs on the game's
+    // host follow GAME_HOST).
     private void LoadSettings()
     {
         JsonData settings = FileUtils.ReadResourceTextToJson(SETTINGS_FILE);
@@ -241,8 +242,8 @@ public class GameClient : MonoBehaviour
         m_strPassPortLoginURL = ServerUrl(settings, "m_strPassPortLoginURL", "PASSPORT_URL");
         m_strMasterLoginURL = ServerUrl(settings, "m_strMasterLoginURL", "MASTER_URL");
         m_strPleasureGroundURL = ServerUrl(settings, "m_strPleasureGroundURL", "PLAYGROUND_URL");
-        m_strAliDoPayUrl = (string)settings["m_strAliDoPayUrl"];
-        m_strALIPayListUrl = (string)settings["m_strALIPayListUrl"];
+        m_strAliDoPayUrl = ((string)settings["m_strAliDoPayUrl"]).Replace((string)settings["m_strHost"], m_strHost);
+        m_strALIPayListUrl = ((string)settings["m_strALIPayListUrl"]).Replace((string)settings["m_strHost"], m_strHost);
         m_strOnlineConfigURL = ServerUrl(settings, "m_strOnlineConfigURL", "ONLINE_CONFIG_URL");
 
         if (!PlayerPrefs.HasKey(PREFS_UDID))
