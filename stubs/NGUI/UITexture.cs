@@ -1,10 +1,11 @@
-// Stand-in for UITexture (NGUI 2.x): a widget showing a texture with a shader.
+// Stand-in for UITexture (NGUI 2.x): a widget showing a texture with a shader, NGUI's one default shader at first.
 using UnityEngine;
 
 public class UITexture : UIWidget
 {
     private Texture m_pobjTexture;
-    private Shader m_pobjShader;
+    private static Shader s_pobjDefaultShader;
+    private Shader m_pobjShader = s_pobjDefaultShader ??= new Shader();
 
     public Texture mainTexture
     {
