@@ -153,7 +153,7 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  notOpenAutoClearMaze"));
+        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Only month card holders can do this."));
         player.Wait(0.5f);
         Assert.Equal(1, (int)Ties(me)[0]["FEnergySurplus"]);
     }

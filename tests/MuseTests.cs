@@ -140,7 +140,7 @@ public class MuseTests
         player.Call("muse_main", "OnClickMuse", null);
         player.Call("MuseMsgBox", "OnTenButton", null);
 
-        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Only month card holders can do this at once.", player.Show());
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Only month card holders can do this.", player.Show());
         Assert.Equal(0, Made(player));
     }
 
