@@ -6,8 +6,8 @@ public class ChatTests
     const string L = "ChatUI/m_pobjGrid/Message(Clone)";
 
     // The main scene with the chat open. Until the main scene's loads are answered (issue 8), the chat is made as
-    // ChatHintsAnimation does and logs in as MainInterface.OnGetUserInfo does; legion: the player's legion, as
-    // GetUserLegion answers it (issue 18).
+    // ChatHintsAnimation does and logs in as MainInterface.OnGetUserInfo does; legion: the player's legion (world.json's
+    // legions), where the player is a chamberlain.
     static Host.Player AtChat(string level = "10", string legion = "0")
     {
         var player = NewGame.Start();
@@ -15,12 +15,8 @@ public class ChatTests
         {
             account.User["NickName"] = "Alice";
             account.User["Level"] = level;
+            if (legion != "0") account.State["legion"] = new System.Text.Json.Nodes.JsonObject { ["LegionId"] = legion, ["Duty"] = 3 };
         };
-        if (legion != "0")
-            player.Server.Handle("legion.php/GetUserLegion", req => StandInServers.GameServer.Ok(new System.Text.Json.Nodes.JsonObject
-            {
-                ["LegionId"] = legion, ["LegionName"] = "Dawn", ["StrengExpAdd"] = 0, ["Duty"] = 3,
-            }));
         player.ToMain();
         player.Click("MainInterface/m_pobjChatHints");
         player.Until(() => player.Show().Contains(L + "/Text"), 5f);

@@ -666,7 +666,6 @@ public class ChatCenter : MonoBehaviour
             delegate(GameObject layer)
             {
                 Alpha_MsgBox msgbox = layer.GetComponent<Alpha_MsgBox>();
-                msgbox.setFormatInfo(formatinfo);
                 if (UserData.Instance.Legion.LegionID == 0)
                 {
                     msgbox.Init("chat_exitlegion", "dialog_sclose");
@@ -675,6 +674,7 @@ public class ChatCenter : MonoBehaviour
                 {
                     msgbox.Init("chat_joinlegion", "dialog_sclose");
                 }
+                msgbox.setFormatInfo(formatinfo);
             }
             );
     }
