@@ -79,6 +79,7 @@ public class LegionTests
         Assert.True(Shows(player, L + "/m_objPageLabel  2/2"));
         Assert.Contains(Row + "0/m_objLegionName  Sea Serpents", player.Show());
         Assert.Contains(Row + "2/m_objCapitalName", player.Show());
+        // The search bar (shown) goes first, then the tab.
         player.Call(L, "OnClickBack", null);
         player.Call(L, "OnClickBack", null);
         Assert.DoesNotContain("LegionTab", player.Show());
