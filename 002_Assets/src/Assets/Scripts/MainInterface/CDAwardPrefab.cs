@@ -120,7 +120,7 @@ public class CDAwardPrefab : MonoBehaviour {
     			m_uitexCardTex.mainTexture = obj as Texture;
     		});
 			m_LabelAwardValue.text =	awardCardChip.CardName + Singleton<LanguageSystem>.Instance.IDTable.GetUIString("chip")+"*"+
-									data["reward"]["cardchips"][1]["num"].ToString();
+									data["reward"]["cardchips"][0]["num"].ToString();
 			m_uitexCardTex.gameObject.SetActive(true);
 			m_texChip.gameObject.SetActive(true);
 			m_StarNumManager.setStarNum(awardCardChip.Star);
