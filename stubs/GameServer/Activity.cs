@@ -1,4 +1,5 @@
-// Stand-in game server, events (activity.php ActivityInfo): the events running, world.json "activities" [{Pic, Url}].
+// Stand-in game server, news: activity.php ActivityInfo answers world.json's "activities" (with the server's time, as
+// every answer carries it).
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
