@@ -79,8 +79,8 @@ public class LobbyTests
         Assert.True(player.Until(() => player.Show().Contains("m_objAwardParent/m_objAwardPrefab(Clone)"), 1f));
         player.Click("MainInterface/m_objAwardParent/m_objAwardPrefab(Clone)");
         Assert.True(player.Until(() => player.Show().Contains("AwardInterface/m_labelCount  2/50"), 2f));
-        Assert.Contains("AwardInterface/m_objGrids/00000/m_LabelValue  300 coins", player.Show());
-        Assert.Contains("AwardInterface/m_objGrids/00001/m_LabelValue  20 gems", player.Show());
+        Assert.Contains("AwardInterface/m_objGrids/00000/m_LabelValue  300Coins", player.Show());
+        Assert.Contains("AwardInterface/m_objGrids/00001/m_LabelValue  20Gems", player.Show());
         Assert.Contains("log-in award  Daily salary", player.Show());
 
         player.Call("AwardInterface", "OnClickReceive", null);
@@ -117,13 +117,13 @@ public class LobbyTests
         using var player = NewGame.AtMain(account => account.State["onlineSince"] = Now - 300);
         Assert.True(player.Until(() => player.Show().Contains("CDAwardNotice(Clone)"), 1f));
         player.Call("MainInterface/m_objCDAwardRegion/CDAwardNotice(Clone)", "OnClickCDAward", null);
-        Assert.True(player.Until(() => player.Show().Contains("CDAwardPrefabInterface/m_objGrids/1001/m_labelReceiveState  Not yet"), 2f));
+        Assert.True(player.Until(() => player.Show().Contains("CDAwardPrefabInterface/m_objGrids/1001/m_labelReceiveState  Not reached"), 2f));
         Assert.Contains("CDAwardPrefabInterface/m_objGrids/1001/m_LabelAwardValue  Tickets*1", player.Show());
         Assert.False(player.Find("CDAwardPrefabInterface/m_objGrids/1001").GetComponent<CDAwardPrefab>().m_boxCollider.enabled);
 
         player.Call("CDAwardPrefabInterface/m_objGrids/1001", "OnClickReceive", null);
         player.Wait(0.3f);
-        Assert.Contains("CDAwardPrefabInterface/m_objGrids/1001/m_labelReceiveState  Not yet", player.Show());
+        Assert.Contains("CDAwardPrefabInterface/m_objGrids/1001/m_labelReceiveState  Not reached", player.Show());
         Assert.Equal("0", (string)OnlyAccount(player).User["Ticket"]);
         Assert.Empty(OnlyAccount(player).State["onlineTaken"].AsArray());
     }
@@ -148,13 +148,13 @@ public class LobbyTests
     {
         using var player = NewGame.AtMain(account => account.User["Level"] = "2");
         player.Click("MainInterface/m_objActivityList/Sign_button");
-        Assert.True(player.Until(() => player.Show().Contains("SignAwardPrefabInterface/m_objGrids/2001/m_labelReceiveState  Not yet"), 2f));
+        Assert.True(player.Until(() => player.Show().Contains("SignAwardPrefabInterface/m_objGrids/2001/m_labelReceiveState  Not reached"), 2f));
         Assert.Contains("SignAwardPrefabInterface/m_objGrids/2001/m_LabelAwardValue  Elf Scout*1", player.Show());
         int cards = OnlyAccount(player).State["cards"]?.AsArray().Count ?? 0;
 
         player.Call("SignAwardPrefabInterface/m_objGrids/2001", "OnClickReceive", null);
         player.Wait(0.3f);
-        Assert.Contains("SignAwardPrefabInterface/m_objGrids/2001/m_labelReceiveState  Not yet", player.Show());
+        Assert.Contains("SignAwardPrefabInterface/m_objGrids/2001/m_labelReceiveState  Not reached", player.Show());
         Assert.Equal(cards, OnlyAccount(player).State["cards"]?.AsArray().Count ?? 0);
     }
 
