@@ -17,6 +17,7 @@ public class Player : IDisposable
         Server.Start();
         Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
+        Environment.SetEnvironmentVariable("PLAYGROUND_URL", Server.Url + "playground/");
         if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
         Restart();
     }
