@@ -125,6 +125,25 @@ public class ShopTests
         Assert.Contains(Me(player).State["cards"].AsArray(), c => c["CardId"].ToString() == "6");
     }
 
+    // A gem draw after a coin draw and its chip: the gem draw gives no chip, none is shown.
+    [Fact]
+    public void AGemDrawShowsNoChipOfAnEarlierCoinDraw()
+    {
+        using var player = AtShop();
+        player.Click(Store + "1");
+        player.Call("BuyCoinsCardMsgBox", "OnOneButton", null);
+        player.Until(() => player.Show().Contains(Card + "Militia Recruit"), 2f);
+        player.Click("IxleniaCardDetails");
+        player.Until(() => player.Show().Contains(Card + "Shield Bearer"), 2f);
+        player.Click("IxleniaCardDetails");
+        player.Until(() => player.Show().Contains("UIStoreContinueBuy"), 2f);
+        player.Call("UIStoreContinueBuy", "OnGUIRetrun", null);
+
+        FreeGoldDraw(player);
+
+        Assert.Equal(1, Rows(player, Drawn));
+    }
+
     // The timer of a free draw due in two to three seconds counts down, then the goods are asked for once.
     [Fact]
     public void AFreeDrawsTimerCountsDownAndRefreshesTheGoodsOnce()

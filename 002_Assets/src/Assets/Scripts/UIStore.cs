@@ -546,6 +546,7 @@ public class UIStore : MonoBehaviour
 			m_labelTicket.text = UserData.Instance.Info.Ticket.ToString();
 			
 			m_strCardIDs = (string)ret.Data;
+			m_strFragIDs = null;
 	        if (ret.Body.Contains("chips"))
 	        {
 	            m_strFragIDs = ret.Body["chips"].ToString();
