@@ -49,7 +49,7 @@ static class NewGame
         player.Click("LogoScene");
         player.Wait(0.5f);
         player.Click("LoginRegisterUI/m_objUIID");
-        player.Until(() => player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
+        player.Until(() => UserData.Instance.Info != null && player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
         return player;
     }
 }

@@ -312,11 +312,12 @@ static class Legion
             return GameServer.Ok(null);
         });
 
-        // The shop's cards: world.json's cards of up to ShopLevel + 1 stars (ShopLevel: tech 9's level); it refreshes
+        // The shop's cards: world.json's race cards (RacePacket, not the roulette's prizes) of up to ShopLevel + 1 stars
+        // (ShopLevel: tech 9's level); it refreshes
         // each hour. A card costs its Glory in honor and starts a cooldown of shop_clear_user_cd_time seconds.
         int ShopLevel(JsonObject legion) => N(Tech(legion, 9)["Level"]);
         IEnumerable<string> ShopCards(JsonObject legion) => server.World["cards"].AsArray()
-            .Where(c => N(c["Color"]) <= ShopLevel(legion) + 1).Select(c => (string)c["CardId"]);
+            .Where(c => N(c["RacePacket"]) > 0 && N(c["Color"]) <= ShopLevel(legion) + 1).Select(c => (string)c["CardId"]);
         long Now() => DateTimeOffset.Now.ToUnixTimeSeconds();
         int Cooldown(JsonObject mine) => (int)Math.Max(0, N(mine["BuyUntil"]) - Now());
 
