@@ -32,7 +32,10 @@ public class GameServer : IDisposable
     public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
     public readonly JsonObject World;
     public string Url { get; private set; }
+    // The passport signs its log-ins with this key; the game server checks them with it.
+    public readonly string PassportKey = Guid.NewGuid().ToString("N");
     public int ChatPort { get; set; }
+    public readonly ChatServer Chat = new ChatServer();
 
     // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.
     public event Action<Account> AccountCreated;
@@ -73,6 +76,7 @@ public class GameServer : IDisposable
             catch (HttpListenerException) when (attempt < 5) { }
         }
         Task.Run(Loop);
+        ChatPort = Chat.Start();
     }
 
     static int FreePort()
@@ -159,5 +163,6 @@ public class GameServer : IDisposable
     {
         if (m_listener.IsListening) m_listener.Stop();
         m_listener.Close();
+        Chat.Dispose();
     }
 }
