@@ -248,6 +248,9 @@ public static class Battle
         }
         foreach (JsonNode round in rounds)
             fight.Rounds.Add(round.DeepClone());
+        if (fight.Win != 0)
+            lock (s_fights)
+                s_fights.Remove(fight.Id);
         return rounds;
     }
 
@@ -467,6 +470,6 @@ public static class Battle
     public static JsonObject Answer(Fight fight, JsonArray rounds, JsonNode extData) => new JsonObject
     {
         ["BattleId"] = fight.Id, ["AttackPlayer"] = fight.Attacker.DeepClone(), ["DefendPlayer"] = fight.Defender.DeepClone(),
-        ["Win"] = fight.Win, ["Battle"] = rounds, ["ExtData"] = extData ?? new JsonObject(),
+        ["Win"] = fight.Win, ["Battle"] = rounds.DeepClone(), ["ExtData"] = extData ?? new JsonObject(),
     };
 }

@@ -54,17 +54,18 @@ static class MapStage
             JsonObject foe = Battle.Npc(server, (string)stage["FightName"], stage["FightImg"].ToString(),
                 Battle.Int(level["HeroLevel"]), level["CardList"]?.ToString(), level["RuneList"]?.ToString());
             Fight fight = Battle.Start(server, Battle.Fighter(server, req.Account), foe, req.Field("isManual") == "1");
-            plays[fight.Id] = play;
+            if (fight.Win == 0) plays[fight.Id] = play;
             return GameServer.Ok(Battle.Answer(fight, fight.Rounds, End(server, req.Account, fight, play, level)));
         });
 
         server.Handle("mapstage.php/Battle", req =>
         {
             Fight fight = Battle.Get(req.Field("battleid"));
-            if (fight == null || !plays.TryGetValue(fight.Id, out Play play) || play.Uid != req.Account.Uid || fight.Win != 0)
+            if (fight == null || !plays.TryGetValue(fight.Id, out Play play) || play.Uid != req.Account.Uid)
                 return GameServer.Error("No such battle.");
             JsonArray rounds = Battle.Go(fight, req.Field("stage"), req.Field("isManual") == "1");
             JsonNode level = Stage(server, play.StageId)["Levels"][play.Level];
+            if (fight.Win != 0) plays.Remove(fight.Id);
             return GameServer.Ok(Battle.Answer(fight, rounds, End(server, req.Account, fight, play, level)));
         });
 
@@ -180,7 +181,7 @@ static class MapStage
             {
                 ["MapStageDetailId"] = play.StageId, ["BattleId"] = fight.Id,
             });
-            var replay = Battle.Answer(fight, (JsonArray)fight.Rounds.DeepClone(), null);
+            var replay = Battle.Answer(fight, fight.Rounds, null);
             ((account.State["replays"] ??= new JsonObject()).AsObject())[fight.Id] = replay;
         }
         foreach (JsonNode b in bonus.Concat(first).Concat(added)) Battle.Grant(server, account, b.ToString());
