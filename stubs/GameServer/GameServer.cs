@@ -36,6 +36,8 @@ public class GameServer : IDisposable
     public readonly string PassportKey = Guid.NewGuid().ToString("N");
     public int ChatPort { get; set; }
     public readonly ChatServer Chat = new ChatServer();
+    // The calls served, in order ("file.php/Action"): what the game sent.
+    public readonly List<string> Calls = new List<string>();
 
     // Runs for each new account, after its user is made from world.json's "newUser": areas add their data, tests seed.
     public event Action<Account> AccountCreated;
@@ -120,14 +122,16 @@ public class GameServer : IDisposable
         string sid = ctx.Request.Cookies["PHPSESSID"]?.Value;
         lock (this)
         {
+            Calls.Add(route);
             if (sid != null) m_sessions.TryGetValue(sid, out req.Account);
             if (!m_handlers.TryGetValue(route, out var handler))
             {
                 Write(ctx, 404, Error("unknown call " + route));
                 return;
             }
-            // Only the passport and the log-in calls are answered without a session.
+            // Only the passport, the log-in calls and the channel's files (sdk/) are answered without a session.
             JsonNode answer = req.Account == null && !req.Path.StartsWith("passport") && req.Path != "login.php"
+                && !req.Path.StartsWith("sdk/")
                 ? Error("not logged in") : handler(req);
             if (req.Account != null && (sid == null || !m_sessions.ContainsKey(sid)))
             {
