@@ -9,15 +9,10 @@
 // with the cards the player put in ("stage" UUIDs). Then its runes whose condition holds fire, and each field card
 // casts its skills and attacks the foe's card in front of it, or the foe's hero when none (1040, 1061/1060, 1050). A
 // hero at 0 HP or a side with no cards left loses; past the last round the attacker does.
-// Skills (world "skills", see GameData.cs): a card has Skill, LockSkill1 from level 5, LockSkill2 from level 10 and
-// its SkillNew; a rune the skill of its level (LockSkill1…5), SkillTimes times a fight, then it goes off (1090).
-// LanchType: 1 on entering, 2 each round before attacking, 3 when attacked, 4 when it dies, 5 a rune's, when its
-// LanchCondition holds (0 always, 1 own hero below Value %, 2 from round Value, 3 Value own cards dead, 4 Value own
-// cards on the field, 5 Value foe cards on the field). A skill shows as op AffectType from its caster, then its
-// effects: 1 damage to AffectValue2 foe cards, 2 to all (AffectValue2 % freeze each: 2003, misses its next attack),
-// 3 heals the most hurt own card, 4 all, 5 attack up, 6 damage to the foe hero, 7 heals the own hero, 8 hits back
-// the attacker, 9 less damage from attacks (a rune's: its side's cards, until its next round), 10 poison (2004),
-// 11 wait up of AffectValue2 foe waiting cards (1012), 12 back to waiting at death, AffectValue % (1071).
+// Skills (world "skills", their codes in GameData.cs): a card has Skill, LockSkill1 from level 5, LockSkill2 from level
+// 10 and its SkillNew; a rune the skill of its level (LockSkill1…5), SkillTimes times a fight, then it goes off (1090).
+// A skill shows as op AffectType from its caster, then its effects: 1061/1060 HP, 1050 death, 1062 attack, 1012 wait,
+// 2003 freeze (misses its next attack), 2004 poison, 1071 back to waiting.
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
