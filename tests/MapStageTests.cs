@@ -1,0 +1,249 @@
+using System.Text.Json.Nodes;
+using StandInServers;
+using Xunit;
+
+public class MapStageTests
+{
+    // The campaign map of a player past the tutorial (guides 1-10 finished: none pauses the map), from the main scene.
+    // seed sets the account's stages, deck and user.
+    public static Host.Player AtMap(Action<Account> seed = null)
+    {
+        var player = NewGame.AtMain(account =>
+        {
+            account.User["FreshStep"] = new JsonObject
+            {
+                ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
+            };
+            seed?.Invoke(account);
+        });
+        player.Call("MainInterface", "OnButtonMissson", null);
+        player.Until(() => player.Show().Contains("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton"));
+        return player;
+    }
+
+    // Stages won with all their stars (a CounterAttackTime of 1 has long passed).
+    static void Won(Account account, int counterAttackTime, params string[] stages)
+    {
+        var list = new JsonArray();
+        foreach (string id in stages)
+            list.Add(new JsonObject
+            {
+                ["MapStageDetailId"] = id, ["MapStageId"] = int.Parse(id) <= 4 ? "1" : "2", ["FinishedStage"] = 3, ["CounterAttackTime"] = counterAttackTime,
+            });
+        account.State["stages"] = list;
+    }
+
+    // A default deck of two level-15 Town Archers: the first levels fall in a few rounds.
+    static void Archers(Account account)
+    {
+        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
+        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
+        account.User["DefaultGroupId"] = "1";
+    }
+
+    static JsonObject Archer(string id) => new JsonObject
+    {
+        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
+    };
+
+    // A battle plays out once it has begun: the auto button ends the manual rounds.
+    static string PlayOut(Host.Player player)
+    {
+        player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelNickName  "));
+        player.Click("BattleGround/m_pobjAutoButton");
+        player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 40f);
+        return player.Show();
+    }
+
+    static JsonNode Stage(Host.Player player, string id) => Battle.Find(player.Server.Accounts.Values.First().State["stages"], "MapStageDetailId", id);
+
+    [Fact]
+    public void TheMapShowsItsStagesAndStarsAndAMapButtonLoadsThatMap()
+    {
+        using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4"));
+        string show = player.Show();
+        Assert.Contains("MapUI_en/m_strLbName  Green Vale", show);
+        Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
+        Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton/m_pobjName_en  Bandit Camp", show);
+
+        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        show = player.Show();
+        Assert.Contains("MapUI_en/m_strLbName  Misty Woods", show);
+        Assert.Contains("MapUI_en/m_pobjStarCount  0/12", show);
+        Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjName_en  Fern Path", show);
+    }
+
+    [Fact]
+    public void ALockedMazeStageSaysToBeatTheBossFirst()
+    {
+        using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4"));
+        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Beat this map's boss stage to enter its maze.", player.Show());
+    }
+
+    [Fact]
+    public void AStageWonGivesItsStarAndUnlocksTheNext()
+    {
+        using var player = AtMap(Archers);
+        int energy = int.Parse(player.Server.Accounts.Values.First().User["Energy"].ToString());
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        Assert.Contains("White_Dialog/m_objContent  The road to Green Vale is guarded. Be ready.", player.Show());
+        player.Click("White_Dialog");
+        string show = player.Show();
+        Assert.Contains("StageUI_en/m_pobjName  Village Gate", show);
+        Assert.Contains("StageUI_en/m_pobjGrid/0/m_pobjOption  Win the battle", show);
+        Assert.Contains("StageUI_en/m_pobjGrid/0/m_lbLevel  2", show);
+
+        player.Click("StageUI_en/m_pobjGrid/0");
+        show = PlayOut(player);
+        Assert.Contains("Battle_Result_MsgBox/m_pobjLabelCoins  190", show);
+        Assert.Contains("Battle_Result_MsgBox/m_pobjLabelExp  15", show);
+        Assert.Contains("Battle_Result_MsgBox/m_pobjLabelHint  Goal reached: Win the battle", show);
+
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        player.Until(() => player.Show().Contains("NoticeUI"));
+        show = player.Show();
+        Assert.Contains("MapUI_en/m_pobjStarCount  1/12", show);
+        Assert.Contains("NoticeUI(Clone)/m_pobjNoticeLabel  Old Bridge is unlocked!", show);
+        Assert.Equal(1, Battle.Int(Stage(player, "1")["FinishedStage"]));
+        Assert.Equal(energy - 2, Battle.Int(player.Server.Accounts.Values.First().User["Energy"]));
+    }
+
+    [Fact]
+    public void OnlyTheNextLevelOfAStageTakesATap()
+    {
+        using var player = AtMap(account => Won(account, 0, "1"));
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("StageUI_en/m_pobjGrid/2");
+        Assert.DoesNotContain("BattleGround", player.Show());
+        Assert.Contains("StageUI_en/m_pobjGrid/2/m_pobjOption  Win with your hero above half HP", player.Show());
+    }
+
+    [Fact]
+    public void BeatingTheBossOpensTheNextMap()
+    {
+        using var player = AtMap(account =>
+        {
+            Won(account, 0, "1", "2");
+            Archers(account);
+        });
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        player.Until(() => player.Show().Contains("Fern Path is unlocked!"));
+        Assert.Contains("MapUI_en/m_strLbName  Misty Woods", player.Show());
+        Assert.Equal(1, Battle.Int(Stage(player, "4")["FinishedStage"]));
+    }
+
+    [Fact]
+    public void AManualRoundSendsTheCardPutIn()
+    {
+        using var player = AtMap(Archers);
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("White_Dialog");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        const string card = "BattleGround/m_pobjAttacker/m_pobjWaitingCards/Cards/atk_1";
+        Assert.True(player.Until(() => player.Show().Contains(card + "/m_pobjLabelWait  0"), 20f));
+        player.Wait(1f);
+
+        player.Call(card, "WaitingToBattle", null);
+        player.Click("BattleGround/m_pobjManualButton");
+        Assert.True(player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelHP  63"), 20f));
+        Assert.Contains("BattleGround/m_pobjAttacker/m_pobjBattleCardsLocator/atk_1/m_pobjLabelName  Town Archer", player.Show());
+    }
+
+    [Fact]
+    public void TheSpeedButtonDoublesTheSpeedUpToFourTimes()
+    {
+        using var player = AtMap(Archers);
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("White_Dialog");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
+        player.Click("BattleGround/m_pobjAccelerateButton");
+        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  2x", player.Show());
+        player.Click("BattleGround/m_pobjAccelerateButton");
+        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  4x", player.Show());
+        player.Click("BattleGround/m_pobjAccelerateButton");
+        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
+    }
+
+    [Fact]
+    public void ClearingCounterAttacksPaysTheirCoinsAndExp()
+    {
+        using var player = AtMap(account =>
+        {
+            Won(account, 1, "1", "2");
+            account.User["Level"] = 30;
+            account.User["OnCard"] = DateTime.Now.AddDays(10).ToString("yyyy-MM-dd HH:mm:ss");
+        });
+        Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjCounter", player.Show());
+
+        player.Click("MapUI_en/m_pobjButtonClearCounter");
+        player.Until(() => player.Show().Contains("Slider_MsgBox"));
+        Assert.Contains("m_pobjLabelTitle  Coins +160  Exp +50", player.Show());
+        Assert.Equal(0, Battle.Int(Stage(player, "2")["CounterAttackTime"]));
+        Assert.DoesNotContain("01ChapterButton/m_pobjCounter", player.Show());
+    }
+
+    [Fact]
+    public void ClearingCounterAttacksNeedsAMonthCard()
+    {
+        using var player = AtMap(account =>
+        {
+            Won(account, 1, "1");
+            account.User["Level"] = 30;
+        });
+        player.Click("MapUI_en/m_pobjButtonClearCounter");
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Clearing every counter-attack at once needs a month card.", player.Show());
+        Assert.Equal(1, Battle.Int(Stage(player, "1")["CounterAttackTime"]));
+    }
+
+    [Fact]
+    public void ACounterAttackedStageIsFoughtAtOnceForNoEnergy()
+    {
+        using var player = AtMap(account =>
+        {
+            Won(account, 1, "1");
+            Archers(account);
+        });
+        int energy = Battle.Int(player.Server.Accounts.Values.First().User["Energy"]);
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        Assert.True(player.Until(() => !player.Show().Contains("00ChapterButton/m_pobjCounter")));
+        Assert.Equal(0, Battle.Int(Stage(player, "1")["CounterAttackTime"]));
+        Assert.Equal(energy, Battle.Int(player.Server.Accounts.Values.First().User["Energy"]));
+    }
+
+    [Fact]
+    public void AFinishedMapReplaysItsStoryAndALockedStageOthersWins()
+    {
+        using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4"));
+        Account rival = player.Server.NewAccount();
+        rival.User["NickName"] = "Rival";
+        rival.User["Level"] = 9;
+        Archers(rival);
+        Fight fight = Battle.Start(player.Server, Battle.Fighter(player.Server, rival), Battle.Npc(player.Server, "Guard", "8", 7, "9_0", ""), false);
+        rival.State["stageWins"] = new JsonArray(new JsonObject { ["MapStageDetailId"] = "6", ["BattleId"] = fight.Id });
+        rival.State["replays"] = new JsonObject { [fight.Id] = Battle.Answer(fight, fight.Rounds, null) };
+
+        player.Click("MapUI_en/m_pobjButtonStory");
+        Assert.Contains("White_Dialog/m_objContent  The road to Green Vale is guarded. Be ready.", player.Show());
+        player.Click("White_Dialog");
+
+        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/02ChapterButton");
+        player.Until(() => player.Show().Contains("StageRecord/m_pobjGrid/000"));
+        Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjName  Rival", player.Show());
+        Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjLevel  LV.9", player.Show());
+
+        player.Click("StageRecord/m_pobjGrid/000");
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 30f));
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        Assert.DoesNotContain("BattleGround", player.Show());
+        Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjName  Rival", player.Show());
+    }
+}
