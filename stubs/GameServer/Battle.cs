@@ -72,10 +72,11 @@ public static class Battle
     public static int HeroHP(GameServer server, int level) =>
         Int(server.World["userLevels"].AsArray().Last(l => Int(l["Level"]) <= Math.Max(level, 1))["HP"]);
 
-    // An account's side: its user and its default deck (State "decks", User "DefaultGroupId").
-    public static JsonObject Fighter(GameServer server, Account account)
+    // An account's side ("atk" or "def"): its user and a deck of State "decks", its default one (User "DefaultGroupId")
+    // unless given.
+    public static JsonObject Fighter(GameServer server, Account account, string tag = "atk", JsonNode deck = null)
     {
-        JsonNode deck = Find(account.State["decks"], "GroupId", account.User["DefaultGroupId"]?.ToString());
+        deck ??= Find(account.State["decks"], "GroupId", account.User["DefaultGroupId"]?.ToString());
         var cards = new List<JsonNode>();
         var runes = new List<JsonNode>();
         foreach (JsonNode id in deck?["Cards"]?.AsArray() ?? new JsonArray())
@@ -83,7 +84,7 @@ public static class Battle
         foreach (JsonNode id in deck?["Runes"]?.AsArray() ?? new JsonArray())
             runes.Add(Find(account.State["runes"], "UserRuneId", id.ToString()));
         JsonObject user = account.User;
-        return Player(server, "atk", account.Uid, (string)user["NickName"], user["Avatar"]?.ToString() ?? "0",
+        return Player(server, tag, account.Uid, (string)user["NickName"], user["Avatar"]?.ToString() ?? "0",
             user["Sex"]?.ToString() ?? "0", Int(user["Level"]), Int(user["HP"]), cards.Where(c => c != null), runes.Where(r => r != null));
     }
 
