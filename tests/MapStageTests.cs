@@ -4,12 +4,13 @@ using Xunit;
 
 public class MapStageTests
 {
-    // The campaign map of a player past the tutorial (guides 1-10 finished: none pauses the map), from the main scene.
-    // seed sets the account's stages, deck and user.
+    // The campaign map of a level-10 player past the tutorial (guides 1-10 finished: none pauses the map), from the
+    // main scene. seed sets the account's stages, deck and user.
     public static Host.Player AtMap(Action<Account> seed = null)
     {
         var player = NewGame.AtMain(account =>
         {
+            account.User["Level"] = 10;
             account.User["FreshStep"] = new JsonObject
             {
                 ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
@@ -46,10 +47,11 @@ public class MapStageTests
         ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
     };
 
-    // A battle plays out once it has begun: the auto button ends the manual rounds.
+    // A battle plays out once it has begun, at double speed: the auto button ends the manual rounds.
     static string PlayOut(Host.Player player)
     {
         player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelNickName  "));
+        player.Click("BattleGround/m_pobjAccelerateButton");
         player.Click("BattleGround/m_pobjAutoButton");
         player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 40f);
         return player.Show();
@@ -241,7 +243,7 @@ public class MapStageTests
         Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjLevel  LV.9", player.Show());
 
         player.Click("StageRecord/m_pobjGrid/000");
-        Assert.True(player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 30f));
+        PlayOut(player);
         player.Call("Battle_Result_MsgBox", "OnSureButton", null);
         Assert.DoesNotContain("BattleGround", player.Show());
         Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjName  Rival", player.Show());
