@@ -5,7 +5,7 @@ using Xunit;
 public class MapStageTests
 {
     // The campaign map of a level-10 player past the tutorial (guides 1-10 finished: none pauses the map), from the
-    // main scene. seed sets the account's stages, deck and user.
+    // main scene once its news is closed. seed sets the account's stages, deck and user.
     public static Host.Player AtMap(Action<Account> seed = null)
     {
         var player = NewGame.AtMain(account =>
@@ -17,6 +17,8 @@ public class MapStageTests
             };
             seed?.Invoke(account);
         });
+        if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
+            player.Key(UnityEngine.KeyCode.Escape);
         player.Call("MainInterface", "OnButtonMissson", null);
         player.Until(() => player.Show().Contains("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton"));
         return player;
