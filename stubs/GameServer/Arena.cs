@@ -1,14 +1,228 @@
 // Stand-in game server, the arena (arena.php): the thieves the player has met (State["thieves"]), none at first.
+// Free battles, rank battles and the ladder, by world.json "arena": per account State["arena"] {Rank (its place on the
+// ladder: it joins at the bottom at its first arena call, after world.json's arena players, made as accounts then),
+// FreeTime, RankTime (when the two cooldowns end, unix seconds), Chip (it carries a chip), Chips (chips won)}; Win,
+// Lose and RankTimes (rank tries left) are the user's. A free fight off the cooldown (and not NoChip) starts it and wins
+// the foe's chip; a rank fight takes a try, starts the cooldown below VipLevel 5 and, won, swaps the two places.
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
 
 static class Arena
 {
+    class Play
+    {
+        public Account Player, Foe;
+        public bool Chip;
+    }
+
     public static void Register(GameServer server)
     {
         server.AccountCreated += account => account.State["thieves"] = new JsonArray();
 
         server.Handle("arena.php/GetThieves", req => GameServer.Ok(new JsonObject { ["Thieves"] = req.Account.State["thieves"].DeepClone() }));
+
+        JsonNode rules = server.World["arena"];
+        int cooldown = Battle.Int(rules["Cooldown"]);
+        var plays = new Dictionary<string, Play>();
+        bool seeded = false;
+        void Handle(string key, Func<Request, JsonNode> handler) => server.Handle("arena.php/" + key, req =>
+        {
+            if (!seeded)
+            {
+                seeded = true;
+                foreach (JsonNode seed in rules["players"].AsArray()) Seed(server, seed);
+            }
+            Rank(server, req.Account);
+            return handler(req);
+        });
+
+        Handle("GetCompetitors", req => GameServer.Ok(new JsonObject
+        {
+            ["Competitors"] = Rows(server, server.Accounts.Values.Where(a => a != req.Account && !string.IsNullOrEmpty((string)a.User["NickName"]))
+                .OrderBy(a => Rank(server, a)).Take(10), true),
+            ["Countdown"] = Left(req.Account, "FreeTime"),
+        }));
+
+        // A free fight's end: both records, and off the cooldown a chip from a foe carrying one and the cooldown.
+        JsonNode FreeEnd(Fight fight, Play play)
+        {
+            if (fight.Win == 0) return null;
+            Record(play.Player, play.Foe, fight.Win == 1);
+            var ext = new JsonObject();
+            JsonNode arena = play.Player.State["arena"];
+            if (!play.Chip) return ext;
+            arena["FreeTime"] = Now + cooldown;
+            if (fight.Win == 1 && Chip(play.Foe))
+            {
+                arena["Chips"] = Battle.Int(arena["Chips"]) + Battle.Int(rules["Chip"]);
+                ext["Award"] = new JsonObject { ["Chip"] = Battle.Int(rules["Chip"]) };
+            }
+            return ext;
+        }
+
+        Handle("FreeFight", req =>
+        {
+            if (!server.Accounts.TryGetValue(req.Field("Competitor") ?? "", out Account foe) || foe == req.Account)
+                return GameServer.Error("No such player.");
+            Rank(server, foe);
+            var play = new Play { Player = req.Account, Foe = foe, Chip = req.Field("NoChip") != "1" && Left(req.Account, "FreeTime") == 0 };
+            Fight fight = Battle.Start(server, Battle.Fighter(server, req.Account), Defender(server, foe), req.Field("isManual") == "1");
+            if (fight.Win == 0) plays[fight.Id] = play;
+            return GameServer.Ok(Battle.Answer(fight, fight.Rounds, FreeEnd(fight, play)));
+        });
+
+        Handle("FreeFightManual", req =>
+        {
+            Fight fight = Battle.Get(req.Field("battleid"));
+            if (fight == null || !plays.TryGetValue(fight.Id, out Play play) || play.Player != req.Account)
+                return GameServer.Error("No such battle.");
+            JsonArray rounds = Battle.Go(fight, req.Field("stage"), req.Field("manual") == "1");
+            if (fight.Win != 0) plays.Remove(fight.Id);
+            return GameServer.Ok(Battle.Answer(fight, rounds, FreeEnd(fight, play)));
+        });
+
+        Handle("GetRankCompetitors", req =>
+        {
+            int rank = Rank(server, req.Account);
+            return GameServer.Ok(new JsonObject
+            {
+                ["Competitors"] = Rows(server, Ladder(server).Where(a => Rank(server, a) < rank).TakeLast(10), false),
+                ["Countdown"] = Left(req.Account, "RankTime"), ["Cash"] = Battle.Int(rules["TryCash"]), ["Rank"] = rank,
+            });
+        });
+
+        // The whole fight at once; won against a place above, the two swap places.
+        Handle("RankFight", req =>
+        {
+            JsonObject user = req.Account.User;
+            if (Battle.Int(user["RankTimes"]) <= 0) return GameServer.Error("You have no rank battles left today.");
+            if (Left(req.Account, "RankTime") > 0) return GameServer.Error("Rank battles are cooling down.");
+            int rank = Rank(server, req.Account);
+            Account foe = Ladder(server).FirstOrDefault(a => Rank(server, a).ToString() == req.Field("CompetitorRank"));
+            if (foe == null || foe == req.Account) return GameServer.Error("No such player.");
+            Fight fight = Battle.Start(server, Battle.Fighter(server, req.Account), Defender(server, foe), false);
+            bool win = fight.Win == 1;
+            Record(req.Account, foe, win);
+            if (win && Rank(server, foe) < rank)
+            {
+                req.Account.State["arena"]["Rank"] = Rank(server, foe);
+                foe.State["arena"]["Rank"] = rank;
+            }
+            user["RankTimes"] = (Battle.Int(user["RankTimes"]) - 1).ToString();
+            if (Battle.Int(user["VipLevel"]) < 5) req.Account.State["arena"]["RankTime"] = Now + cooldown;
+            var award = new JsonObject { ["Coins"] = 0, ["Exp"] = 0 };
+            foreach (JsonNode bonus in rules[win ? "RankWin" : "RankLose"].AsArray())
+            {
+                Battle.Grant(server, req.Account, bonus.ToString());
+                string[] part = bonus.ToString().Split('_');
+                award[part[0]] = Battle.Int(award[part[0]]) + int.Parse(part[1]);
+            }
+            var ext = new JsonObject
+            {
+                ["Award"] = award,
+                ["User"] = new JsonObject
+                {
+                    ["Level"] = user["Level"].DeepClone(), ["Exp"] = user["Exp"].DeepClone(),
+                    ["PrevExp"] = user["PrevExp"].DeepClone(), ["NextExp"] = user["NextExp"].DeepClone(),
+                },
+            };
+            return GameServer.Ok(Battle.Answer(fight, fight.Rounds, ext));
+        });
+
+        Handle("BuyFreeTime", req => Buy(req.Account, (Left(req.Account, "FreeTime") + 59) / 60 * 5, () => req.Account.State["arena"]["FreeTime"] = 0));
+
+        Handle("BuyTime", req => Buy(req.Account, (Left(req.Account, "RankTime") + 59) / 60, () => req.Account.State["arena"]["RankTime"] = 0));
+
+        Handle("BuyRankTime", req => Buy(req.Account, Battle.Int(rules["TryCash"]),
+            () => req.Account.User["RankTimes"] = (Battle.Int(req.Account.User["RankTimes"]) + 1).ToString()));
+
+        // Amount places around the player's own.
+        Handle("GetRank", req =>
+        {
+            int amount = Battle.Int(req.Field("Amount"));
+            int start = Math.Max(1, Rank(server, req.Account) - amount / 2);
+            return GameServer.Ok(new JsonObject { ["Competitors"] = Rows(server, Ladder(server).Skip(start - 1).Take(amount), false) });
+        });
+
+        Handle("GetRankUsers", req => GameServer.Ok(new JsonObject
+        {
+            ["Competitors"] = Rows(server, Ladder(server).Skip(Math.Max(1, Battle.Int(req.Field("StartRank"))) - 1).Take(Battle.Int(req.Field("Amount"))), false),
+        }));
+    }
+
+    static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+    // world.json's arena player: an account with its level, record, chip and a default deck of "id_level" cards.
+    static void Seed(GameServer server, JsonNode seed)
+    {
+        Account player = server.NewAccount();
+        foreach (string field in new[] { "NickName", "Level", "Avatar", "Sex", "Win", "Lose" })
+            player.User[field] = seed[field].ToString();
+        player.User["HP"] = Battle.HeroHP(server, Battle.Int(seed["Level"]));
+        var cards = new JsonArray();
+        foreach (string card in seed["Cards"].ToString().Split(','))
+            cards.Add(new JsonObject
+            {
+                ["UserCardId"] = (cards.Count + 1).ToString(), ["CardId"] = card.Split('_')[0], ["Level"] = int.Parse(card.Split('_')[1]),
+                ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
+            });
+        player.State["cards"] = cards;
+        player.State["runes"] = new JsonArray();
+        player.State["decks"] = new JsonArray(new JsonObject
+        {
+            ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray(cards.Select(c => (JsonNode)c["UserCardId"].ToString()).ToArray()), ["Runes"] = new JsonArray(),
+        });
+        player.User["DefaultGroupId"] = "1";
+        Rank(server, player);
+        player.State["arena"]["Chip"] = seed["Chip"].GetValue<bool>();
+    }
+
+    // An account's place on the ladder; one new to the arena joins at the bottom.
+    static int Rank(GameServer server, Account account)
+    {
+        JsonNode arena = account.State["arena"] ??= new JsonObject();
+        if (arena["Rank"] == null) arena["Rank"] = server.Accounts.Values.Count(a => a.State["arena"]?["Rank"] != null) + 1;
+        return Battle.Int(arena["Rank"]);
+    }
+
+    static IEnumerable<Account> Ladder(GameServer server) =>
+        server.Accounts.Values.Where(a => a.State["arena"]?["Rank"] != null).OrderBy(a => Rank(server, a)).ToList();
+
+    // Seconds left of a cooldown.
+    static int Left(Account account, string cooldown) => (int)Math.Max(0, Battle.Int(account.State["arena"][cooldown]) - Now);
+
+    // The foe's side: its defence deck, else its default one.
+    static JsonObject Defender(GameServer server, Account foe) => Battle.Fighter(server, foe, "def",
+        foe.State["decks"]?.AsArray().FirstOrDefault(d => Battle.Int(d["Type"]) == 1));
+
+    static void Record(Account player, Account foe, bool win)
+    {
+        foreach (var (account, field) in new[] { (player, win ? "Win" : "Lose"), (foe, win ? "Lose" : "Win") })
+            account.User[field] = (Battle.Int(account.User[field]) + 1).ToString();
+    }
+
+    static JsonNode Buy(Account account, int cash, Action bought)
+    {
+        if (Battle.Int(account.User["Cash"]) < cash) return GameServer.Error("You don't have enough gems.");
+        account.User["Cash"] = (Battle.Int(account.User["Cash"]) - cash).ToString();
+        bought();
+        return GameServer.Ok(new JsonObject { ["Cash"] = cash });
+    }
+
+    static bool Chip(Account account) => account.State["arena"]["Chip"]?.GetValue<bool>() == true;
+
+    static JsonArray Rows(GameServer server, IEnumerable<Account> accounts, bool chip)
+    {
+        var rows = new JsonArray();
+        foreach (Account a in accounts)
+        {
+            var row = new JsonObject { ["Uid"] = a.Uid, ["Rank"] = Rank(server, a) };
+            foreach (string field in new[] { "NickName", "Level", "Win", "Lose", "Avatar", "Sex" })
+                row[field] = a.User[field]?.ToString() ?? "0";
+            if (chip) row["Chip"] = Chip(a);
+            rows.Add(row);
+        }
+        return rows;
     }
 }
