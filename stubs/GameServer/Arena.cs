@@ -48,7 +48,7 @@ static class Arena
         JsonNode FreeEnd(Fight fight, Play play)
         {
             if (fight.Win == 0) return null;
-            Record(play.Player, play.Foe, fight.Win == 1);
+            Record(play.Player, play.Foe, 1, fight);
             var ext = new JsonObject();
             JsonNode arena = play.Player.State["arena"];
             if (!play.Chip) return ext;
@@ -103,7 +103,7 @@ static class Arena
             if (foe == null || foe == req.Account) return GameServer.Error("No such player.");
             Fight fight = Battle.Start(server, Battle.Fighter(server, req.Account), Defender(server, foe), false);
             bool win = fight.Win == 1;
-            Record(req.Account, foe, win);
+            Record(req.Account, foe, 2, fight);
             if (win && Rank(server, foe) < rank)
             {
                 req.Account.State["arena"]["Rank"] = Rank(server, foe);
@@ -196,10 +196,19 @@ static class Arena
     static JsonObject Defender(GameServer server, Account foe) => Battle.Fighter(server, foe, "def",
         foe.State["decks"]?.AsArray().FirstOrDefault(d => Battle.Int(d["Type"]) == 1));
 
-    static void Record(Account player, Account foe, bool win)
+    // A fight ended counts in both sides' Win or Lose and is kept for both (State "arenaFights" {Uid: the foe, Type: 1
+    // free, 2 rank, Time, IsWin, BattleId}), its replay among the player's State "replays" (mapstage.php GetReplay).
+    static void Record(Account player, Account foe, int type, Fight fight)
     {
-        foreach (var (account, field) in new[] { (player, win ? "Win" : "Lose"), (foe, win ? "Lose" : "Win") })
-            account.User[field] = (Battle.Int(account.User[field]) + 1).ToString();
+        ((player.State["replays"] ??= new JsonObject()).AsObject())[fight.Id] = Battle.Answer(fight, fight.Rounds, null);
+        foreach (var (account, other, win) in new[] { (player, foe, fight.Win == 1), (foe, player, fight.Win != 1) })
+        {
+            account.User[win ? "Win" : "Lose"] = (Battle.Int(account.User[win ? "Win" : "Lose"]) + 1).ToString();
+            ((account.State["arenaFights"] ??= new JsonArray()).AsArray()).Add(new JsonObject
+            {
+                ["Uid"] = other.Uid, ["Type"] = type, ["Time"] = Now, ["IsWin"] = win, ["BattleId"] = fight.Id,
+            });
+        }
     }
 
     static JsonNode Buy(Account account, int cash, Action bought)
