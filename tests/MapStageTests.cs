@@ -158,8 +158,9 @@ public class MapStageTests
         Assert.Contains("BattleGround/m_pobjAttacker/m_pobjBattleCardsLocator/atk_1/m_pobjLabelName  Town Archer", player.Show());
     }
 
+    // A player who never recharged: level 10 opens double speed, a recharge quadruple.
     [Fact]
-    public void TheSpeedButtonDoublesTheSpeedUpToFourTimes()
+    public void TheSpeedButtonDoublesTheSpeedTillQuadrupleWantsARecharge()
     {
         using var player = AtMap(Archers);
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
@@ -169,8 +170,24 @@ public class MapStageTests
         player.Click("BattleGround/m_pobjAccelerateButton");
         Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  2x", player.Show());
         player.Click("BattleGround/m_pobjAccelerateButton");
-        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  4x", player.Show());
+        Assert.Contains("Scalable_MsgBox", player.Show());
+        Assert.Contains("  Quadruple speed opens with your first recharge.", player.Show());
+        Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
+    }
+
+    [Fact]
+    public void BelowLevelTenTheSpeedStaysAtOnce()
+    {
+        using var player = AtMap(account =>
+        {
+            Archers(account);
+            account.User["Level"] = 9;
+        });
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("White_Dialog");
+        player.Click("StageUI_en/m_pobjGrid/0");
         player.Click("BattleGround/m_pobjAccelerateButton");
+        Assert.Contains("  Double speed opens at level 10 or with your first recharge.", player.Show());
         Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
     }
 
@@ -201,7 +218,7 @@ public class MapStageTests
             account.User["Level"] = 30;
         });
         player.Click("MapUI_en/m_pobjButtonClearCounter");
-        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Clearing every counter-attack at once needs a month card.", player.Show());
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Only month card holders can do this.", player.Show());
         Assert.Equal(1, Battle.Int(Stage(player, "1")["CounterAttackTime"]));
     }
 
