@@ -142,7 +142,7 @@ public class MapStageTests
     }
 
     [Fact]
-    public void AManualRoundSendsTheCardPutIn()
+    public void AManualRoundSendsTheCardPutInAndATappedCardShowsItsDetails()
     {
         using var player = AtMap(Archers);
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
@@ -151,6 +151,10 @@ public class MapStageTests
         const string card = "BattleGround/m_pobjAttacker/m_pobjWaitingCards/Cards/atk_1";
         Assert.True(player.Until(() => player.Show().Contains(card + "/m_pobjLabelWait  0"), 20f));
         player.Wait(1f);
+        player.Click("BattleGround/m_pobjDefender/m_pobjWaitingCards/Cards/def_1");
+        Assert.Contains("IxleniaCardDetails/m_TipCardMsg/m_labelName  Imp", player.Show());
+        player.Click("IxleniaCardDetails");
+        Assert.DoesNotContain("IxleniaCardDetails", player.Show());
 
         player.Call(card, "WaitingToBattle", null);
         player.Click("BattleGround/m_pobjManualButton");
