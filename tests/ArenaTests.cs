@@ -78,6 +78,7 @@ public class ArenaTests
     public void TheArenaOpensFromTheLobbyWithoutTheButtonsSwitchedOffAndBackGoesToTheLobby()
     {
         using var player = AtLobby(null);
+        // A release whose function_en switches the tournament off.
         FunctionCtlSystem.m_objLanguageTable["cards_battle"] = 0;
         player.Call("MainInterface", "OnClickAtheletics", null);
         Assert.True(player.Until(() => player.Show().Contains("\nArena/m_btnFreeBattle\n")), player.Show());
