@@ -92,9 +92,15 @@ public class Player : IDisposable
     {
         GameObject go = Find(path);
         if (arg == null) go.SendMessage(method);
+        else if (int.TryParse(arg, out int n) && TakesInt(go, method)) go.SendMessage(method, n);
         else go.SendMessage(method, arg);
         Wait(SETTLE);
     }
+
+    // Whether a script of the object has that method with an int parameter (a numeric ARG is then sent as one).
+    static bool TakesInt(GameObject go, string method) => go.GetComponents<MonoBehaviour>().Any(mb => mb.GetType()
+        .GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+        .Any(m => m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(int)));
 
     public void Type(string path, string text)
     {

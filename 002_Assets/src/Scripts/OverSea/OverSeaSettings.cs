@@ -8,7 +8,7 @@ public enum CardSortType
     OrderByHp,
     OrderByCost,
     OrderByLevel,
-    OrderByNothing,
+    OrderByNothing = OrderByGetTime,
 }
 
 public enum RuneSortType
@@ -16,7 +16,7 @@ public enum RuneSortType
     OrderByGetTime,
     OrderByLevel,
     OrderByStar,
-    OrderByNothing,
+    OrderByNothing = OrderByGetTime,
 }
 #endregion
 
