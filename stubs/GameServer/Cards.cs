@@ -126,8 +126,8 @@ public static class Cards
         var taken = new List<string>();
         foreach (JsonNode id in gameIds.AsArray())
         {
-            JsonNode x = List(account, key).FirstOrDefault(x => (string)x[idKey] == (string)id && !taken.Contains((string)x[userKey]));
-            if (x != null) taken.Add((string)x[userKey]);
+            JsonNode owned = List(account, key).FirstOrDefault(x => (string)x[idKey] == (string)id && !taken.Contains((string)x[userKey]));
+            if (owned != null) taken.Add((string)owned[userKey]);
         }
         return taken.ToArray();
     }
