@@ -36,8 +36,9 @@ public class CardsTests
         return player;
     }
 
+    // The player's account is the first one made.
     static JsonNode Deck(Host.Player player, string groupId = "1") =>
-        player.Server.Accounts.Values.Single().State["decks"].AsArray().Single(d => (string)d["GroupId"] == groupId);
+        player.Server.Accounts.Values.First().State["decks"].AsArray().Single(d => (string)d["GroupId"] == groupId);
 
     [Fact]
     public void CollectionMarksOwnedCardsAndHidesARace()
@@ -133,7 +134,7 @@ public class CardsTests
         show = player.Show();
         Assert.Contains("CardGroup/m_UICardMain/Card0/m_objCardUnLock/CardElement(Clone)/m_labName  Shield Bearer", show);
         Assert.Contains("CardGroup/m_UICardMain/Card1/m_sprEmptyBk", show);
-        Assert.Equal("2", (string)player.Server.Accounts.Values.Single().User["DefaultGroupId"]);
+        Assert.Equal("2", (string)player.Server.Accounts.Values.First().User["DefaultGroupId"]);
     }
 
     [Fact]
@@ -145,7 +146,7 @@ public class CardsTests
         string show = player.Show();
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  You have no defence deck yet.", show);
         Assert.Contains("CardGroup/m_UICardMain/Card0/m_sprEmptyBk", show);
-        Assert.Equal("1", (string)player.Server.Accounts.Values.Single().User["DefaultGroupId"]);
+        Assert.Equal("1", (string)player.Server.Accounts.Values.First().User["DefaultGroupId"]);
     }
 
     [Fact]
