@@ -18,6 +18,7 @@ public class Player : IDisposable
         Environment.SetEnvironmentVariable("GAME_HOST", Server.Url);
         Environment.SetEnvironmentVariable("PASSPORT_URL", Server.Url + "passport/");
         Environment.SetEnvironmentVariable("ONLINE_CONFIG_URL", Server.Url + "sdk/online_config.txt");
+        Environment.SetEnvironmentVariable("PLAYGROUND_URL", Server.Url + "playground/");
         if (prefsFolder != null) Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsFolder);
         Restart();
     }
