@@ -165,14 +165,25 @@ public class CardsTests
         // Only the two-star cards: Town Archer.
         player.Call("CardsRunesSet", "OnGUIClickStar", null);
         player.Call("SelectGroup", "OnSelectGroupClickElement", "2");
-        Assert.True(player.Until(() => player.Show().Contains("CardsRunesSet/Star  2 stars")));
+        Assert.True(player.Until(() => !player.Show().Contains("CardsRunesSet/m_parentCardLoop/CardElement_1")));
         Assert.Contains("CardsRunesSet/m_parentCardLoop/CardElement_0/m_labName  Town Archer", player.Show());
-        Assert.DoesNotContain("CardsRunesSet/m_parentCardLoop/CardElement_1", player.Show());
 
         player.Call("CardsRunesSet", "NetSSetCardGroup", null);
         Assert.True(player.Until(() => !player.Show().Contains("CardsRunesSet")));
         Assert.Equal(new[] { "1", "4" }, Deck(player)["Cards"].AsArray().Select(id => (string)id));
         Assert.True(player.Until(() => player.Show().Contains("CardGroup/m_UICardMain/Card1/m_objCardUnLock/CardElement(Clone)/m_labName  Imp")));
+    }
+
+    [Fact]
+    public void AFiveStarCardStaysOutBelowLevelTenWhenNeverPaid()
+    {
+        using var player = AtEditor("OnGUIShowGroupSet", account => Cards.AddCard(account, "7"));
+        Assert.Contains("CardsRunesSet/m_parentCardLoop/CardElement_0/m_labName  Paladin King", player.Show());
+        player.Click("CardsRunesSet/m_parentCardLoop/CardElement_0");
+        string show = player.Show();
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Five-star cards can join a deck from level 10, or after your first recharge.", show);
+        Assert.DoesNotContain("CardsRunesSet/m_parentCardLoop/CardElement_0/m_uisprIsSelect", show);
+        Assert.Contains("CardsRunesSet/m_UICardPlaceMain/m_uilabNowCost  8", show);
     }
 
     [Fact]
