@@ -241,6 +241,7 @@ public class UIStore : MonoBehaviour
                     if (ret == 2)
                     {
                         m_strCardIDs = null;
+                        m_strFragIDs = null;
                         if (!UserData.Instance.Info.isCardUser)
                         {
                             UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", delegate (GameObject layer1)
@@ -545,6 +546,7 @@ public class UIStore : MonoBehaviour
 			m_labelTicket.text = UserData.Instance.Info.Ticket.ToString();
 			
 			m_strCardIDs = (string)ret.Data;
+			m_strFragIDs = null;
 	        if (ret.Body.Contains("chips"))
 	        {
 	            m_strFragIDs = ret.Body["chips"].ToString();
@@ -586,7 +588,7 @@ public class UIStore : MonoBehaviour
             }
             if (ret.Body.Contains("chips"))
             {
-                m_strFragIDs += ret.Body["chips"].ToString();
+                m_strFragIDs += (string.IsNullOrEmpty(m_strFragIDs) ? "" : "_") + ret.Body["chips"].ToString();
             }
             if (m_bugType == BugType.Coin && m_n32CoinsCardCount == 0)
             {
@@ -688,7 +690,7 @@ public class UIStore : MonoBehaviour
 			}
 			if(key.Equals("2"))
 			{
-				if(uiGoods.m_cashStatus == UIStoreElement.FreeCardStatus.Charge)
+				if(uiGoods.m_cashStatus == UIStoreElement.FreeCardStatus.Free)
 				{
 				    continue;
 				}
@@ -708,7 +710,7 @@ public class UIStore : MonoBehaviour
 			}
 			else if(key.Equals("3"))
 			{
-				if(uiGoods.m_ticketStatus == UIStoreElement.FreeCardStatus.Charge)
+				if(uiGoods.m_ticketStatus == UIStoreElement.FreeCardStatus.Free)
 			    {
 			        continue;
 			    }
