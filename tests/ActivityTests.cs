@@ -80,7 +80,7 @@ public class ActivityTests
         string show = player.Show();
         Assert.Contains("Menu_Achievement/m_objListGrids/00001/m_objRecordName  First Victory", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00001/m_objStatus  Reached", show);
-        Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objRecordName  Bronze-Collector", show);
+        Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objRecordName  1 Star-Collector", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objAmount  4/10", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objStatus  Not reached", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000007/m_objRecordName  Master-Legend", show);

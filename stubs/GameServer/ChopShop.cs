@@ -77,7 +77,7 @@ static class ChopShop
                 Pay(account, reward, "Ticket", r["ticket"]);
                 foreach (JsonNode cardId in r["card"]?.AsArray() ?? new JsonArray())
                 {
-                    AddCard(account, cardId.ToString());
+                    Cards.AddCard(account, cardId.ToString());
                     reward["card"].AsArray().Add(new JsonObject { ["CardId"] = cardId.ToString() });
                 }
             }
@@ -155,17 +155,6 @@ static class ChopShop
         if (amount == null) return;
         account.User[key] = (int.Parse(account.User[key].ToString()) + (int)amount).ToString();
         reward[key] = (int)reward[key] + (int)amount;
-    }
-
-    static void AddCard(Account account, string cardId)
-    {
-        account.State["cards"] ??= new JsonArray();
-        JsonArray cards = account.State["cards"].AsArray();
-        string id = (cards.Select(c => int.Parse(c["UserCardId"].ToString())).DefaultIfEmpty(0).Max() + 1).ToString();
-        cards.Add(new JsonObject
-        {
-            ["UserCardId"] = id, ["CardId"] = cardId, ["Level"] = 0, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-        });
     }
 
     // The players with points, most first.

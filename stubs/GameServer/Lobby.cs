@@ -48,7 +48,7 @@ static class Lobby
             foreach (JsonNode row in rows)
             {
                 string type = row["AwardType"].ToString();
-                if (type == "4") AddCard(req.Account, row["AwardValue"].ToString());
+                if (type == "4") Cards.AddCard(req.Account, row["AwardValue"].ToString());
                 else Add(req.Account.User, type == "1" ? "Coins" : type == "2" ? "Cash" : type == "3" ? "Ticket" : "Energy", Int(row["AwardValue"]));
             }
             req.Account.State["salary"] = new JsonArray();
@@ -79,7 +79,7 @@ static class Lobby
             JsonObject reward = row["reward"].AsObject();
             foreach (var (key, field) in new[] { ("coins", "Coins"), ("cash", "Cash"), ("ticket", "Ticket") })
                 if (reward[key] != null) Add(req.Account.User, field, Int(reward[key]));
-            foreach (JsonNode card in reward["card"]?.AsArray() ?? new JsonArray()) AddCard(req.Account, card.ToString());
+            foreach (JsonNode card in reward["card"]?.AsArray() ?? new JsonArray()) Cards.AddCard(req.Account, card.ToString());
             req.Account.State["onlineTaken"].AsArray().Add(row["id"].ToString());
             return GameServer.Ok(new JsonObject { ["reward"] = reward.DeepClone() });
         });
@@ -96,7 +96,7 @@ static class Lobby
             JsonNode[] rows = SigninAwards(server, req.Account).ToArray();
             JsonNode row = rows.FirstOrDefault(r => r["AwardDay"].ToString() == req.Field("sday"));
             if (row == null || (int)row["Get"] != 1) return GameServer.Error("This day's award can't be received now.");
-            JsonObject card = AddCard(req.Account, row["AwardValue"].ToString());
+            JsonObject card = Cards.AddCard(req.Account, row["AwardValue"].ToString());
             req.Account.State["signinTaken"].AsArray().Add(row["AwardDay"].ToString());
             if (rows.Count(r => (int)r["Get"] == 2) + 1 == rows.Length) req.Account.User["SignInStatus"]["isFinish"] = 1;
             return GameServer.Ok(card.DeepClone());
@@ -142,17 +142,4 @@ static class Lobby
 
     static void Add(JsonObject user, string field, int amount) => user[field] = (Int(user[field]) + amount).ToString();
 
-    // A card given to the player joins its cards (the cards area's list, State["cards"]) at level 0.
-    static JsonObject AddCard(Account account, string cardId)
-    {
-        if (account.State["cards"] == null) account.State["cards"] = new JsonArray();
-        JsonArray cards = account.State["cards"].AsArray();
-        var card = new JsonObject
-        {
-            ["UserCardId"] = (cards.Select(c => Int(c["UserCardId"])).DefaultIfEmpty(0).Max() + 1).ToString(), ["CardId"] = cardId,
-            ["Level"] = 0, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-        };
-        cards.Add(card);
-        return card;
-    }
 }

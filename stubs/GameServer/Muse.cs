@@ -67,7 +67,7 @@ static class Muse
                     continue;
                 }
                 if (type == 1) muse["Chips"][value.ToString()] = (int)muse["Chips"][value.ToString()] + kind.Count();
-                if (type == 2) foreach (JsonNode rune in kind) AddRune(req.Account, value.ToString());
+                if (type == 2) foreach (JsonNode rune in kind) Cards.AddRune(req.Account, value.ToString());
                 rewards.Add(row);
             }
             muse["Board"] = new JsonArray();
@@ -85,7 +85,7 @@ static class Muse
             JsonObject chips = req.Account.State["muse"]["Chips"].AsObject();
             if ((int)chips[star.ToString()] < (int)rune["Fragment"]) return GameServer.Error("Not enough chips.");
             chips[star.ToString()] = (int)chips[star.ToString()] - (int)rune["Fragment"];
-            AddRune(req.Account, (string)rune["RuneId"]);
+            Cards.AddRune(req.Account, (string)rune["RuneId"]);
             return GameServer.Ok(Chips(req.Account));
         });
     }
@@ -104,12 +104,4 @@ static class Muse
         return new JsonObject { ["Fragment_3"] = (int)chips["3"], ["Fragment_4"] = (int)chips["4"], ["Fragment_5"] = (int)chips["5"] };
     }
 
-    // A new rune of the player's, at level 0 (State["runes"]: {UserRuneId, RuneId, Level, Exp}).
-    static void AddRune(Account account, string runeId)
-    {
-        if (account.State["runes"] == null) account.State["runes"] = new JsonArray();
-        JsonArray runes = account.State["runes"].AsArray();
-        int id = runes.Select(r => int.Parse((string)r["UserRuneId"])).DefaultIfEmpty(0).Max() + 1;
-        runes.Add(new JsonObject { ["UserRuneId"] = id.ToString(), ["RuneId"] = runeId, ["Level"] = 0, ["Exp"] = 0 });
-    }
 }

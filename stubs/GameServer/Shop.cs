@@ -107,8 +107,8 @@ static class Shop
             string value = (string)row["WelfareId"];
             switch ((int)row["WelfareType"])
             {
-                case 1: AddCard(account, value); break;
-                case 2: AddRune(account, value); break;
+                case 1: Cards.AddCard(account, value); break;
+                case 2: Cards.AddRune(account, value); break;
                 case 3: Add(account, "Ticket", int.Parse(value)); break;
                 case 4: Add(account, "Coins", int.Parse(value)); break;
                 case 5: Add(account, "Cash", int.Parse(value)); break;
@@ -206,7 +206,7 @@ static class Shop
         {
             int count = Count(account, goods);
             drawn.Add((string)cards[count % cards.Count]);
-            AddCard(account, drawn[^1]);
+            Cards.AddCard(account, drawn[^1]);
             if (chipCards != null)
             {
                 chips.Add((string)chipCards[count % chipCards.Count]);
@@ -219,25 +219,6 @@ static class Shop
         if (chips.Count > 0) answer["chips"] = string.Join("_", chips);
         return answer;
     }
-
-    static void AddCard(Account account, string cardId)
-    {
-        JsonArray cards = (account.State["cards"] ??= new JsonArray()).AsArray();
-        cards.Add(new JsonObject
-        {
-            ["UserCardId"] = NextId(cards, "UserCardId"), ["CardId"] = cardId, ["Level"] = 0, ["Exp"] = 0, ["Evolution"] = 0,
-            ["WashTime"] = 0, ["SkillNew"] = "",
-        });
-    }
-
-    static void AddRune(Account account, string runeId)
-    {
-        JsonArray runes = (account.State["runes"] ??= new JsonArray()).AsArray();
-        runes.Add(new JsonObject { ["UserRuneId"] = NextId(runes, "UserRuneId"), ["RuneId"] = runeId, ["Level"] = 0, ["Exp"] = 0 });
-    }
-
-    static string NextId(JsonArray items, string key) =>
-        (items.Select(x => int.TryParse(x[key]?.ToString(), out int id) ? id : 0).DefaultIfEmpty(0).Max() + 1).ToString();
 
     static void Add(Account account, string field, int n) =>
         account.User[field] = (int.Parse(account.User[field].ToString()) + n).ToString();
