@@ -43,6 +43,25 @@ static class NewGame
         return player.ToMain();
     }
 
+    // A new device logs in by quick login; the new player taps the opening battle's title, takes the skip this channel
+    // offers, takes the name offered and reaches the main scene, its loading ended. seed as AtMain's.
+    public static Host.Player ThroughOpening(Action<Account> seed = null)
+    {
+        var player = Start();
+        if (seed != null) player.Server.AccountCreated += seed;
+        player.Click("LogoScene");
+        player.Wait(0.5f);
+        player.Click("LoginRegisterUI/m_objUIID");
+        player.Until(() => player.Show().Contains("Subtitle(Clone)"));
+        player.Wait(1.1f);
+        player.Click("Subtitle(Clone)");
+        player.Until(() => player.Show().Contains("BattleGround/m_isClick"));
+        player.Click("BattleGround/m_isClick");
+        player.Call("SetNickUI", "OnClickStart", null);
+        player.Until(() => player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
+        return player;
+    }
+
     // From the logo (a new start, or a restart of a returning player's device): log in by the device, reach main.
     public static Host.Player ToMain(this Host.Player player)
     {

@@ -72,8 +72,9 @@ public class UICamera : MonoBehaviour
         }
     }
 
-    // A tap on the object, for the host: as a touch that lands on it, it selects the object and sends it OnClick.
-    // An inactive object or a disabled collider (a disabled UIButton) takes no touch: returns false.
+    // A tap on the object, for the host: as a touch that lands on it, it selects the object and sends it OnClick, and
+    // mouse button 0 is down in the next frame. An inactive object or a disabled collider (a disabled UIButton) takes no
+    // touch: returns false.
     public static bool Tap(GameObject go)
     {
         Collider col = go.GetComponent<Collider>();
@@ -81,6 +82,7 @@ public class UICamera : MonoBehaviour
         {
             return false;
         }
+        EngineHost.PressKey(KeyCode.Mouse0);
         selectedObject = go;
         Notify(go, "OnClick", null);
         return true;

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input (Unity engine): a desktop with nothing pressed but the keys EngineHost.PressKey sets.
+// Stand-in for UnityEngine.Input (Unity engine): a desktop with nothing pressed but the keys EngineHost.PressKey sets
+// (a mouse button as its KeyCode, Mouse0 + button: the host's tap holds button 0 down for a frame).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,7 +20,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return s_setDown.Contains(KeyCode.Mouse0 + button);
         }
 
         public static bool GetMouseButtonUp(int button)

@@ -5,5 +5,6 @@ namespace UnityEngine
     {
         None = 0,
         Escape = 27,
+        Mouse0 = 323,
     }
 }
