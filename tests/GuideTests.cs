@@ -6,6 +6,47 @@ public class GuideTests
 {
     static Account OnlyAccount(Host.Player player) => player.Server.Accounts.Values.Single();
 
+    // A default deck of two level-15 Town Archers.
+    static void Archers(Account account)
+    {
+        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
+        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
+        account.User["DefaultGroupId"] = "1";
+    }
+
+    static JsonObject Archer(string id) => new JsonObject
+    {
+        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
+    };
+
+    // Taps the guide's next dialogues as each shows; returns what each said.
+    static List<string> Tap(Host.Player player, int count)
+    {
+        var said = new List<string>();
+        for (int i = 0; i < count; i++)
+        {
+            Assert.True(player.Until(() => player.Show().Contains("White_Dialog/m_objContent  ")), "dialogue " + (i + 1));
+            said.Add(player.Show().Split('\n').First(l => l.StartsWith("White_Dialog/m_objContent  ")).Substring(27));
+            player.Click("White_Dialog");
+        }
+        return said;
+    }
+
+    static string LostPoint(Host.Player player) => (string)OnlyAccount(player).State["LostPoint"];
+
+    // Guide 1 from the main scene up to the box over stage 1-1 on the map.
+    static Host.Player AtStage1_1Box()
+    {
+        var player = NewGame.ThroughOpening(Archers);
+        Assert.Equal("Where... where am I? The battle with the Dark Lord... was it all a dream?", Tap(player, 6)[0]);
+        Assert.True(player.Until(() => player.Show().Contains("Map_Dialog")));
+        player.Call("MainInterface", "OnButtonMissson", null);
+        Assert.Equal("Here goes!", Tap(player, 5)[4]);
+        Assert.True(player.Until(() => player.Show().Contains("Dialog_ClickStage1_1")));
+        Assert.Equal("4", LostPoint(player));
+        return player;
+    }
+
     [Fact]
     public void ANewPlayerPlaysTheOpeningBattleThenTakesANameAndReachesMain()
     {
@@ -49,5 +90,45 @@ public class GuideTests
         Assert.Equal("Rowan", (string)OnlyAccount(player).User["NickName"]);
         Assert.Equal("2", (string)OnlyAccount(player).State["LostPoint"]);
         Assert.DoesNotContain("battle", string.Join(",", player.Server.Calls));
+    }
+
+    [Fact]
+    public void TheFirstCampaignGuideLeadsThroughStage1_1AndItsFirstBattleAndIsKept()
+    {
+        using var player = AtStage1_1Box();
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Dialog")));
+        Assert.Contains("StageUI_en/m_pobjName  Village Gate", player.Show());
+        Assert.Equal("5", LostPoint(player));
+
+        player.Click("StageUI_en/m_pobjGrid/0");
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Card1_Dialog"), 20f));
+        Assert.Equal("6", LostPoint(player));
+        player.Call("BattleGround/m_pobjAttacker/m_pobjWaitingCards/Cards/atk_1", "WaitingToBattle", null);
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Card2_Dialog")));
+        player.Click("BattleGround/m_pobjManualButton");
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Card4_Dialog"), 20f));
+        player.Click("BattleGround/m_pobjAutoButton");
+        Assert.True(player.Until(() => (string)OnlyAccount(player).User["FreshStep"]["1"] == "22"));
+        Assert.Equal("7", LostPoint(player));
+        Assert.Equal(22, UserData.Instance.Info.GetFreshStep("1"));
+        Assert.DoesNotContain("Battle_Card4_Dialog", player.Show());
+    }
+
+    [Fact]
+    public void AnotherEventThanTheStepsOwnMovesTheGuideNot()
+    {
+        using var player = AtStage1_1Box();
+        // Back to the main scene and into the map again: the step waits for the stage's window.
+        player.Call("MapUI_en", "Backward", null);
+        player.Call("MainInterface", "OnButtonMissson", null);
+        player.Wait(0.5f);
+        Assert.Contains("Dialog_ClickStage1_1", player.Show());
+        Assert.DoesNotContain("White_Dialog", player.Show());
+        Assert.Equal("4", LostPoint(player));
+
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        Assert.True(player.Until(() => player.Show().Contains("Battle_Dialog")));
+        Assert.Equal("5", LostPoint(player));
     }
 }

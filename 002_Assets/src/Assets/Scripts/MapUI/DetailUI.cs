@@ -45,6 +45,7 @@ public class DetailUI : MonoBehaviour
             UIEventListener.Get(pobjLevel).onClick = OnClickLevel;
         }
         m_pobjGrid.Reposition();
+        Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.EnterStageUI);
     }
 
     void OnClickLevel(GameObject pobjLevel)
