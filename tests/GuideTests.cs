@@ -32,6 +32,31 @@ public class GuideTests
         return said;
     }
 
+    // A named player of that level at main, past the guides of fresh (guide: step).
+    static Host.Player AtMain(int level, JsonObject fresh, Action<Account> seed = null) => NewGame.AtMain(account =>
+    {
+        account.User["Level"] = level.ToString();
+        account.User["FreshStep"] = fresh;
+        seed?.Invoke(account);
+    });
+
+    // The award boxes shown one after another, each tapped away once it has slid in.
+    static List<string> Awards(Host.Player player, int count)
+    {
+        var shown = new List<string>();
+        for (int i = 0; i < count; i++)
+        {
+            Assert.True(player.Until(() => player.Find("Slider_MsgBox").GetComponent<UnityEngine.Collider>().enabled), "award " + (i + 1));
+            shown.Add(player.Show().Split('\n').First(l => l.StartsWith("Slider_MsgBox/") && l.Contains("m_pobjLabelTitle  ")).Split("  ")[1]);
+            player.Click("Slider_MsgBox");
+            player.Until(() => !player.Show().Contains("Slider_MsgBox/"), 3f);
+        }
+        return shown;
+    }
+
+    static int Count(Host.Player player, string list, string key, string id) =>
+        OnlyAccount(player).State[list]?.AsArray().Count(item => item[key].ToString() == id) ?? 0;
+
     static string LostPoint(Host.Player player) => (string)OnlyAccount(player).State["LostPoint"];
 
     // Guide 1 from the main scene up to the box over stage 1-1 on the map.
@@ -130,5 +155,29 @@ public class GuideTests
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         Assert.True(player.Until(() => player.Show().Contains("Battle_Dialog")));
         Assert.Equal("5", LostPoint(player));
+    }
+
+    [Fact]
+    public void AGuidesAwardStepIsGrantedByTheServerAndShown()
+    {
+        using var player = AtMain(7, new JsonObject { ["1"] = "22", ["2"] = "17", ["4"] = "13" });
+        int coins = int.Parse((string)OnlyAccount(player).User["Coins"]);
+        Assert.Equal("My cards feel weak against these foes.", Tap(player, 4)[0]);
+        Assert.Equal(new[] { "You got a card: Elf Scout", "You got cards: Training Spirit x4", "Coins +1000" }, Awards(player, 3));
+        Assert.True(player.Until(() => player.Show().Contains("Strength_Dialog")));
+        Assert.Equal("6", (string)OnlyAccount(player).User["FreshStep"]["3"]);
+        Assert.Equal(1, Count(player, "cards", "CardId", "9"));
+        Assert.Equal(4, Count(player, "cards", "CardId", "62"));
+        Assert.Equal(coins + 1000, int.Parse(OnlyAccount(player).User["Coins"].ToString()));
+    }
+
+    [Fact]
+    public void AnAwardStepTheServerAlreadyHasSendsNothing()
+    {
+        using var player = AtMain(1, new JsonObject { ["1"] = "22", ["2"] = "10" });
+        Tap(player, 9);
+        Assert.Equal(new[] { "You got a card: Shield Bearer" }, Awards(player, 1));
+        Assert.DoesNotContain("user.php/EditFresh", player.Server.Calls);
+        Assert.Equal(0, Count(player, "cards", "CardId", "3"));
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in game server, the tutorial guide's progress (user.php EditFresh): a guide's last step reached is kept in the
-// user's FreshStep {"<guide>": "<step>"}, which GetUserinfo answers. Reaching a step of world.json "guideAwards"
-// ("<guide>_<step>": bonuses as Battle.Grant takes them) the first time grants them; the answer names the new cards
-// and runes ("_"-joined UserCardId / UserRuneId).
+// user's FreshStep {"<guide>": "<step>"}, which GetUserinfo answers. Going past a step of world.json "guideAwards"
+// ("<guide>_<step>": bonuses as Battle.Grant takes them; guide 3 skips a step number, so its award step is sent as 6)
+// grants them once; the answer names the new cards and runes ("_"-joined UserCardId / UserRuneId).
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
@@ -14,15 +14,19 @@ static class Guide
         {
             string[] part = req.Field("FreshStep").Split('_');
             int step = int.Parse(part[1]);
-            JsonObject fresh = (req.Account.User["FreshStep"] as JsonObject) ?? new JsonObject();
-            req.Account.User["FreshStep"] = fresh;
+            JsonObject fresh = req.Account.User["FreshStep"].AsObject();
             var answer = new JsonObject();
-            if (Battle.Int(fresh[part[0]]) >= step) return GameServer.Ok(answer);
+            int last = Battle.Int(fresh[part[0]]);
+            if (last >= step) return GameServer.Ok(answer);
             fresh[part[0]] = step.ToString();
 
             int cards = req.Account.State["cards"]?.AsArray().Count ?? 0, runes = req.Account.State["runes"]?.AsArray().Count ?? 0;
-            foreach (JsonNode bonus in server.World["guideAwards"][part[0] + "_" + step]?.AsArray() ?? new JsonArray())
-                Battle.Grant(server, req.Account, (string)bonus);
+            foreach (var award in server.World["guideAwards"].AsObject())
+            {
+                string[] at = award.Key.Split('_');
+                if (at[0] != part[0] || int.Parse(at[1]) <= last || int.Parse(at[1]) > step) continue;
+                foreach (JsonNode bonus in award.Value.AsArray()) Battle.Grant(server, req.Account, (string)bonus);
+            }
             if (New(req.Account, "cards", "UserCardId", cards) is string cardIds) answer["Cards"] = cardIds;
             if (New(req.Account, "runes", "UserRuneId", runes) is string runeIds) answer["Runes"] = runeIds;
             return GameServer.Ok(answer);
