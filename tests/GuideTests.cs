@@ -180,4 +180,38 @@ public class GuideTests
         Assert.DoesNotContain("user.php/EditFresh", player.Server.Calls);
         Assert.Equal(0, Count(player, "cards", "CardId", "3"));
     }
+
+    static readonly JsonObject s_objBeforeMuse = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["9"] = "9" };
+
+    [Fact]
+    public void TheMuseGuideLeadsThroughTheMuseAtLevel21AndEndsAtItsLastStep()
+    {
+        using var player = AtMain(21, s_objBeforeMuse.DeepClone().AsObject());
+        Assert.Equal("Ah, a young hero. Have you heard of the muses?", Tap(player, 3)[0]);
+        Assert.Equal(new[] { "Coins +6000" }, Awards(player, 1));
+        Assert.True(player.Until(() => player.Show().Contains("ClickMuse_Dialog")));
+        player.Call("MainInterface", "OnClickScroll", null);
+        Assert.Equal("Pick a muse. Each one costs coins to visit.", Tap(player, 1)[0]);
+        player.Call("muse_main", "OnClickMuse", null);
+        Assert.Equal("Let's see what this one brings.", Tap(player, 4)[3]);
+        player.Call("muse_main", "OnClickMuse", null);
+        Tap(player, 1);
+        Assert.True(player.Until(() => player.Show().Contains("ClickMuseHandler_Dialog")));
+        player.Call("muse_main", "OnClickHandle", null);
+        player.Click("muse_main/m_objShowHandleRusultPrefab(Clone)");
+        Assert.Equal("That's all there is to it. Come back when you have coins to spare.", Tap(player, 1)[0]);
+        Assert.True(player.Until(() => (string)OnlyAccount(player).User["FreshStep"]["5"] == "16"));
+        Assert.DoesNotContain("meditation.php/Npc", player.Server.Calls);
+        Assert.Equal(new[] { "user.php/EditFresh" }, player.Server.Calls.Where(c => c == "user.php/EditFresh"));
+    }
+
+    [Fact]
+    public void BelowItsLevelAGuideDoesNotStart()
+    {
+        using var player = AtMain(20, s_objBeforeMuse.DeepClone().AsObject());
+        player.Wait(1f);
+        Assert.False(GuideSystem.Instance.InAnyGuide);
+        Assert.DoesNotContain("White_Dialog", player.Show());
+        Assert.False(GuideSystem.Instance.IsGuideComplete("5"));
+    }
 }
