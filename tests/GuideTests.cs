@@ -214,4 +214,44 @@ public class GuideTests
         Assert.DoesNotContain("White_Dialog", player.Show());
         Assert.False(GuideSystem.Instance.IsGuideComplete("5"));
     }
+
+    static readonly JsonObject s_objGuidesDone = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["9"] = "9", ["10"] = "4" };
+
+    static bool Shows(Host.Player player, string text) => player.Until(() => player.Show().Contains(text));
+
+    [Fact]
+    public void TheRechargeGuideStartsAtTheRechargeButtonAndEndsAtTheUnpaidRecharge()
+    {
+        using var player = AtMain(5, s_objGuidesDone.DeepClone().AsObject());
+        if (player.Until(() => player.Show().Contains("ActivityInterface"), 3f))
+            player.Key(UnityEngine.KeyCode.Escape);
+        player.Call("MainInterface", "OnGUIRecharge", null);
+        Assert.Equal("Your first gems come with a bonus. Let me show you.", Tap(player, 1)[0]);
+        Assert.True(Shows(player, "Dialog_ClickFirstRechargeBtn"));
+        player.Call("MainInterface", "OnClickSideBtn", null);
+        Assert.True(Shows(player, "ShowRecharge_benefit"));
+        Assert.Contains("ShowRecharge(Clone)/m_pobjCardAward/m_labName  Dawn Seraph", player.Show());
+        player.Click("ShowRecharge_benefit");
+        Assert.True(Shows(player, "ClickDetailCard_Dialog"));
+        player.Call("MainInterface/m_pobjRechargePanel/ShowRecharge(Clone)/m_pobjCardAward", "OnClickCard", null);
+        Assert.True(Shows(player, "ClickDetailCard_Dialog2"));
+        player.Click("IxleniaCardDetails");
+        Assert.True(Shows(player, "Dialog_ClickRechargeBtn"));
+        player.Call("MainInterface/m_pobjRechargePanel/ShowRecharge(Clone)", "OnRecharge", null);
+        Assert.True(Shows(player, "\nRecharge/m_CashNum  500"));
+        Assert.False(GuideSystem.Instance.InAnyGuide);
+        Assert.True(UserSettings.HaveDoRechargeGuide);
+    }
+
+    [Fact]
+    public void AGuideTheDeviceHasDoneIsNotBuilt()
+    {
+        using var player = AtMain(5, s_objGuidesDone.DeepClone().AsObject());
+        Assert.True(GuideSystem.m_objGuidesData.ContainsKey("11"));
+        UserSettings.HaveDoTicketBugGuide = true;
+        player.Restart();
+        player.ToMain();
+        Assert.True(player.Until(() => GuideSystem.m_objGuidesData.ContainsKey("12")));
+        Assert.False(GuideSystem.m_objGuidesData.ContainsKey("11"));
+    }
 }

@@ -16,6 +16,7 @@ public class MazeUI : MonoBehaviour
         MapDataBase.StageData stageData = Singleton<MapDataBase>.Instance.GetStageData(strStageID);
         m_pobjName.stringID = string.Empty;
         m_pobjName.text = stageData.Name;
+        Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.EnterMaze, pobjMapUI.m_pobjWrapper);
     }
 
     void OnClickEnter()
