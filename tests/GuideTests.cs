@@ -254,4 +254,14 @@ public class GuideTests
         Assert.True(player.Until(() => GuideSystem.m_objGuidesData.ContainsKey("12")));
         Assert.False(GuideSystem.m_objGuidesData.ContainsKey("11"));
     }
+
+    [Fact]
+    public void AFinishedGuideKeptOnTheServerIsNotBuiltAtTheNextLogin()
+    {
+        using var player = AtMain(1, new JsonObject { ["1"] = "22" });
+        Assert.Equal("The road is clear. Who is that standing by the bridge?", Tap(player, 1)[0]);
+        Assert.Contains("MapUI_en/m_strLbName  Green Vale", player.Show());
+        Assert.False(GuideSystem.m_objGuidesData.ContainsKey("1"));
+        Assert.True(GuideSystem.Instance.InGuide("2"));
+    }
 }
