@@ -59,7 +59,7 @@ public class JourneyRule : MonoBehaviour
 
         if (GameClient.Instance.m_strLanguage == "en")
         {
-            if (gameObject.transform.parent.GetComponent("JourneyShow_en") != null)
+            if (gameObject.transform.parent.GetComponent("JourneyShow") != null)
             {
                 gameObject.transform.parent.GetComponent<JourneyShow>().RefreshJourneyInfo();
             }

@@ -349,11 +349,11 @@ public class JourneyShow : MonoBehaviour {
                         UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, delegate (GameObject layer)
                         {
                             SoftBlogMsgBox softblog = layer.GetComponent<SoftBlogMsgBox>();
-                            softblog.Init("Push_weibo2", paramList);
                             softblog.SetCallback(delegate (int ret)
                             {
                                 Result(bWin);
                             });
+                            softblog.Init("Push_weibo2", paramList);
                         });
                     }
                 }
@@ -449,7 +449,6 @@ public class JourneyShow : MonoBehaviour {
             return;
         }
 
-        UserData.Instance.Info.RankTimes++;
         UserData.Instance.Info.Cash -= int.Parse(res.Data["Cash"].ToString());
         m_labelCDTime.setTime(0);
     }
