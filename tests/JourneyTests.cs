@@ -82,6 +82,11 @@ public class JourneyTests
 
     static int Int(JsonNode node) => Battle.Int(node);
 
+    static int Served(Host.Player player, string call)
+    {
+        lock (player.Server) return player.Server.Calls.Count(c => c == call);
+    }
+
     [Fact]
     public void TheLobbyButtonShowsTheBossesPointsRankNextAwardAndTheRules()
     {
@@ -178,6 +183,11 @@ public class JourneyTests
         Assert.True(Shows(player, S + "/JourneyRule(Clone)/m_ItemGrid/000/m_strlabelHint  Merida"));
         player.Call(S + "/JourneyRule(Clone)/m_ItemGrid/000", "OnClickTex", null);
         Assert.True(Shows(player, "IxleniaCardDetails/m_TipCardMsg/m_labelName  Merida"));
+
+        // Closing the rules reloads the boss.
+        int loads = Served(player, "Journey.php/GetUserJourneyInfo");
+        player.Call(S + "/JourneyRule(Clone)", "OnClickClose", null);
+        Assert.True(player.Until(() => Served(player, "Journey.php/GetUserJourneyInfo") == loads + 1, 2f));
     }
 
     [Fact]
@@ -275,11 +285,8 @@ public class JourneyTests
         player.Call("JourneyRankInterface", "OnClickMyRank", null);
         player.Call("JourneyRankInterface", "OnClickTop", null);
         Assert.True(Shows(player, Grid + "001/m_labelPoints  90"));
-        lock (player.Server)
-        {
-            Assert.Equal(2, player.Server.Calls.Count(c => c == "Journey.php/GetRandList"));
-            Assert.Contains("Journey.php/GetMyRandList", player.Server.Calls);
-        }
+        Assert.Equal(2, Served(player, "Journey.php/GetRandList"));
+        Assert.Equal(1, Served(player, "Journey.php/GetMyRandList"));
     }
 
     [Fact]
