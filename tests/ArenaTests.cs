@@ -240,7 +240,7 @@ public class ArenaTests
     {
         using var player = AtRankBattle();
         player.Call("RankBattle_en", "OnClickAddCnt", null);
-        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Buy one more rank battle for 20 gems?", player.Show());
+        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Buy one more challenge for 20 gems?", player.Show());
 
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
         Assert.True(player.Until(() => player.Show().Contains("RankBattle_en/m_objBattleCnt  11"), 2f));

@@ -64,7 +64,7 @@ public class CardsTests
         player.Call("GameMenu_en", "OnClickMenuRune", null);
         Assert.True(player.Until(() => player.Show().Contains("Menu_Runes/m_objGrids/1_2_0000000001/m_sprAccomplish")));
         string show = player.Show();
-        Assert.Equal(10, Count(show, @"^Menu_Runes/m_objGrids/\d_\d_\d{10}$"));
+        Assert.Equal(player.Server.World["runes"].AsArray().Count, Count(show, @"^Menu_Runes/m_objGrids/\d_\d_\d{10}$"));
         Assert.Contains("Menu_Runes/m_objGrids/2_2_0000000004/m_sprAccomplish", show);
         Assert.DoesNotContain("Menu_Runes/m_objGrids/3_2_0000000007/m_sprAccomplish", show);
 

@@ -173,7 +173,7 @@ public class JourneyTests
         player.Call(J, "OnClickDetail", null);
         Shows(player, S + "/m_labelCDTime/m_labelTimeTxt  00:07:");
         player.Call(S, "OnBuyTime", null);
-        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Clear the cooldown for 10 gems?", player.Show());
+        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Buy one more challenge for 10 gems?", player.Show());
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
         Assert.True(Shows(player, S + "/m_labelCDTime/m_labelTimeTxt  00:00:00"));
         Assert.Equal(490, Int(me.User["Cash"]));
