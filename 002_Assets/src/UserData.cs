@@ -602,6 +602,7 @@ public class UserData : MonoBehaviour
             Instance.Info.Cash -= cash;
             UISystem.Instance.BroadcastMessage ("OnAutoBoss");
         }
+        UISystem.Instance.BroadcastMessage("OnBuyBossTime", ret);
     }
 
     private string CalculateFreeBattleCash() {
