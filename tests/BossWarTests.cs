@@ -107,7 +107,7 @@ public class BossWarTests
     {
         using var player = AtBoss(account => account.State["bossCoolUntil"] = Now + 290);
         player.Call("BossWar", "OnBuyTime", null);
-        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  End the wait now for 50 gems?", player.Show());
+        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Clear the cooldown for 50 gems?", player.Show());
 
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
         Assert.True(player.Until(() => player.Show().Contains("BossWar/m_TimeCount/m_labelTimeTxt  00:00:00"), 2f));

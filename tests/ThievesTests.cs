@@ -105,7 +105,7 @@ public class ThievesTests
         player.Call("ThieveList", "OnRefresh", null);
         Assert.True(player.Until(() => player.Show().Contains("ThieveList/m_labelCDTime/m_labelTimeTxt  00:19:")));
         player.Call("ThieveList", "OnBuyTime", null);
-        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  End the wait now for 10 gems?", player.Show());
+        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Clear the cooldown for 10 gems?", player.Show());
 
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
         Assert.True(player.Until(() => player.Show().Contains("ThieveList/m_labelCDTime/m_labelTimeTxt  00:00:00"), 2f));
