@@ -7,7 +7,7 @@
 // "actCards". Per account State["journey"]: {points, reached [1-based targets paid], cdUntil, rulesShown,
 // contributions {friend's Uid: points}, bosses [{UserJourneyId, JourneyId, Finder (Uid), FleeAt, HPCurrent, Status
 // (2 caught), enableAward, LastAttacker (Uid), attackers [{Uid, HP, Round, Card}]}]}; chips from awards go to
-// State["cardChips"] {CardId: number}.
+// State["chips"] {CardId: number}.
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
@@ -275,7 +275,7 @@ static class Journey
 
     static void Add(JsonObject obj, string key, int n) => obj[key] = (Battle.Int(obj[key]) + n).ToString();
 
-    static JsonObject Chips(Account account) => (account.State["cardChips"] ??= new JsonObject()).AsObject();
+    static JsonObject Chips(Account account) => (account.State["chips"] ??= new JsonObject()).AsObject();
 
     // The row of a boss that GetUserJourneysStatus lists and GetUserJourneyInfo starts from.
     static JsonObject Row(GameServer server, JsonObject world, JsonNode boss)
