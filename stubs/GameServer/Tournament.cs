@@ -4,7 +4,7 @@
 // (Rest); "Cards" the pool the 15 cards of an entrant are drawn from (level 10); "players" the entrants the server
 // brings (made as accounts when a track first opens, signed up at each sign-up with a deck of their first seven
 // cards). A track's first cycle starts at the first melee call, the next one when its Rest ends: sign-up, then with 4
-// entrants or more three days, each fought at its start. An entrant's State["melee"][type] {CardAll (ids "_"-joined),
+// entrants or more three days, each fought at its end. An entrant's State["melee"][type] {CardAll (ids "_"-joined),
 // ResetTime, OtherCardId, PrizeCardId ("" unset), Group (1 win, 2 lose, 3 bye), Bonus (won this cycle)}. Day 1
 // pairs all (the odd one a bye, with the winners after); day 2 plays each group down to two; day 3 the last four, to
 // a champion. At the end each entrant gets the prize card it set. A fight's replay is kept among the attacker's
@@ -20,7 +20,7 @@ static class Tournament
         public string Type;
         public long Opened = -1;
         public List<Account> Entrants = new List<Account>();
-        // Each day fought: every entrant's matches that day, as it sees them, and the day's ExtData.
+        // Each day fought: every entrant's matches that day, as it sees them.
         public List<Dictionary<Account, JsonArray>> Days = new List<Dictionary<Account, JsonArray>>();
         public List<Account> WinList, LoseList;
         public Account Champion, Last;
@@ -78,7 +78,7 @@ static class Tournament
             }
         }
 
-        // Plays the days whose start has come and opens the next cycle when the results' time is over.
+        // Plays the days whose end has come and opens the next cycle when the results' time is over.
         void Advance(Track track)
         {
             JsonNode rules = Rules(track);
@@ -86,7 +86,7 @@ static class Tournament
             while (true)
             {
                 long signUp = Battle.Int(rules["SignUp"]), day = Battle.Int(rules["Day"]), t = Now - track.Opened;
-                while (t >= signUp && track.Entrants.Count >= 4 && track.Days.Count < 3 && t >= signUp + track.Days.Count * day)
+                while (track.Entrants.Count >= 4 && track.Days.Count < 3 && t >= signUp + (track.Days.Count + 1) * day)
                     Play(track);
                 long period = signUp + 3 * day + Battle.Int(rules["Rest"]);
                 if (period <= 0 || t < period) return;
@@ -102,7 +102,7 @@ static class Tournament
             Advance(track);
             if (Now - track.Opened < Battle.Int(rules["SignUp"])) return track.Entrants.Contains(account) ? 2 : 1;
             if (track.Entrants.Count < 4) return 4;
-            return track.Days.Count < 3 || Now - track.Opened < Battle.Int(rules["SignUp"]) + 3 * Battle.Int(rules["Day"]) ? 0 : 3;
+            return track.Days.Count < 3 ? 0 : 3;
         }
 
         JsonObject Entry(Track track, Account account) => account.State["melee"]?[track.Type]?.AsObject();
