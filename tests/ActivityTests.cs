@@ -83,7 +83,7 @@ public class ActivityTests
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objRecordName  1 Star-Collector", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objAmount  4/10", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objStatus  Not reached", show);
-        Assert.Contains("Menu_Achievement/m_objListGrids/00000007/m_objRecordName  Master-Legend", show);
+        Assert.Contains("Menu_Achievement/m_objListGrids/00000007/m_objRecordName  6 Stars-Legend", show);
         player.Call("Menu_Achievement", "OnClickHelp", null);
         Assert.Contains("Menu_Achievement/HelpInfoUI(Clone)/m_pobjContent  Achievements are goals", player.Show());
     }
