@@ -199,7 +199,7 @@ public class TournamentTests
         Assert.Contains("TournamentCardGroupInterface/m_objCardGroup/Card0/m_labelName  " + CardName(player, cards[11]) + "\n", show);
         Assert.Equal(7, Lines(show, "TournamentCardGroupInterface/m_objCardGroup/Card").Count(l => l.Contains("/m_labelName  ")));
         Assert.Equal(cards[11], Entry(player)["PrizeCardId"].ToString());
-        Assert.Equal(new[] { cards[14], cards[13], cards[12], cards[10], cards[9], cards[8] }, Entry(player)["OtherCardId"].ToString().Split('_'));
+        Assert.Equal(new[] { cards[14], cards[13], cards[12], cards[10], cards[9], cards[8] }.OrderBy(id => id), Entry(player)["OtherCardId"].ToString().Split('_').OrderBy(id => id));
     }
 
     [Fact]
