@@ -125,7 +125,7 @@ public class MapStageTests
     }
 
     [Fact]
-    public void BeatingTheBossOpensTheNextMap()
+    public void BeatingTheBossOpensTheNextMapAndItsClearAwardFillsTheEnergy()
     {
         using var player = AtMap(account =>
         {
@@ -137,8 +137,19 @@ public class MapStageTests
         PlayOut(player);
         player.Call("Battle_Result_MsgBox", "OnSureButton", null);
         player.Until(() => player.Show().Contains("Fern Path is unlocked!"));
-        Assert.Contains("MapUI_en/m_strLbName  Misty Woods", player.Show());
+        string show = player.Show();
+        Assert.Contains("MapUI_en/m_strLbName  Misty Woods", show);
+        Assert.Contains("Slider_MsgBox/m_pobjMessageBox/MessageBoxContent(Clone)/m_pobjLabelTitle  You got a card: Wolf Pup", show);
         Assert.Equal(1, Battle.Int(Stage(player, "4")["FinishedStage"]));
+
+        player.Until(() => player.Find("Slider_MsgBox").GetComponent<UnityEngine.Collider>().enabled);
+        player.Click("Slider_MsgBox");
+        Assert.True(player.Until(() => player.Show().Contains("White_Dialog/m_objContent  Bandit Chief falls. The way on is open.")));
+        player.Click("White_Dialog");
+        Account account = player.Server.Accounts.Values.First();
+        Assert.True(player.Until(() => account.State["awardClear"] != null));
+        Assert.Equal(50, Battle.Int(account.User["Energy"]));
+        Assert.Contains(account.State["cards"].AsArray(), card => (string)card["CardId"] == "16");
     }
 
     [Fact]

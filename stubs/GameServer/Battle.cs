@@ -444,20 +444,10 @@ public static class Battle
                 user["NextExp"] = next == null ? "MAX" : next["Exp"].ToString();
                 break;
             case "Card":
-                JsonArray cards = (account.State["cards"] ??= new JsonArray()).AsArray();
-                cards.Add(new JsonObject
-                {
-                    ["UserCardId"] = (cards.Select(c => Int(c["UserCardId"])).DefaultIfEmpty(0).Max() + 1).ToString(), ["CardId"] = part[1],
-                    ["Level"] = 0, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-                });
+                Cards.AddCard(account, part[1]);
                 break;
             case "Rune":
-                JsonArray runes = (account.State["runes"] ??= new JsonArray()).AsArray();
-                runes.Add(new JsonObject
-                {
-                    ["UserRuneId"] = (runes.Select(r => Int(r["UserRuneId"])).DefaultIfEmpty(0).Max() + 1).ToString(), ["RuneId"] = part[1],
-                    ["Level"] = 0, ["Exp"] = 0,
-                });
+                Cards.AddRune(account, part[1]);
                 break;
         }
     }
