@@ -27,9 +27,9 @@ public class FriendsTests
     static void OpenFriendList(Host.Player player)
     {
         player.Call("MainInterface", "OnClickSociety", null);
-        Shows(player, "SocietyMainInterface");
+        player.Shows("SocietyMainInterface");
         player.Call("SocietyMainInterface", "OnClickFriendButton", null);
-        Shows(player, F + "/m_objLabelFriendCnt  ");
+        player.Shows(F + "/m_objLabelFriendCnt  ");
     }
 
     static Account Other(Host.Player player, string name, string level = "10", string win = "0", string lose = "0", string rank = "0")
@@ -58,8 +58,6 @@ public class FriendsTests
     }
 
     static int Energy(Account a) => int.Parse(a.User["Energy"]?.ToString() ?? "0");
-
-    static bool Shows(Host.Player player, string text) => player.Until(() => player.Show().Contains(text), 5f);
 
     static JsonArray Ties(Account a) => (a.State["friends"] ??= new JsonArray()).AsArray();
 
@@ -95,11 +93,11 @@ public class FriendsTests
 
         int energy = Energy(me);
         player.Click(Row + "/Surplus");
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  GetEnergyOk"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  GetEnergyOk"));
         Assert.Equal(energy + 1, Energy(me));
         player.Click("Alpha_MsgBox");
         player.Click(Row + "/Send");
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  SentEnergyOk"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  SentEnergyOk"));
         Assert.Equal(1, (int)Tie(ann, me)["FEnergySurplus"]);
         player.Click("Alpha_MsgBox");
 
@@ -135,11 +133,11 @@ public class FriendsTests
         int energy = Energy(me);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  yijianlingqu"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  yijianlingqu"));
         Assert.Equal(energy + 2, Energy(me));
         player.Click("Alpha_MsgBox");
         player.Call(F, "OnClickSendButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  yijianzengsong"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  yijianzengsong"));
         Assert.Equal(1, (int)Tie(ann, me)["FEnergySurplus"]);
         Assert.Equal(1, (int)Tie(cid, me)["FEnergySurplus"]);
         Assert.True(Ties(me).All(t => (int)t["FEnergySurplus"] == 0 && (int)t["FEnergySend"] == 0));
@@ -153,7 +151,7 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Only month card holders can do this."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Only month card holders can do this."));
         player.Wait(0.5f);
         Assert.Equal(1, (int)Ties(me)[0]["FEnergySurplus"]);
     }
@@ -166,10 +164,10 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  meiyoutililingqu"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  meiyoutililingqu"));
         player.Click("Alpha_MsgBox");
         player.Call(F, "OnClickSendButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  tilizengsongwanbi"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  tilizengsongwanbi"));
     }
 
     [Fact]
@@ -181,7 +179,7 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickSearchButton", null);
-        Shows(player, SF + "/Panel/Grid/friendPanel_black_1");
+        player.Shows(SF + "/Panel/Grid/friendPanel_black_1");
         Assert.Contains(SF + "/Panel/Grid/friendPanel_black_0/m_objName  Ann", player.Show());
         player.Type(SF + "/m_bojSearchLabel", "ze");
         player.Call(SF, "OnSearchButton", null);
@@ -189,7 +187,7 @@ public class FriendsTests
         Assert.Contains(SF + "/Panel/Grid/friendPanel_black_0/m_objLevel  Lv 30", player.Show());
         player.Call(SF + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  havesendapplay"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  havesendapplay"));
         Assert.Equal(me.Uid, (string)zed.State["friendApplys"][0]);
         Assert.Equal("1", zed.User["FriendApplyNum"].ToString());
     }
@@ -200,17 +198,17 @@ public class FriendsTests
         using var player = AtMain(out Account me);
         OpenFriendList(player);
         player.Call(F, "OnClickSearchButton", null);
-        Shows(player, SF + "/m_objLabelFriendCnt  0/10");
+        player.Shows(SF + "/m_objLabelFriendCnt  0/10");
 
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Record_Friend"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Record_Friend"));
         player.Click("Alpha_MsgBox");
         player.Type(SF + "/m_bojSearchLabel", (string)me.User["NickName"]);
         player.Call(SF, "OnSearchButton", null);
-        Shows(player, SF + "/Panel/Grid/friendPanel_black_0");
+        player.Shows(SF + "/Panel/Grid/friendPanel_black_0");
         player.Call(SF + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  CannotAddSelf"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  CannotAddSelf"));
         Assert.Null(me.State["friendApplys"]);
     }
 
@@ -226,7 +224,7 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickNoticeButton", null);
-        Shows(player, Apply + "/Panel/Grid/friendPanel_black_1/m_objName  Dan");
+        player.Shows(Apply + "/Panel/Grid/friendPanel_black_1/m_objName  Dan");
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnAgree", null);
         Assert.True(player.Until(() => !player.Show().Contains("/m_objName  Cid")));
@@ -234,12 +232,12 @@ public class FriendsTests
         Assert.NotNull(Tie(cid, me));
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnDelete", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  curnobodysendapply"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  curnobodysendapply"));
         Assert.Null(Tie(dan, me));
         Assert.Empty(me.State["friendApplys"].AsArray());
 
         player.Click("Alpha_MsgBox");
-        Assert.True(Shows(player, F + "/Panel/Grid/00002/m_objName  Cid"));
+        Assert.True(player.Shows(F + "/Panel/Grid/00002/m_objName  Cid"));
         Assert.DoesNotContain(Apply, player.Show());
     }
 
@@ -253,10 +251,10 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickNoticeButton", null);
-        Shows(player, Apply + "/Panel/Grid/friendPanel_black_0");
+        player.Shows(Apply + "/Panel/Grid/friendPanel_black_0");
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnAgree", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  haoyouyiman"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  haoyouyiman"));
         Assert.Null(Tie(cid, me));
         Assert.Single(me.State["friendApplys"].AsArray());
     }
@@ -285,7 +283,7 @@ public class FriendsTests
         player.Call("FriendDetailInterface", "OnDeleteFriend", null);
         Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  deletefriendconfirm", player.Show());
         player.Click("Agree_Cancel_MsgBox/m_objAgree");
-        Assert.True(Shows(player, F + "/m_objLabelFriendCnt  1/10"));
+        Assert.True(player.Shows(F + "/m_objLabelFriendCnt  1/10"));
         Assert.DoesNotContain("FriendDetailInterface", player.Show());
         Assert.Contains(Row + "/m_objName  Bob", player.Show());
         Assert.Null(Tie(ann, me));
@@ -311,7 +309,7 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickInviteButton", null);
-        Shows(player, "InviteFriendInterface");
+        player.Shows("InviteFriendInterface");
         string show = player.Show();
         Assert.Contains("InviteFriendInterface/m_objInviteCodeLabel  " + me.User["InviteCode"], show);
         Assert.Contains("InviteFriendInterface/m_objInviteNumLabel  3", show);

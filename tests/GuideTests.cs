@@ -217,8 +217,6 @@ public class GuideTests
 
     static readonly JsonObject s_objGuidesDone = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["9"] = "9", ["10"] = "4" };
 
-    static bool Shows(Host.Player player, string text) => player.Until(() => player.Show().Contains(text));
-
     [Fact]
     public void TheRechargeGuideStartsAtTheRechargeButtonAndEndsAtTheUnpaidRecharge()
     {
@@ -227,18 +225,18 @@ public class GuideTests
             player.Key(UnityEngine.KeyCode.Escape);
         player.Call("MainInterface", "OnGUIRecharge", null);
         Assert.Equal("Your first gems come with a bonus. Let me show you.", Tap(player, 1)[0]);
-        Assert.True(Shows(player, "Dialog_ClickFirstRechargeBtn"));
+        Assert.True(player.Shows("Dialog_ClickFirstRechargeBtn"));
         player.Call("MainInterface", "OnClickSideBtn", null);
-        Assert.True(Shows(player, "ShowRecharge_benefit"));
+        Assert.True(player.Shows("ShowRecharge_benefit"));
         Assert.Contains("ShowRecharge(Clone)/m_pobjCardAward/m_labName  Dawn Seraph", player.Show());
         player.Click("ShowRecharge_benefit");
-        Assert.True(Shows(player, "ClickDetailCard_Dialog"));
+        Assert.True(player.Shows("ClickDetailCard_Dialog"));
         player.Call("MainInterface/m_pobjRechargePanel/ShowRecharge(Clone)/m_pobjCardAward", "OnClickCard", null);
-        Assert.True(Shows(player, "ClickDetailCard_Dialog2"));
+        Assert.True(player.Shows("ClickDetailCard_Dialog2"));
         player.Click("IxleniaCardDetails");
-        Assert.True(Shows(player, "Dialog_ClickRechargeBtn"));
+        Assert.True(player.Shows("Dialog_ClickRechargeBtn"));
         player.Call("MainInterface/m_pobjRechargePanel/ShowRecharge(Clone)", "OnRecharge", null);
-        Assert.True(Shows(player, "\nRecharge/m_CashNum  500"));
+        Assert.True(player.Shows("\nRecharge/m_CashNum  500"));
         Assert.False(GuideSystem.Instance.InAnyGuide);
         Assert.True(UserSettings.HaveDoRechargeGuide);
     }

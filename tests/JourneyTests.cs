@@ -64,13 +64,11 @@ public class JourneyTests
         player.Until(() => player.Show().Contains(J + "/m_labelCurPoint  "), 3f);
     }
 
-    static bool Shows(Host.Player player, string text, float seconds = 3f) => player.Until(() => player.Show().Contains(text), seconds);
-
     // Taps each reward box away as it slides in; the titles shown, in order.
     static List<string> Bonuses(Host.Player player)
     {
         var titles = new List<string>();
-        for (int i = 0; i < 60 && Shows(player, "\nSlider_MsgBox", 1f); i++)
+        for (int i = 0; i < 60 && player.Shows("\nSlider_MsgBox", 1f); i++)
         {
             string title = player.Show().Split('\n').First(l => l.StartsWith("Slider_MsgBox/") && l.Contains("m_pobjLabelTitle  ")).Split("  ")[1];
             if (titles.LastOrDefault() != title) titles.Add(title);
@@ -96,7 +94,7 @@ public class JourneyTests
         Assert.Contains(J + "/m_Thieveparent/Thieve_0/m_strIDThieveType  Goblin Warlord", show);
         Assert.Contains(J + "/m_Thieveparent/Thieve_0/m_labelAttack  100[-]/3000", show);
         Assert.Contains(J + "/m_Thieveparent/Thieve_0/m_labelDiscoverer  Player1001", show);
-        Assert.True(Shows(player, J + "/m_Thieveparent/Thieve_0/m_labelRunawayTime/m_labelTimeTxt  23:59:"));
+        Assert.True(player.Shows(J + "/m_Thieveparent/Thieve_0/m_labelRunawayTime/m_labelTimeTxt  23:59:"));
         Assert.Contains(J + "/m_labelCurRank  2", show);
         Assert.Contains(J + "/m_labelCurPoint  90", show);
         Assert.Contains(J + "/m_labelNextPoint  100", show);
@@ -123,7 +121,7 @@ public class JourneyTests
         Open(player);
         player.Click(J + "/m_Thieveparent/Thieve_1");
         player.Call(J, "OnClickDetail", null);
-        Assert.True(Shows(player, S + "/m_labelBossName  Frost Witch"));
+        Assert.True(player.Shows(S + "/m_labelBossName  Frost Witch"));
         string show = player.Show();
         Assert.Contains(S + "/m_labelAttack  [ff0000]0[-]/6000", show);
         Assert.Contains(S + "/m_strIDRunaway_2", show);
@@ -147,15 +145,15 @@ public class JourneyTests
         using var player = AtMain(out Account me);
         Open(player);
         player.Call(J, "OnClickDetail", null);
-        Shows(player, S + "/m_labelBossName  Goblin Warlord");
+        player.Shows(S + "/m_labelBossName  Goblin Warlord");
         player.Call(S, "OnFight", null);
-        Assert.True(Shows(player, "Battle_Result_MsgBox/m_labelPoints  10", 40f));
+        Assert.True(player.Shows("Battle_Result_MsgBox/m_labelPoints  10", 40f));
         Assert.Contains("Battle_Result_MsgBox/m_labelTimeTxt  00:10:00", player.Show());
 
         player.Call("Battle_Result_MsgBox", "OnSureButton", null);
         Assert.Equal(new[] { "Gems +10", "Tickets +1", "Journey point reward 1 reached", "You got Battle Priest fragments x2", "You got a card: Griffin Rider" },
             Bonuses(player));
-        Assert.True(Shows(player, J + "/m_Thieveparent/Thieve_0/m_btnGet"));
+        Assert.True(player.Shows(J + "/m_Thieveparent/Thieve_0/m_btnGet"));
         Assert.DoesNotContain(S, player.Show());
         Assert.Contains(J + "/m_labelCurPoint  100", player.Show());
         JsonNode goblin = me.State["journey"]["bosses"][0];
@@ -171,18 +169,18 @@ public class JourneyTests
         using var player = AtMain(out Account me, account => account.State["journey"]["cdUntil"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 450);
         Open(player);
         player.Call(J, "OnClickDetail", null);
-        Shows(player, S + "/m_labelCDTime/m_labelTimeTxt  00:07:");
+        player.Shows(S + "/m_labelCDTime/m_labelTimeTxt  00:07:");
         player.Call(S, "OnBuyTime", null);
         Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Buy one more challenge for 10 gems?", player.Show());
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
-        Assert.True(Shows(player, S + "/m_labelCDTime/m_labelTimeTxt  00:00:00"));
+        Assert.True(player.Shows(S + "/m_labelCDTime/m_labelTimeTxt  00:00:00"));
         Assert.Equal(490, Int(me.User["Cash"]));
         Assert.Equal(0, Int(me.State["journey"]["cdUntil"]));
 
         player.Call(S, "OnClickRules", null);
-        Assert.True(Shows(player, S + "/JourneyRule(Clone)/m_ItemGrid/000/m_strlabelHint  Merida"));
+        Assert.True(player.Shows(S + "/JourneyRule(Clone)/m_ItemGrid/000/m_strlabelHint  Merida"));
         player.Call(S + "/JourneyRule(Clone)/m_ItemGrid/000", "OnClickTex", null);
-        Assert.True(Shows(player, "IxleniaCardDetails/m_TipCardMsg/m_labelName  Merida"));
+        Assert.True(player.Shows("IxleniaCardDetails/m_TipCardMsg/m_labelName  Merida"));
 
         // Closing the rules reloads the boss.
         int loads = Served(player, "Journey.php/GetUserJourneyInfo");
@@ -200,7 +198,7 @@ public class JourneyTests
         });
         Open(player);
         player.Call(J, "OnClickDetail", null);
-        Shows(player, S + "/m_labelCDTime/m_labelTimeTxt  00:07:");
+        player.Shows(S + "/m_labelCDTime/m_labelTimeTxt  00:07:");
         player.Call(S, "OnBuyTime", null);
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
         player.Wait(0.5f);
@@ -231,7 +229,7 @@ public class JourneyTests
         Assert.Contains(J + "/m_Thieveparent/Thieve_1/m_btnGet", player.Show());
         Assert.DoesNotContain("Thieve_0/m_btnGet", player.Show());
         player.Call(J + "/m_Thieveparent/Thieve_1", "OnClickGet", null);
-        Assert.True(Shows(player, J + "/JourneykillPoint(Clone)/m_labelTotal  250"));
+        Assert.True(player.Shows(J + "/JourneykillPoint(Clone)/m_labelTotal  250"));
         string show = player.Show();
         Assert.Contains(J + "/JourneykillPoint(Clone)/m_labelTitle  Frost Witch", show);
         Assert.Contains(J + "/JourneykillPoint(Clone)/m_label0  100", show);
@@ -240,7 +238,7 @@ public class JourneyTests
 
         player.Call(J + "/JourneykillPoint(Clone)", "OnClickClose", null);
         Assert.Equal(new[] { "Journey point reward 1 reached", "Journey point reward 2 reached" }, Bonuses(player));
-        Assert.True(Shows(player, J + "/m_labelCurPoint  340"));
+        Assert.True(player.Shows(J + "/m_labelCurPoint  340"));
         Assert.Contains(J + "/m_labelNextPoint  600", player.Show());
         Assert.DoesNotContain("Thieve_1/m_btnGet", player.Show());
         Assert.Equal(340, Int(me.State["journey"]["points"]));
@@ -258,7 +256,7 @@ public class JourneyTests
         Open(player);
         player.Call(J, "OnClickPointAward", null);
         const string Grid = J + "/JourneyPointAward(Clone)/m_ItemGrid/";
-        Assert.True(Shows(player, Grid + "003"));
+        Assert.True(player.Shows(Grid + "003"));
         string show = player.Show();
         Assert.Contains(Grid + "000/m_strlabelName  5000 coins", show);
         Assert.Contains(Grid + "000/m_strlabelStatus  Received", show);
@@ -275,7 +273,7 @@ public class JourneyTests
         Open(player);
         player.Call(J, "OnClickRank", null);
         const string Grid = "JourneyRankInterface/Panel/Grid/";
-        Assert.True(Shows(player, Grid + "001/m_labelName  Player1001"));
+        Assert.True(player.Shows(Grid + "001/m_labelName  Player1001"));
         string show = player.Show();
         Assert.Contains(Grid + "000/m_labelName  Ann", show);
         Assert.Contains(Grid + "000/m_labelPoints  700", show);
@@ -284,7 +282,7 @@ public class JourneyTests
 
         player.Call("JourneyRankInterface", "OnClickMyRank", null);
         player.Call("JourneyRankInterface", "OnClickTop", null);
-        Assert.True(Shows(player, Grid + "001/m_labelPoints  90"));
+        Assert.True(player.Shows(Grid + "001/m_labelPoints  90"));
         Assert.Equal(2, Served(player, "Journey.php/GetRandList"));
         Assert.Equal(1, Served(player, "Journey.php/GetMyRandList"));
     }
@@ -295,10 +293,10 @@ public class JourneyTests
         using var player = AtMain(out _);
         Open(player);
         player.Call(J, "OnClickRank", null);
-        Shows(player, "JourneyRankInterface/Panel/Grid/000");
+        player.Shows("JourneyRankInterface/Panel/Grid/000");
         player.Call("JourneyRankInterface", "OnClickAwards", null);
         const string Grid = "JourneyRankAwardInterface/Panel/Grid/";
-        Assert.True(Shows(player, Grid + "003"));
+        Assert.True(player.Shows(Grid + "003"));
         string show = player.Show();
         Assert.Contains("JourneyRankAwardInterface/m_labelPoints  90", show);
         Assert.Contains(Grid + "000/m_labelRankNum  1", show);
@@ -307,7 +305,7 @@ public class JourneyTests
         Assert.Contains(Grid + "001/m_lblAwardCount  x 200", show);
 
         player.Call(Grid + "000", "OnClickTex", null);
-        Assert.True(Shows(player, "IxleniaCardDetails/m_TipCardMsg/m_labelName  Celestial Archon"));
+        Assert.True(player.Shows("IxleniaCardDetails/m_TipCardMsg/m_labelName  Celestial Archon"));
     }
 
     [Fact]
@@ -317,7 +315,7 @@ public class JourneyTests
         Open(player);
         player.Call(J, "OnClickFriendContribution", null);
         const string Row = "FriendContribution/Panel/Grid/00000";
-        Assert.True(Shows(player, Row + "/m_labelName  Ann"));
+        Assert.True(player.Shows(Row + "/m_labelName  Ann"));
         string show = player.Show();
         Assert.Contains("FriendContribution/m_objLabelFriendCnt  1", show);
         Assert.Contains(Row + "/m_labelCurPoint  70", show);
@@ -325,7 +323,7 @@ public class JourneyTests
 
         player.Call(Row, "OnClickPoint", null);
         Assert.Equal(new[] { "Journey points +70", "Journey point reward 1 reached" }, Bonuses(player));
-        Assert.True(Shows(player, Row + "/m_labelCurPoint  0"));
+        Assert.True(player.Shows(Row + "/m_labelCurPoint  0"));
         Assert.Equal(160, Int(me.State["journey"]["points"]));
     }
 }

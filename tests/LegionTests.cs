@@ -32,7 +32,7 @@ public class LegionTests
         });
         me = first;
         OpenLegionTab(player);
-        Assert.True(Shows(player, legion == null ? Row + "0/m_objLegionName  " : M + "/m_objLegionName  "));
+        Assert.True(player.Shows(legion == null ? Row + "0/m_objLegionName  " : M + "/m_objLegionName  "));
         return player;
     }
 
@@ -42,8 +42,6 @@ public class LegionTests
         player.Until(() => player.Show().Contains("SocietyMainInterface/m_btnLegion"), 2f);
         player.Call("SocietyMainInterface", "OnClickLegionButton", null);
     }
-
-    static bool Shows(Host.Player player, string text) => player.Until(() => player.Show().Contains(text), 3f);
 
     static int Calls(Host.Player player, string call) => player.Server.Calls.Count(c => c == call);
 
@@ -76,7 +74,7 @@ public class LegionTests
         Assert.Contains(Row + "9/m_objLegionName  Ember Circle", player.Show());
 
         player.Call(L, "OnClickRight", null);
-        Assert.True(Shows(player, L + "/m_objPageLabel  2/2"));
+        Assert.True(player.Shows(L + "/m_objPageLabel  2/2"));
         Assert.Contains(Row + "0/m_objLegionName  Sea Serpents", player.Show());
         Assert.Contains(Row + "2/m_objCapitalName", player.Show());
         // The search bar (shown) goes first, then the tab.
@@ -84,12 +82,12 @@ public class LegionTests
         player.Call(L, "OnClickBack", null);
         Assert.DoesNotContain("LegionTab", player.Show());
         OpenLegionTab(player);
-        Assert.True(Shows(player, L + "/m_objPageLabel  2/2"));
+        Assert.True(player.Shows(L + "/m_objPageLabel  2/2"));
 
         player.Call(L, "OnClickShowSearchUI", null);
         player.Type(L + "/m_objInputLabel", "Fou");
         player.Call(L, "OnClickSearch", null);
-        Assert.True(Shows(player, Row + "1/m_objLegionName  Fountain Guard"));
+        Assert.True(player.Shows(Row + "1/m_objLegionName  Fountain Guard"));
         Assert.Contains(Row + "0/m_objLegionName  Fourth Dawn", player.Show());
         Assert.DoesNotContain(Row + "2", player.Show());
     }
@@ -113,7 +111,7 @@ public class LegionTests
         player.Click(Row + "1");
         player.Call(L, "OnClickApply", null);
 
-        Assert.True(Shows(player, Box + "Your application has been sent."));
+        Assert.True(player.Shows(Box + "Your application has been sent."));
         Assert.Equal(1, Calls(player, "legion.php/Apply"));
     }
 
@@ -139,7 +137,7 @@ public class LegionTests
         player.Type(L + "/m_objCreatelegionPrefab(Clone)/m_InputLegionName", "Ironmen");
         player.Call(L + "/m_objCreatelegionPrefab(Clone)", "OnClickCreate", null);
 
-        Assert.True(Shows(player, M + "/m_objLegionName  Ironmen"));
+        Assert.True(player.Shows(M + "/m_objLegionName  Ironmen"));
         Assert.Contains(M + "/m_objDuty  Leader", player.Show());
         Assert.Contains(M + "/m_objMembers  1/15", player.Show());
         Assert.Equal("1", Mine(me, "Duty"));
@@ -167,19 +165,19 @@ public class LegionTests
         Assert.Contains(M + "/m_objLegionCapitalName  Ira", player.Show());
 
         player.Call(M, "OnClickRevalue", null);
-        Assert.True(Shows(player, Box + "Your duty has risen."));
+        Assert.True(player.Shows(Box + "Your duty has risen."));
         Assert.Contains(M + "/m_objDuty  Deputy Leader", player.Show());
         Assert.Equal("2", Mine(me, "Duty"));
         player.Click("Alpha_MsgBox");
         player.Call(M, "OnClickResign", null);
         Agree(player);
-        Assert.True(Shows(player, Box + "You have resigned from your duty."));
+        Assert.True(player.Shows(Box + "You have resigned from your duty."));
         Assert.Contains(M + "/m_objDuty  Centurion", player.Show());
         player.Click("Alpha_MsgBox");
         player.Call(M, "OnClickExitLegion", null);
         Agree(player);
 
-        Assert.True(Shows(player, Box + "You have left the legion."));
+        Assert.True(player.Shows(Box + "You have left the legion."));
         Assert.Contains(Row + "0/m_objLegionName  Fourth Dawn", player.Show());
         Assert.Equal("0", Mine(me, "LegionId"));
     }
@@ -206,18 +204,18 @@ public class LegionTests
         player.Call(M, "OnClickChangeSlogan", null);
         player.Type(S + "/m_objSlogan", "Onward");
         player.Call(S, "OnClickSure", null);
-        Assert.True(Shows(player, Box + "The legion's slogan has changed."));
+        Assert.True(player.Shows(Box + "The legion's slogan has changed."));
         player.Click("Alpha_MsgBox");
         player.Call(M, "OnClickChangeBadge", null);
         player.Click(B + "/m_objGrids/badge0005");
         player.Call(B, "OnClickSave", null);
-        Assert.True(Shows(player, Box + "The legion's emblem has changed."));
+        Assert.True(player.Shows(Box + "The legion's emblem has changed."));
         player.Click("Alpha_MsgBox");
         player.Call(B, "OnClickBack", null);
         player.Call(M, "OnClickUpgradeBadge", null);
         Assert.Contains(U + "/m_objLine2  Costs 100 gems; needs 15 members, 5000 legion contribution and 1000 honor.", player.Show());
         player.Call(U, "OnClickUpgrade", null);
-        Assert.True(Shows(player, Box + "The legion's emblem has been upgraded."));
+        Assert.True(player.Shows(Box + "The legion's emblem has been upgraded."));
         Assert.Contains(U + "/m_objLine1  Emblem level 2 to the next level", player.Show());
         player.Click("Alpha_MsgBox");
         player.Call(U, "OnClickBack", null);
@@ -252,16 +250,16 @@ public class LegionTests
         eve.State["legion"] = new JsonObject { ["LegionId"] = "13", ["Duty"] = 3, ["Contribute"] = 2000 };
         using var eveChat = new ChatClient(player, eve.Uid, "Eve");
         player.Call("LegionTab", "OnMember", null);
-        Assert.True(Shows(player, Member + "2/m_objName  Eve"));
+        Assert.True(player.Shows(Member + "2/m_objName  Eve"));
 
         player.Click(Member + "2");
         player.Call(Members, "OnClickAddFriend", null);
-        Assert.True(Shows(player, Box + "havesendapplay"));
+        Assert.True(player.Shows(Box + "havesendapplay"));
         Assert.Contains(me.Uid, eve.State["friendApplys"].AsArray().Select(uid => (string)uid));
         player.Click("Alpha_MsgBox");
         player.Call(Members, "OnClickReject", null);
         Agree(player);
-        Assert.True(Shows(player, Box + "The member has been put out of the legion."));
+        Assert.True(player.Shows(Box + "The member has been put out of the legion."));
         Assert.Equal("0", Mine(eve, "LegionId"));
         Assert.True(player.Until(() => eveChat.Got("outlegion").Count == 1, 3f));
         player.Click("Alpha_MsgBox");
@@ -269,8 +267,8 @@ public class LegionTests
         player.Call(Members, "OnClickChangeCapital", null);
         Agree(player);
 
-        Assert.True(Shows(player, Box + "The legion has a new leader."));
-        Assert.True(Shows(player, Member + "0/m_objName  Oto"));
+        Assert.True(player.Shows(Box + "The legion has a new leader."));
+        Assert.True(player.Shows(Member + "0/m_objName  Oto"));
         Assert.Equal("2", Mine(me, "Duty"));
     }
 
@@ -279,7 +277,7 @@ public class LegionTests
     {
         using var player = AtLegion(out _, legion: "13", duty: 1);
         player.Call("LegionTab", "OnMember", null);
-        Shows(player, Member + "0/m_objName");
+        player.Shows(Member + "0/m_objName");
 
         player.Call(Members, "OnClickAddFriend", null);
 
@@ -293,7 +291,7 @@ public class LegionTests
         using var player = AtLegion(out _, legion: "13", duty: 1);
         using var calChat = new ChatClient(player, "2151", "Cal");
         player.Call("LegionTab", "OnApply", null);
-        Assert.True(Shows(player, Apply + "0/m_objName  Cal"));
+        Assert.True(player.Shows(Apply + "0/m_objName  Cal"));
         Assert.Contains(Apply + "1/m_objName  Dot", player.Show());
 
         player.Click(Apply + "0");
@@ -312,7 +310,7 @@ public class LegionTests
     {
         using var player = AtLegion(out _, legion: "13", duty: 1);
         player.Call("LegionTab", "OnApply", null);
-        Shows(player, Apply + "0/m_objName");
+        player.Shows(Apply + "0/m_objName");
 
         player.Call(Applys, "OnClickAgree", null);
 
@@ -326,13 +324,13 @@ public class LegionTests
         using var player = AtLegion(out Account me, legion: "7", duty: 3);
         const string Coins = T + "/m_objDonateResourceWindowPrefab(Clone)";
         player.Call("LegionTab", "OnTech", null);
-        Assert.True(Shows(player, T + "/m_objSelectTechHints  The legion's warehouse: coins given to the legion."));
+        Assert.True(player.Shows(T + "/m_objSelectTechHints  The legion's warehouse: coins given to the legion."));
 
         player.Call(T, "OnClickDonate", null);
         player.Call(Coins, "OnClickAdd", null);
         player.Call(Coins, "OnClickAdd", null);
         player.Call(Coins, "OnSureButton", null);
-        Assert.True(Shows(player, Box + "Your coins are in the legion's warehouse."));
+        Assert.True(player.Shows(Box + "Your coins are in the legion's warehouse."));
         Assert.Contains(T + "/m_objLegionResource  8000", player.Show());
         Assert.Equal("3000", me.User["Coins"].ToString());
         player.Click("Alpha_MsgBox");
@@ -342,8 +340,8 @@ public class LegionTests
         player.Call(T + "/m_objDateTypeWindowPrefabe(Clone)", "OnClickType2", null);
         Agree(player);
 
-        Assert.True(Shows(player, Box + "Thank you for your donation!"));
-        Assert.True(Shows(player, T + "/m_objSelectTechPro  20/100"));
+        Assert.True(player.Shows(Box + "Thank you for your donation!"));
+        Assert.True(player.Shows(T + "/m_objSelectTechPro  20/100"));
         Assert.Equal("480", me.User["Cash"].ToString());
         Assert.Equal("20", Mine(me, "Honor"));
         Assert.Equal("20", Mine(me, "Contribute"));
@@ -355,7 +353,7 @@ public class LegionTests
         using var player = AtLegion(out _, legion: "7", duty: 3);
         const string Coins = T + "/m_objDonateResourceWindowPrefab(Clone)";
         player.Call("LegionTab", "OnTech", null);
-        Shows(player, T + "/m_objSelectTechHints  ");
+        player.Shows(T + "/m_objSelectTechHints  ");
         player.Call(T, "OnClickDonate", null);
         for (int i = 0; i < 6; i++) player.Call(Coins, "OnClickAdd", null);
 
@@ -370,21 +368,21 @@ public class LegionTests
     {
         using var player = AtLegion(out Account me, legion: "7", duty: 3, honor: 100);
         player.Call("LegionTab", "OnTech", null);
-        Shows(player, T + "/m_objSelectTechHints  ");
+        player.Shows(T + "/m_objSelectTechHints  ");
         player.Call(T, "OnClickLegionShop", null);
-        Assert.True(Shows(player, Shop + "/m_objGrids/000000/m_labName  Militia Recruit"));
+        Assert.True(player.Shows(Shop + "/m_objGrids/000000/m_labName  Militia Recruit"));
         Assert.Contains(Shop + "/m_objHonour  100", player.Show());
 
         player.Call(Shop + "/m_objGrids/000000", "OnClickExChange", null);
         Agree(player, "Agree_Cancel_Buy_MsgBox");
-        Assert.True(Shows(player, Shop + "/m_objHonour  90"));
+        Assert.True(player.Shows(Shop + "/m_objHonour  90"));
         Assert.DoesNotContain(Shop + "/m_objCountDown  00:00:00", player.Show());
         Assert.Contains("1", me.State["cards"].AsArray().Select(card => (string)card["CardId"]));
         player.Call(Shop, "OnClickCountDown", null);
         Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Clear the cooldown for 2 gems?", player.Show());
         Agree(player, "Agree_Cancel_Buy_MsgBox");
 
-        Assert.True(Shows(player, Shop + "/m_objCountDown  00:00:00"));
+        Assert.True(player.Shows(Shop + "/m_objCountDown  00:00:00"));
         Assert.Equal("498", me.User["Cash"].ToString());
     }
 
@@ -393,9 +391,9 @@ public class LegionTests
     {
         using var player = AtLegion(out _, legion: "7", duty: 3);
         player.Call("LegionTab", "OnTech", null);
-        Shows(player, T + "/m_objSelectTechHints  ");
+        player.Shows(T + "/m_objSelectTechHints  ");
         player.Call(T, "OnClickLegionShop", null);
-        Shows(player, Shop + "/m_objCountDown  00:00:00");
+        player.Shows(Shop + "/m_objCountDown  00:00:00");
 
         player.Call(Shop, "OnClickCountDown", null);
 
@@ -410,19 +408,19 @@ public class LegionTests
         using Http leader = LogIn(player, "leader", out Account head);
         head.State["legion"] = new JsonObject { ["LegionId"] = "13", ["Duty"] = 1 };
         player.Call(L, "OnClickRight", null);
-        Shows(player, Row + "2/m_objLegionName  Open Hall");
+        player.Shows(Row + "2/m_objLegionName  Open Hall");
         player.Click(Row + "2");
         player.Call(L, "OnClickApply", null);
-        Shows(player, Box + "Your application has been sent.");
+        player.Shows(Box + "Your application has been sent.");
         player.Click("Alpha_MsgBox");
 
         Post(leader, player, "legion.php?do=Handle", "ApplyUid", me.Uid, "Type", "1");
-        Assert.True(Shows(player, Box + "You have joined the legion Open Hall."));
-        Assert.True(Shows(player, M + "/m_objLegionName  Open Hall"));
+        Assert.True(player.Shows(Box + "You have joined the legion Open Hall."));
+        Assert.True(player.Shows(M + "/m_objLegionName  Open Hall"));
         player.Click("Alpha_MsgBox");
         Post(leader, player, "legion.php?do=Out", "OutUid", me.Uid);
 
-        Assert.True(Shows(player, Box + "You are no longer in a legion."));
+        Assert.True(player.Shows(Box + "You are no longer in a legion."));
         Assert.Contains(Row + "0/m_objLegionName", player.Show());
         Assert.DoesNotContain(M + "/m_objLegionName", player.Show());
         Assert.Equal("0", Mine(me, "LegionId"));

@@ -17,6 +17,10 @@ static class NewGame
         return true;
     }
 
+    // Runs frames until the shown UI holds the text (or the time is up); returns whether it does.
+    public static bool Shows(this Host.Player player, string text, float seconds = 5f) =>
+        player.Until(() => player.Show().Contains(text), seconds);
+
     // A new device logs in by quick login; the new player, asked for a name, takes the one offered.
     public static Host.Player AtUpdate()
     {
