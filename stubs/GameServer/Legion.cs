@@ -1,5 +1,5 @@
 // Stand-in game server, legion: legion.php's calls (GetSetting is in GameData.cs). The legions are world.json's
-// "legions", copied for this server, and those players make. Each holds its players from world.json ("Members": rows of
+// "legions", kept in this server's world, and those players make. Each holds its players from world.json ("Members": rows of
 // GetMember), its applications ("Applys": world.json's rows, or {Uid} of an account) and its techs ("Techs", made at
 // the first need). Per account: State["legion"] {LegionId ("0" none), Duty (1 leader … 5), Honor, Contribute, JoinTime,
 // BuyUntil (the shop's cooldown, unix seconds)}; a test seeds it. Legion 13 of world.json has no leader: a test's
@@ -14,7 +14,7 @@ static class Legion
 {
     public static void Register(GameServer server)
     {
-        JsonArray legions = server.World["legions"].DeepClone().AsArray();
+        JsonArray legions = server.World["legions"].AsArray();
         JsonObject setting = server.World["legionSetting"].AsObject();
         int Setting(string key) => N(setting[key]);
 

@@ -504,6 +504,7 @@ public class BattleRoomInterface : MonoBehaviour
         }
         else if (m_JsBattleDatas[i][m_n32Counts[i]]["Opp"].ToString() == "5")//重新入阵
         {
+            JsonData jsStep = m_JsBattleDatas[i][m_n32Counts[i]];
             int count = 0;
             if (m_JsBattleDatas[i][m_n32Counts[i]]["atk"][0].ToString() != "0" &&
                 m_JsBattleDatas[i][m_n32Counts[i]]["def"][0].ToString() != "0")
@@ -529,9 +530,9 @@ public class BattleRoomInterface : MonoBehaviour
                 }
             }
 
-            if (m_JsBattleDatas[i][m_n32Counts[i]]["def"][0].ToString() != "0")
+            if (jsStep["def"][0].ToString() != "0")
             {
-                int index = FindOtherAttack(m_JsBattleDatas[i][m_n32Counts[i]]["def"][0].ToString());
+                int index = FindOtherAttack(jsStep["def"][0].ToString());
                 HideAttack(m_ListOther[index]["Uid"].ToString());
                 m_objAttacks[i].Up(null, m_ListOther[index]);
                 count--;
