@@ -138,7 +138,7 @@ public class MazeShow : MonoBehaviour
 		m_pobjLabelMob.text = MobCount + "/" + MobMax;
 		m_pobjMaze.Init(this, ret.Data, m_bUpStairs);
 		DebugLog.Log(ret.Data.ToJson());
-		Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.EnterMazeEntrance, m_mapUI.m_pobjWrapper);
+		Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.EnterMazeEntrance, m_mapUI != null ? m_mapUI.m_pobjWrapper : null);
 	}
 
 	public void DownStairs()
