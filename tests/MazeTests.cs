@@ -298,6 +298,105 @@ public class MazeTests
         Assert.Contains("MazeUI_en/m_pobjName  Twisted Grove", player.Show());
     }
 
+    [Fact]
+    public void TheMysticHubShowsTheMazesItsOwnAndItsTimeAndMarksTheMazeGuidesDone()
+    {
+        using var player = AtHub(AllCleared);
+        string show = player.Show();
+        string[] names = { "Twisted Grove", "Goblin Tunnels", "Ice Caverns", "Cinder Labyrinth", "Drowned Ruins", "Cloud Maze", "Endless Halls" };
+        for (int i = 0; i < names.Length; i++)
+            Assert.Contains("MysticMazeUI/m_Mazes" + i + "/mazeItem(Clone)/m_strlabelName  " + names[i], show);
+        Assert.Contains("MysticMazeUI/m_MyMaze/myMazeItem(Clone)", show);
+        Assert.Contains("MysticMazeUI/m_labelT  02:00:", show);
+        Assert.True(player.Until(() => (string)Mine(player).User["FreshStep"]["8"] == "3"));
+        Assert.Equal("7", (string)Mine(player).User["FreshStep"]["7"]);
+    }
+
+    [Fact]
+    public void ASubMazeOpensThatMapsMazeAndTheHubAsksAgainOnReturn()
+    {
+        using var player = AtHub();
+        player.Call("MysticMazeUI/m_Mazes1/mazeItem(Clone)", "OnClickMaze", null);
+        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  1/3")));
+        Assert.Contains("MazeShow/m_pobjName  Goblin Tunnels", player.Show());
+        Assert.NotNull(Mine(player).State["maze"]["3"]["1"]);
+        player.Call("MazeShow", "Backward", null);
+        Assert.True(player.Until(() => player.Server.Calls.Count(c => c == "maze.php/ShowMysticMaze") == 2));
+        Assert.Contains("MysticMazeUI/m_Mazes1/mazeItem(Clone)/m_strlabelName  Goblin Tunnels", player.Show());
+    }
+
+    [Fact]
+    public void AClearedSubMazeDoesNotOpen()
+    {
+        using var player = AtHub(account => Floors(account, "2", Stairs(true), Stairs(true), Stairs(true)));
+        player.Call("MysticMazeUI/m_Mazes0/mazeItem(Clone)", "OnClickMaze", null);
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  You have already cleared this maze.", player.Show());
+        Assert.DoesNotContain("maze.php/Info", player.Server.Calls);
+    }
+
+    [Fact]
+    public void TheOpenMysticMazeIsFoughtOnItsOwnFloorsToItsClear()
+    {
+        using var player = AtHub(account =>
+        {
+            AllCleared(account);
+            Floors(account, "100", Stairs(true), Stairs(true), Stairs(false));
+        });
+        player.Call("MysticMazeUI/m_MyMaze/myMazeItem(Clone)", "OnClickMaze", null);
+        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  3/3")));
+        Assert.Contains("MazeShow/m_pobjName  Mystic Maze", player.Show());
+        player.Click(Brick(2));
+        PlayOut(player);
+        Assert.Equal(2, Awards(player, 2).Count);
+        Assert.True(player.Until(() => player.Show().Contains("OK_MsgBox/m_pobjLabel  You have cleared the Mystic Maze!")));
+        Assert.True((bool)Mine(player).State["maze"]["100"]["3"]["IsFinish"]);
+    }
+
+    [Fact]
+    public void TheClosedMysticMazeDoesNotOpen()
+    {
+        using var player = AtHub();
+        player.Call("MysticMazeUI/m_MyMaze/myMazeItem(Clone)", "OnClickMaze", null);
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  Clear all seven mazes to open the Mystic Maze.", player.Show());
+        Assert.DoesNotContain("maze.php/MysticMazeInfo", player.Server.Calls);
+    }
+
+    [Fact]
+    public void BuyingTimeKeepsTheMysticMazeOpenLongerForGems()
+    {
+        using var player = AtHub(AllCleared);
+        player.Call("MysticMazeUI", "OnClickAdd", null);
+        Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Keep the Mystic Maze open 30 more minutes for 50 gems?", player.Show());
+        player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
+        Assert.True(player.Until(() => player.Show().Contains("MysticMazeUI/m_labelT  02:30:")));
+        Assert.True(player.Until(() => player.Show().Contains("MainInterface/m_pobjGemLabel  450")));
+        Assert.Equal(450, Battle.Int(Mine(player).User["Cash"]));
+        Assert.Equal(2, Battle.Int(Mine(player).State["mystic"]["restTime"]));
+    }
+
+    [Fact]
+    public void NoTimeIsSoldOnceTheBuysAreUsedUp()
+    {
+        using var player = AtHub(account =>
+        {
+            AllCleared(account);
+            account.State["mystic"]["restTime"] = 0;
+        });
+        player.Call("MysticMazeUI", "OnClickAdd", null);
+        Assert.Contains("Alpha_MsgBox/m_pobjInfo  You cannot buy any more time today.", player.Show());
+        Assert.DoesNotContain("maze.php/BuyTime", player.Server.Calls);
+    }
+
+    [Fact]
+    public void TheHelpOpensOverTheHubAndATapClosesIt()
+    {
+        using var player = AtHub();
+        player.Call("MysticMazeUI", "OnBtnHelp", null);
+        Assert.Contains("MysticMazeUI/m_pobjHelpUI(Clone)", player.Show());
+        player.Click("MysticMazeUI/m_pobjHelpUI(Clone)");
+        Assert.DoesNotContain("MysticMazeUI/m_pobjHelpUI(Clone)", player.Show());
+    }
+
     // Taps the guide's next dialogues as each shows; returns what each said.
     static List<string> Tap(Host.Player player, int count)
     {
