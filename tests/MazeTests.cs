@@ -89,17 +89,17 @@ public class MazeTests
     {
         var player = AtMazeStage(seed);
         player.Call("MazeUI_en", "OnClickEnter", null);
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  1/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  1/3"));
         return player;
     }
 
     // A fight begun plays out at double speed: the auto button ends the manual rounds; the result box is agreed to.
     static string PlayOut(Host.Player player)
     {
-        Assert.True(player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelNickName  ")));
+        Assert.True(player.Shows("BattleGround/m_pobjDefender/m_pobjLabelNickName  "));
         player.Click("BattleGround/m_pobjAccelerateButton");
         player.Click("BattleGround/m_pobjAutoButton");
-        Assert.True(player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 40f));
+        Assert.True(player.Shows("Battle_Result_MsgBox", 40f));
         string result = player.Show();
         player.Call("Battle_Result_MsgBox", "OnSureButton", null);
         return result;
@@ -132,7 +132,7 @@ public class MazeTests
             MapTwoFinished(account);
             seed?.Invoke(account);
         });
-        if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
+        if (player.Shows("ActivityInterface"))
             player.Key(UnityEngine.KeyCode.Escape);
         return player;
     }
@@ -141,7 +141,7 @@ public class MazeTests
     {
         var player = AtLobby(seed);
         player.Click("MainInterface/m_objActivityList/mistery_button");
-        Assert.True(player.Until(() => player.Show().Contains("MysticMazeUI/m_MyMaze/myMazeItem(Clone)")));
+        Assert.True(player.Shows("MysticMazeUI/m_MyMaze/myMazeItem(Clone)"));
         return player;
     }
 
@@ -151,7 +151,7 @@ public class MazeTests
         using var player = AtMazeStage();
         Assert.Contains("MazeUI_en/m_pobjName  Twisted Grove", player.Show());
         player.Call("MazeUI_en", "OnClickEnter", null);
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  1/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  1/3"));
         string show = player.Show();
         Assert.Contains("MazeShow/m_pobjName  Twisted Grove", show);
         Assert.Contains("MazeShow/m_pobjLabelTreasure  0/2", show);
@@ -227,7 +227,7 @@ public class MazeTests
             Floors(account, "2", Floor(false, new int[0], (1, 4), (2, 2), (27, 5)));
         });
         player.Click(Brick(2));
-        Assert.True(player.Until(() => player.Show().Contains("ShowStaminaEmpty_Dialog")));
+        Assert.True(player.Shows("ShowStaminaEmpty_Dialog"));
         Assert.DoesNotContain("maze.php/Battle", player.Server.Calls);
         player.Click("ShowStaminaEmpty_Dialog");
         Assert.Contains("ClickAddStimateBtn_Dialog", player.Show());
@@ -251,9 +251,9 @@ public class MazeTests
         player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         Assert.Equal(new[] { "What is this place?", "A maze. Its floors hide chests and monsters." }, Tap(player, 2));
-        Assert.True(player.Until(() => player.Show().Contains("ClickMazeButton_Dialog")));
+        Assert.True(player.Shows("ClickMazeButton_Dialog"));
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
-        Assert.True(player.Until(() => player.Show().Contains("ClickMazeEntrance_Dialog")));
+        Assert.True(player.Shows("ClickMazeEntrance_Dialog"));
         player.Call("MazeUI_en", "OnClickEnter", null);
         Assert.Equal(new[] { "It's dark in here...", "Explore every room. The maze resets each day." }, Tap(player, 2));
         Assert.Equal("7", (string)Mine(player).User["FreshStep"]["7"]);
@@ -274,24 +274,24 @@ public class MazeTests
     {
         using var player = InMaze(account => Floors(account, "2", Stairs(true), Stairs(true), Stairs(false)));
         player.Click(Brick(2));
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  2/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  2/3"));
         Assert.True(At(player, 1));
         player.Click(Brick(9));
         Assert.True(player.Until(() => At(player, 9)));
         player.Click(Brick(1));
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  1/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  1/3"));
         Assert.True(At(player, 2));
         player.Click(Brick(3));
         Assert.True(player.Until(() => At(player, 3)));
         player.Click(Brick(2));
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  2/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  2/3"));
         player.Click(Brick(2));
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  3/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  3/3"));
 
         player.Click(Brick(2));
         Assert.Contains("Battle_Result_MsgBox/m_pobjLabelCoins  120", PlayOut(player));
         Assert.Equal(new[] { "Maze cleared! Coins +1000", "Maze cleared! You got a card: Moon Huntress" }, Awards(player, 2));
-        Assert.True(player.Until(() => player.Show().Contains("OK_MsgBox/m_pobjLabel  You have cleared every floor of this maze!")));
+        Assert.True(player.Shows("OK_MsgBox/m_pobjLabel  You have cleared every floor of this maze!"));
         Assert.True((bool)Mine(player).State["maze"]["2"]["3"]["IsFinish"]);
         player.Click("OK_MsgBox/m_objAgree");
         Assert.True(player.Until(() => !player.Show().Contains("MazeShow")));
@@ -317,7 +317,7 @@ public class MazeTests
     {
         using var player = AtHub();
         player.Call("MysticMazeUI/m_Mazes1/mazeItem(Clone)", "OnClickMaze", null);
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  1/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  1/3"));
         Assert.Contains("MazeShow/m_pobjName  Goblin Tunnels", player.Show());
         Assert.NotNull(Mine(player).State["maze"]["3"]["1"]);
         player.Call("MazeShow", "Backward", null);
@@ -343,12 +343,12 @@ public class MazeTests
             Floors(account, "100", Stairs(true), Stairs(true), Stairs(false));
         });
         player.Call("MysticMazeUI/m_MyMaze/myMazeItem(Clone)", "OnClickMaze", null);
-        Assert.True(player.Until(() => player.Show().Contains("MazeShow/m_pobjLabelFloor  3/3")));
+        Assert.True(player.Shows("MazeShow/m_pobjLabelFloor  3/3"));
         Assert.Contains("MazeShow/m_pobjName  Mystic Maze", player.Show());
         player.Click(Brick(2));
         PlayOut(player);
         Assert.Equal(2, Awards(player, 2).Count);
-        Assert.True(player.Until(() => player.Show().Contains("OK_MsgBox/m_pobjLabel  You have cleared the Mystic Maze!")));
+        Assert.True(player.Shows("OK_MsgBox/m_pobjLabel  You have cleared the Mystic Maze!"));
         Assert.True((bool)Mine(player).State["maze"]["100"]["3"]["IsFinish"]);
     }
 
@@ -368,8 +368,8 @@ public class MazeTests
         player.Call("MysticMazeUI", "OnClickAdd", null);
         Assert.Contains("Agree_Cancel_Buy_MsgBox/m_pobjLabel  Keep the Mystic Maze open 30 more minutes for 50 gems?", player.Show());
         player.Call("Agree_Cancel_Buy_MsgBox", "OnAgreeButton", null);
-        Assert.True(player.Until(() => player.Show().Contains("MysticMazeUI/m_labelT  02:30:")));
-        Assert.True(player.Until(() => player.Show().Contains("MainInterface/m_pobjGemLabel  450")));
+        Assert.True(player.Shows("MysticMazeUI/m_labelT  02:30:"));
+        Assert.True(player.Shows("MainInterface/m_pobjGemLabel  450"));
         Assert.Equal(450, Battle.Int(Mine(player).User["Cash"]));
         Assert.Equal(2, Battle.Int(Mine(player).State["mystic"]["restTime"]));
     }
@@ -403,7 +403,7 @@ public class MazeTests
         var said = new List<string>();
         for (int i = 0; i < count; i++)
         {
-            Assert.True(player.Until(() => player.Show().Contains("White_Dialog/m_objContent  ")), "dialogue " + (i + 1));
+            Assert.True(player.Shows("White_Dialog/m_objContent  "), "dialogue " + (i + 1));
             said.Add(player.Show().Split('\n').First(l => l.StartsWith("White_Dialog/m_objContent  ")).Substring(27));
             player.Click("White_Dialog");
         }
