@@ -366,11 +366,11 @@ public class DungeonBattle : MonoBehaviour
                         UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, (GameObject layer) =>
                         {
                             SoftBlogMsgBox msgbox = layer.GetComponent<SoftBlogMsgBox>();
-                            msgbox.Init("Push_weibo2", paramList);
                             msgbox.SetCallback((int ret) =>
                             {
                                 Result(bWin);
                             });
+                            msgbox.Init("Push_weibo2", paramList);
                         });
                     }
                 }
