@@ -265,9 +265,7 @@ static class Dungeon
         // Today's climbers: the highest floor first, the earlier at a floor first.
         server.Handle("dungeon.php/GetRankUsers", req =>
         {
-            var climbs = server.Accounts.Values.Where(a => a.State["dungeon"] != null).Select(a => (a, Mine(a)))
-                .Where(c => Battle.Int(c.Item2["CurrentLayer"]) > 0)
-                .Select(c => (c.a, Battle.Int(c.Item2["CurrentLayer"]), (string)c.Item2["FinishedTime"]));
+            var climbs = server.Accounts.Values.Where(a => a.State["dungeon"] != null).Select(a => (a, Mine(a)));
             return GameServer.Ok(new JsonObject { ["Ranks"] = Ranks(climbs, Battle.Int(req.Field("StartRank")), Battle.Int(req.Field("Amount"))) });
         });
 
@@ -275,20 +273,21 @@ static class Dungeon
         server.Handle("dungeon.php/GetOldRank", req =>
         {
             string yesterday = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
-            var climbs = server.Accounts.Values.Where(a => a.State["dungeon"] != null).Select(a => (a, Mine(a)["Old"]))
-                .Where(c => (string)c.Item2?["Day"] == yesterday && Battle.Int(c.Item2["Layer"]) > 0)
-                .Select(c => (c.a, Battle.Int(c.Item2["Layer"]), (string)c.Item2["FinishedTime"]));
+            var climbs = server.Accounts.Values.Where(a => a.State["dungeon"] != null && (string)Mine(a)["Old"]?["Day"] == yesterday)
+                .Select(a => (a, a.State["dungeon"]["Old"]));
             return GameServer.Ok(new JsonObject { ["Ranks"] = Ranks(climbs, 1, 50) });
         });
 
         server.Handle("dungeon.php/Award", req => GameServer.Ok(new JsonObject { ["Awards"] = rules["rankAwards"].DeepClone() }));
     }
 
-    static JsonArray Ranks(IEnumerable<(Account, int, string)> climbs, int start, int amount)
+    // Players by the floor of their day ({Layer or CurrentLayer, FinishedTime}), from place start on.
+    static JsonArray Ranks(IEnumerable<(Account, JsonNode)> climbs, int start, int amount)
     {
         var rows = new JsonArray();
         int rank = 0;
-        foreach (var (a, layer, time) in climbs.OrderByDescending(c => c.Item2).ThenBy(c => c.Item3, StringComparer.Ordinal))
+        foreach (var (a, layer, time) in climbs.Select(c => (c.Item1, Battle.Int(c.Item2["Layer"] ?? c.Item2["CurrentLayer"]), (string)c.Item2["FinishedTime"]))
+            .Where(c => c.Item2 > 0).OrderByDescending(c => c.Item2).ThenBy(c => c.Item3, StringComparer.Ordinal))
         {
             if (++rank < start || rows.Count >= amount) continue;
             rows.Add(new JsonObject
