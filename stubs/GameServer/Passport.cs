@@ -68,6 +68,35 @@ public static class Passport
 
         server.Handle("passport/findpassword", req =>
             byName.ContainsKey(req.Field("userName") ?? "") ? Answer(null) : Refuse("No such account."));
+
+        // The signed-in user (PUID, PSign, PTime as its log-in gave them), or null.
+        PassportUser Signed(Request req) => byName.Values.Concat(byUdid.Values).FirstOrDefault(u => u.PUID == req.Field("PUID")
+            && req.Field("PSign") == Sign(server, u.PUID, req.Field("PTime") ?? ""));
+
+        server.Handle("passport/changepassword", req =>
+        {
+            PassportUser user = Signed(req);
+            if (user == null) return Refuse("Please log in again.");
+            if (user.Password != req.Field("oldPassword")) return Refuse("The old password is wrong.");
+            if (string.IsNullOrEmpty(req.Field("newPassword"))) return Refuse("A new password is needed.");
+            user.Password = req.Field("newPassword");
+            return UserInfo(server, user);
+        });
+
+        // A device's account takes a name and a password, and logs in by them from then on.
+        server.Handle("passport/bindaccount", req =>
+        {
+            PassportUser user = Signed(req);
+            string name = req.Field("userName"), password = req.Field("userPassword");
+            if (user == null) return Refuse("Please log in again.");
+            if (!string.IsNullOrEmpty(user.Name)) return Refuse("This account has a name already.");
+            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(password)) return Refuse("Account and password are needed.");
+            if (byName.ContainsKey(name)) return Refuse("This account is already registered.");
+            user.Name = name;
+            user.Password = password;
+            byName[name] = user;
+            return UserInfo(server, user);
+        });
     }
 
     // The signature the game server checks at SppLogin.

@@ -63,12 +63,14 @@ public class Menu_SetInterface : MonoBehaviour {
         if (AudioSystem.BGMVolume > 0.0f)
         {
             m_pobjBGMOn.spriteName = "setting_on";
+            m_strSoundSwitch.stringID = "open";
             AudioSystem.BGMVolume = 1.0f;
             AudioSystem.SFXVolume = 1.0f;
         }
         else
         {
             m_pobjBGMOn.spriteName = "setting_off";
+            m_strSoundSwitch.stringID = "close";
             AudioSystem.BGMVolume = 0.0f;
             AudioSystem.SFXVolume = 0.0f;
         }

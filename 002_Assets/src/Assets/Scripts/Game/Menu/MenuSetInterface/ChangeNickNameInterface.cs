@@ -136,7 +136,7 @@ public class ChangeNickNameInterface : MonoBehaviour
             
             return;
         }
-        UserData.Instance.Info.Cash -= 100;
+        UserData.Instance.Info.Cash -= int.Parse(m_strGem);
         UserData.Instance.Info.NickName = m_strNewName;
 
         GameObject.Destroy(this.gameObject);
