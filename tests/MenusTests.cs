@@ -10,19 +10,11 @@ public class MenusTests
     const string Records = "Menu_FightRecords/m_objGrids/";
     const string Mails = "Menu_Mail/m_objMailRecordList/Panel/Grid/";
 
-    // The player reaches main and opens the game menu; seed sets the player's account only (not the others made later).
-    static Host.Player AtMenu(Action<Account> seed = null, Host.Player player = null)
+    // The player reaches main (seed: NewGame.AtMain's) and opens the game menu.
+    static Host.Player AtMenu(Action<Account> seed = null) => Menu(NewGame.AtMain(seed));
+
+    static Host.Player Menu(Host.Player player)
     {
-        Account first = null;
-        player ??= NewGame.Start();
-        player.Server.AccountCreated += account =>
-        {
-            account.User["NickName"] = "Player" + account.Uid;
-            if (first != null) return;
-            first = account;
-            seed?.Invoke(account);
-        };
-        player.ToMain();
         player.Call("MainInterface", "OnMenu", null);
         player.Until(() => player.Show().Contains("GameMenu_en/m_btnHelp"), 3f);
         return player;
@@ -58,9 +50,7 @@ public class MenusTests
         Assert.Equal("Off On On Off Off Off", Switches(player));
 
         player.Restart();
-        player.ToMain();
-        player.Call("MainInterface", "OnMenu", null);
-        player.Until(() => player.Show().Contains("GameMenu_en/m_btnHelp"), 3f);
+        Menu(player.ToMain());
         Open(player, "OnClickSetting", "Menu_Set/m_pobjBossOn");
         Assert.Equal("Off On On Off Off Off", Switches(player));
     }
@@ -168,7 +158,12 @@ public class MenusTests
     {
         var player = NewGame.Start();
         player.Server.World["onlineConfig"]["GiftCode"]["HXHY_DROID_EN"]["style"] = 0;
-        AtMenu(account => account.User["Level"] = "10", player);
+        player.Server.AccountCreated += account =>
+        {
+            account.User["NickName"] = "Player" + account.Uid;
+            account.User["Level"] = "10";
+        };
+        Menu(player.ToMain());
         Assert.Contains("GameMenu_en/m_btnGiftCode", player.Show());
         Open(player, "OnClickGiftCode", "Menu_Gift/giftCodeLabel");
         return player;
@@ -265,8 +260,11 @@ public class MenusTests
     [Fact]
     public void TheFightRecordsListTheArenaFightsToFilterBefriendFightAgainAndReplay()
     {
+        Account me = null;
         using var player = AtMenu(account =>
         {
+            if (me != null) return;
+            me = account;
             account.State["shared"] = true;
             foreach (JsonNode card in account.State["cards"].AsArray()) card["Level"] = 15;
         });
