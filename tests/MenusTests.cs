@@ -23,10 +23,8 @@ public class MenusTests
     static void Open(Host.Player player, string button, string shown)
     {
         player.Call("GameMenu_en", button, null);
-        Assert.True(Shows(player, shown), player.Show());
+        Assert.True(player.Shows(shown), player.Show());
     }
-
-    static bool Shows(Host.Player player, string text, float seconds = 3f) => player.Until(() => player.Show().Contains(text), seconds);
 
     static Account Me(Host.Player player) => player.Server.Accounts.Values.First();
 
@@ -61,7 +59,7 @@ public class MenusTests
         using var player = AtMenu(account => account.User["VipCashUp"] = "2000");
         Open(player, "OnClickSetting", "Menu_Set/m_uiTexHeader");
         player.Call("Menu_Set", "OnClickChangeHeader", null);
-        Assert.True(Shows(player, Heads + "/m_objGrids/3_1_0000000015/m_uitexCardTex"));
+        Assert.True(player.Shows(Heads + "/m_objGrids/3_1_0000000015/m_uitexCardTex"));
         string show = player.Show();
         Assert.DoesNotContain(Heads + "/m_objGrids/3_1_0000000015/m_uiHeaderSprite", show);
         Assert.Contains(Heads + "/m_objGrids/1_2_0000000003/m_uiHeaderSprite", show);
@@ -81,13 +79,13 @@ public class MenusTests
         using var player = AtMenu();
         Open(player, "OnClickSetting", "Menu_Set/m_uiTexHeader");
         player.Call("Menu_Set", "OnClickChangeNickName", null);
-        Assert.True(Shows(player, Nick + "/m_strLabelHint  A new name costs 50 gems."));
+        Assert.True(player.Shows(Nick + "/m_strLabelHint  A new name costs 50 gems."));
 
         player.Type(Nick + "/m_input", "Lancelot");
         player.Call(Nick, "OnClickSure", null);
         Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  Change your name to Lancelot for 50 gems?", player.Show());
         player.Click("Agree_Cancel_MsgBox/m_objAgree");
-        Assert.True(Shows(player, "MainInterface/m_pobjNameLabel  Lancelot"));
+        Assert.True(player.Shows("MainInterface/m_pobjNameLabel  Lancelot"));
         Assert.Contains("MainInterface/m_pobjGemLabel  450", player.Show());
         Assert.Equal("450", (string)Me(player).User["Cash"]);
     }
@@ -98,7 +96,7 @@ public class MenusTests
         using var player = AtMenu();
         Open(player, "OnClickSetting", "Menu_Set/m_uiTexHeader");
         player.Call("Menu_Set", "OnClickChangeNickName", null);
-        Shows(player, Nick + "/m_strLabelHint  A new name costs 50 gems.");
+        player.Shows(Nick + "/m_strLabelHint  A new name costs 50 gems.");
 
         player.Type(Nick + "/m_input", "admin");
         player.Call(Nick, "OnClickSure", null);
@@ -116,7 +114,7 @@ public class MenusTests
         player.Type("Menu_Set/m_objBindAccountPrefab(Clone)/m_objAccount", "knight");
         player.Type("Menu_Set/m_objBindAccountPrefab(Clone)/m_objPassword1", "sword");
         player.Call("Menu_Set/m_objBindAccountPrefab(Clone)", "OnClickOk", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Your Facebook account is now connected."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your Facebook account is now connected."));
         Assert.DoesNotContain("m_objBindAccountPrefab(Clone)", player.Show());
         player.Click("Alpha_MsgBox");
 
@@ -125,7 +123,7 @@ public class MenusTests
         player.Type(Pwd + "/m_objPassword1", "lance");
         player.Type(Pwd + "/m_objPassword2", "lance");
         player.Call(Pwd, "OnClickOk", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Your password has been changed."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your password has been changed."));
         Assert.DoesNotContain(Pwd, player.Show());
     }
 
@@ -148,7 +146,7 @@ public class MenusTests
         using var player = AtMenu();
         Open(player, "OnClickSetting", "Menu_Set/m_uiTexHeader");
         player.Call("Menu_Set", "OnAckBindFacebook", null);
-        Assert.True(Shows(player, "BindFacebook/m_objPwd"));
+        Assert.True(player.Shows("BindFacebook/m_objPwd"));
         player.Call("BindFacebook", "OnClickOK", null);
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  The account server is not responding. Please try again later.", player.Show());
     }
@@ -184,7 +182,7 @@ public class MenusTests
         JsonObject user = Me(player).User;
         Assert.Equal(new[] { "6000", "550", "2" }, new[] { (string)user["Coins"], (string)user["Cash"], (string)user["Ticket"] });
         Assert.Equal(6, Me(player).State["cards"].AsArray().Count);
-        Assert.True(Shows(player, "MainInterface/m_pobjGemLabel  550"));
+        Assert.True(player.Shows("MainInterface/m_pobjGemLabel  550"));
     }
 
     [Fact]
@@ -193,7 +191,7 @@ public class MenusTests
         using var player = AtGiftCode();
         player.Type("Menu_Gift/giftCodeLabel", "NOSUCHCODE");
         player.Call("Menu_Gift", "onSendBtnClick", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  This gift code is not valid."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  This gift code is not valid."));
         Assert.DoesNotContain("Slider_MsgBox", player.Show());
         Assert.Equal("500", (string)Me(player).User["Cash"]);
     }
@@ -250,7 +248,7 @@ public class MenusTests
         player.Type("Menu_Mail/m_objComplaintPrefab(Clone)/m_objInputTitle", "Lost card");
         player.Type("Menu_Mail/m_objComplaintPrefab(Clone)/m_objInputContent", "My Griffin Rider is gone.");
         player.Call("Menu_Mail/m_objComplaintPrefab(Clone)", "OnClickSend", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Your message has been sent. We will answer you soon."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your message has been sent. We will answer you soon."));
         JsonNode ticket = Me(player).State["tickets"][1];
         Assert.Equal(new[] { "Lost card", "My Griffin Rider is gone." }, new[] { (string)ticket["Title"], (string)ticket["Content"] });
     }
@@ -290,25 +288,25 @@ public class MenusTests
         Assert.True(player.Until(() => !player.Show().Contains(Records + "000000"), 2f));
         player.Call("Menu_FightRecords", "OnClickClass", null);
         player.Call("SelectGroup", "OnSelectGroupClickElement", "0");
-        Assert.True(Shows(player, Records + "000000/m_labelName  Osric"));
+        Assert.True(player.Shows(Records + "000000/m_labelName  Osric"));
 
         player.Call(Records + "000000", "OnClickRecord", null);
         player.Call("Menu_FightRecords", "OnClickFriendApply", null);
-        Assert.True(Shows(player, "Alpha_MsgBox/m_pobjInfo  Your friend request has been sent."));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your friend request has been sent."));
         Assert.Contains(Me(player).Uid, osric.State["friendApplys"].AsArray().Select(u => (string)u));
         player.Click("Alpha_MsgBox");
 
         player.Call("Menu_FightRecords", "OnClickBattle", null);
-        Assert.True(Shows(player, "BattleGround/m_pobjDefender/m_pobjLabelNickName  Osric", 10f));
+        Assert.True(player.Shows("BattleGround/m_pobjDefender/m_pobjLabelNickName  Osric", 10f));
         player.Click("BattleGround/m_pobjAccelerateButton");
         player.Click("BattleGround/m_pobjAutoButton");
-        Assert.True(Shows(player, "Battle_Result_MsgBox", 30f), player.Show());
+        Assert.True(player.Shows("Battle_Result_MsgBox", 30f), player.Show());
         player.Call("Battle_Result_MsgBox", "OnSureButton", null);
-        Assert.True(Shows(player, Records + "000001/m_labelName  Osric"), player.Show());
+        Assert.True(player.Shows(Records + "000001/m_labelName  Osric"), player.Show());
         Assert.Contains("Menu_FightRecords/m_objAllCounter  2", player.Show());
 
         player.Call(Records + "000000", "OnClickPlay", null);
-        Assert.True(Shows(player, "BattleGround/m_pobjDefender/m_pobjLabelNickName  Osric", 10f));
+        Assert.True(player.Shows("BattleGround/m_pobjDefender/m_pobjLabelNickName  Osric", 10f));
     }
 
     [Fact]
