@@ -98,19 +98,7 @@ static class ChopShop
             });
         });
 
-        server.Handle("devoteMazeActivity.php/GetRandList", req =>
-        {
-            int start = Math.Max(1, int.TryParse(req.Field("StartRank"), out int s) ? s : 1);
-            return RankList(server, start, int.TryParse(req.Field("Amount"), out int n) ? n : 100);
-        });
-
-        // The ranks around the player's own (from the top when the player has no points).
-        server.Handle("devoteMazeActivity.php/GetMyRandList", req =>
-        {
-            int amount = int.TryParse(req.Field("Amount"), out int n) ? n : 100;
-            int mine = Ranked(server).IndexOf(req.Account) + 1;
-            return RankList(server, Math.Max(1, mine - amount / 2), amount);
-        });
+        server.HandleRanks("devoteMazeActivity.php", Points);
 
         server.Handle("devoteMazeActivity.php/GetRankRewardList", req => GameServer.Ok(new JsonObject
         {
@@ -155,21 +143,5 @@ static class ChopShop
         if (amount == null) return;
         account.User[key] = (int.Parse(account.User[key].ToString()) + (int)amount).ToString();
         reward[key] = (int)reward[key] + (int)amount;
-    }
-
-    // The players with points, most first.
-    static List<Account> Ranked(GameServer server) => server.Accounts.Values.Where(a => Points(a) > 0).OrderByDescending(Points).ToList();
-
-    static JsonNode RankList(GameServer server, int start, int amount)
-    {
-        List<Account> ranked = Ranked(server);
-        return GameServer.Ok(new JsonObject
-        {
-            ["rankList"] = new JsonArray(ranked.Skip(start - 1).Take(amount).Select((a, i) => (JsonNode)new JsonObject
-            {
-                ["nickName"] = a.User["NickName"].DeepClone(), ["level"] = a.User["Level"].DeepClone(), ["point"] = Points(a),
-                ["rank"] = start + i, ["avatar"] = a.User["Avatar"].DeepClone(), ["sex"] = a.User["Sex"].DeepClone(), ["uid"] = a.Uid,
-            }).ToArray()),
-        });
     }
 }

@@ -163,6 +163,26 @@ public class GameServer : IDisposable
 
     public static JsonNode Error(string message) => new JsonObject { ["status"] = 0, ["message"] = message };
 
+    // The accounts with points, most first.
+    public List<Account> Ranked(Func<Account, int> points) => Accounts.Values.Where(a => points(a) > 0).OrderByDescending(points).ToList();
+
+    // An event's rank lists ("<php>/GetRandList" from StartRank, "<php>/GetMyRandList" around the asker's own rank,
+    // from the top when it has no points), Amount ranks each (100 when not given).
+    public void HandleRanks(string php, Func<Account, int> points)
+    {
+        JsonNode RankList(int start, int amount) => Ok(new JsonObject
+        {
+            ["rankList"] = new JsonArray(Ranked(points).Skip(start - 1).Take(amount).Select((a, i) => (JsonNode)new JsonObject
+            {
+                ["uid"] = a.Uid, ["nickName"] = a.User["NickName"].DeepClone(), ["level"] = a.User["Level"].DeepClone(),
+                ["point"] = points(a), ["rank"] = start + i, ["avatar"] = a.User["Avatar"].DeepClone(), ["sex"] = a.User["Sex"].DeepClone(),
+            }).ToArray()),
+        });
+        int Amount(Request req) => int.TryParse(req.Field("Amount"), out int n) ? n : 100;
+        Handle(php + "/GetRandList", req => RankList(Math.Max(1, int.TryParse(req.Field("StartRank"), out int s) ? s : 1), Amount(req)));
+        Handle(php + "/GetMyRandList", req => RankList(Math.Max(1, Ranked(points).IndexOf(req.Account) + 1 - Amount(req) / 2), Amount(req)));
+    }
+
     public void Dispose()
     {
         if (m_listener.IsListening) m_listener.Stop();

@@ -51,7 +51,7 @@ static class Journey
             var status = new JsonObject
             {
                 ["journeyList"] = new JsonArray(mine["bosses"].AsArray().Select(b => (JsonNode)Row(server, world, b)).ToArray()),
-                ["userPointRank"] = Ranked(server).IndexOf(req.Account) + 1,
+                ["userPointRank"] = server.Ranked(Points).IndexOf(req.Account) + 1,
                 ["userPoints"] = points,
                 ["nextPoint"] = Battle.Int((target ?? world["targets"].AsArray().Last())["point"]),
                 ["nextPointAward"] = new JsonObject
@@ -210,19 +210,7 @@ static class Journey
             });
         });
 
-        server.Handle("Journey.php/GetRandList", req =>
-        {
-            int start = Math.Max(1, int.TryParse(req.Field("StartRank"), out int s) ? s : 1);
-            return RankList(server, start, int.TryParse(req.Field("Amount"), out int n) ? n : 100);
-        });
-
-        // The ranks around the player's own (from the top when the player has no points).
-        server.Handle("Journey.php/GetMyRandList", req =>
-        {
-            int amount = int.TryParse(req.Field("Amount"), out int n) ? n : 100;
-            int mine = Ranked(server).IndexOf(req.Account) + 1;
-            return RankList(server, Math.Max(1, mine - amount / 2), amount);
-        });
+        server.HandleRanks("Journey.php", Points);
 
         server.Handle("Journey.php/GetRankRewardList", req => GameServer.Ok(new JsonObject
         {
@@ -325,16 +313,6 @@ static class Journey
         return achieved;
     }
 
-    // The players with points, most first.
-    static List<Account> Ranked(GameServer server) =>
-        server.Accounts.Values.Where(a => a.State["journey"] != null && Battle.Int(Mine(a)["points"]) > 0).OrderByDescending(a => Battle.Int(Mine(a)["points"])).ToList();
-
-    static JsonNode RankList(GameServer server, int start, int amount) => GameServer.Ok(new JsonObject
-    {
-        ["rankList"] = new JsonArray(Ranked(server).Skip(start - 1).Take(amount).Select((a, i) => (JsonNode)new JsonObject
-        {
-            ["uid"] = a.Uid, ["nickName"] = a.User["NickName"].DeepClone(), ["level"] = a.User["Level"].DeepClone(),
-            ["point"] = Battle.Int(Mine(a)["points"]), ["rank"] = start + i, ["avatar"] = a.User["Avatar"].DeepClone(), ["sex"] = a.User["Sex"].DeepClone(),
-        }).ToArray()),
-    });
+    // A player's points (0 before its first journey call).
+    static int Points(Account account) => account.State["journey"] == null ? 0 : Battle.Int(Mine(account)["points"]);
 }
