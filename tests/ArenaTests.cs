@@ -20,24 +20,14 @@ public class ArenaTests
         var player = NewGame.AtMain(account =>
         {
             account.User["Level"] = "12";
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
-            account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-            account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-            account.User["DefaultGroupId"] = "1";
+            NewGame.PastTheGuides(account);
+            NewGame.Archers(account);
             seed?.Invoke(account);
         });
         if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
             player.Key(UnityEngine.KeyCode.Escape);
         return player;
     }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
 
     static Account Me(Host.Player player) => player.Server.Accounts.Values.First();
 

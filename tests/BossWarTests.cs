@@ -15,10 +15,7 @@ public class BossWarTests
         var player = NewGame.AtMain(account =>
         {
             account.User["Level"] = "10";
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             seed?.Invoke(account);
         });
         player.Server.World["boss"]["BossCurrentHp"] = 600;

@@ -18,14 +18,9 @@ public class DungeonTests
         {
             if (account.Uid != "1001") return;
             account.User["Level"] = "12";
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             account.State["shared"] = true;
-            account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-            account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-            account.User["DefaultGroupId"] = "1";
+            NewGame.Archers(account);
             tower(account.State["dungeon"]);
             seed?.Invoke(account);
         });
@@ -37,11 +32,6 @@ public class DungeonTests
         Assert.True(player.Until(() => player.Show().Contains("DungeonMain/m_labelCurFloor  ")));
         return player;
     }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
 
     // The floors' screen.
     static Host.Player AtFloors(Action<JsonNode> tower, Action<Account> seed = null)

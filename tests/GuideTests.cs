@@ -6,19 +6,6 @@ public class GuideTests
 {
     static Account OnlyAccount(Host.Player player) => player.Server.Accounts.Values.Single();
 
-    // A default deck of two level-15 Town Archers.
-    static void Archers(Account account)
-    {
-        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-        account.User["DefaultGroupId"] = "1";
-    }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
-
     // Taps the guide's next dialogues as each shows; returns what each said.
     static List<string> Tap(Host.Player player, int count)
     {
@@ -62,7 +49,7 @@ public class GuideTests
     // Guide 1 from the main scene up to the box over stage 1-1 on the map.
     static Host.Player AtStage1_1Box()
     {
-        var player = NewGame.ThroughOpening(Archers);
+        var player = NewGame.ThroughOpening(NewGame.Archers);
         Assert.Equal("Where... where am I? The battle with the Dark Lord... was it all a dream?", Tap(player, 6)[0]);
         Assert.True(player.Until(() => player.Show().Contains("Map_Dialog")));
         player.Call("MainInterface", "OnButtonMissson", null);

@@ -19,14 +19,9 @@ public class JourneyTests
             if (first != null) return;
             first = account;
             account.User["Level"] = 10;
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             account.State["shared"] = true;
-            account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-            account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-            account.User["DefaultGroupId"] = "1";
+            NewGame.Archers(account);
             JsonNode journey = account.State["journey"];
             journey["points"] = 90;
             JsonNode goblin = journey["bosses"][0], witch = journey["bosses"][1];
@@ -52,11 +47,6 @@ public class JourneyTests
         me.State["journey"]["contributions"][ann.Uid] = 70;
         return player;
     }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
 
     static void Open(Host.Player player)
     {

@@ -28,10 +28,7 @@ public class LegionWarTests
             first = account;
             account.User["Level"] = "12";
             account.User["HP"] = hp.ToString();
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             if (duty > 0) account.State["legion"] = new JsonObject { ["LegionId"] = "13", ["Duty"] = duty };
         });
         me = first;

@@ -20,7 +20,7 @@ public class LobbyTests
         {
             account.User["Level"] = "12";
             // The tutorial's guides are done: nothing holds the news back.
-            account.User["FreshStep"] = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4" };
+            NewGame.PastTheGuides(account);
             account.User["SalaryCount"] = "1";
             account.State["salary"] = new JsonArray(new JsonObject { ["Type"] = "1", ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardAmount"] = "1", ["Time"] = Now });
         });

@@ -11,10 +11,7 @@ public class MapStageTests
         var player = NewGame.AtMain(account =>
         {
             account.User["Level"] = 10;
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             seed?.Invoke(account);
         });
         if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
@@ -35,19 +32,6 @@ public class MapStageTests
             });
         account.State["stages"] = list;
     }
-
-    // A default deck of two level-15 Town Archers: the first levels fall in a few rounds.
-    static void Archers(Account account)
-    {
-        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-        account.User["DefaultGroupId"] = "1";
-    }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
 
     // A battle plays out once it has begun, at double speed: the auto button ends the manual rounds.
     static string PlayOut(Host.Player player)
@@ -89,7 +73,7 @@ public class MapStageTests
     [Fact]
     public void AStageWonGivesItsStarAndUnlocksTheNext()
     {
-        using var player = AtMap(Archers);
+        using var player = AtMap(NewGame.Archers);
         int energy = int.Parse(player.Server.Accounts.Values.First().User["Energy"].ToString());
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         Assert.Contains("White_Dialog/m_objContent  The road to Green Vale is guarded. Be ready.", player.Show());
@@ -130,7 +114,7 @@ public class MapStageTests
         using var player = AtMap(account =>
         {
             Won(account, 0, "1", "2");
-            Archers(account);
+            NewGame.Archers(account);
         });
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton");
         player.Click("StageUI_en/m_pobjGrid/0");
@@ -155,7 +139,7 @@ public class MapStageTests
     [Fact]
     public void AManualRoundSendsTheCardPutInAndATappedCardShowsItsDetails()
     {
-        using var player = AtMap(Archers);
+        using var player = AtMap(NewGame.Archers);
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         player.Click("White_Dialog");
         player.Click("StageUI_en/m_pobjGrid/0");
@@ -177,7 +161,7 @@ public class MapStageTests
     [Fact]
     public void TheSpeedButtonDoublesTheSpeedTillQuadrupleWantsARecharge()
     {
-        using var player = AtMap(Archers);
+        using var player = AtMap(NewGame.Archers);
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         player.Click("White_Dialog");
         player.Click("StageUI_en/m_pobjGrid/0");
@@ -195,7 +179,7 @@ public class MapStageTests
     {
         using var player = AtMap(account =>
         {
-            Archers(account);
+            NewGame.Archers(account);
             account.User["Level"] = 9;
         });
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
@@ -243,7 +227,7 @@ public class MapStageTests
         using var player = AtMap(account =>
         {
             Won(account, 1, "1");
-            Archers(account);
+            NewGame.Archers(account);
         });
         int energy = Battle.Int(player.Server.Accounts.Values.First().User["Energy"]);
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
@@ -261,7 +245,7 @@ public class MapStageTests
         Account rival = player.Server.NewAccount();
         rival.User["NickName"] = "Rival";
         rival.User["Level"] = 9;
-        Archers(rival);
+        NewGame.Archers(rival);
         Fight fight = Battle.Start(player.Server, Battle.Fighter(player.Server, rival), Battle.Npc(player.Server, "Guard", "8", 7, "9_0", ""), false);
         rival.State["stageWins"] = new JsonArray(new JsonObject { ["MapStageDetailId"] = "6", ["BattleId"] = fight.Id });
         rival.State["replays"] = new JsonObject { [fight.Id] = Battle.Answer(fight, fight.Rounds, null) };

@@ -60,16 +60,9 @@ public class MazeTests
                 ["MapStageDetailId"] = id.ToString(), ["MapStageId"] = id <= 4 ? "1" : "2", ["FinishedStage"] = 3, ["CounterAttackTime"] = 0,
             });
         account.State["stages"] = stages;
-        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
-        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
-        account.User["DefaultGroupId"] = "1";
+        NewGame.Archers(account);
         account.State["shared"] = true;
     }
-
-    static JsonObject Archer(string id) => new JsonObject
-    {
-        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
-    };
 
     // The campaign map on map 2 (finished), its maze stage's window open.
     static Host.Player AtMazeStage(Action<Account> seed = null)

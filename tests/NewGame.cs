@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using StandInServers;
 
 // The shared starts of the tests: each game runs on a device of its own (its own PlayerPrefs folder).
@@ -75,4 +76,23 @@ static class NewGame
         player.Until(() => UserData.Instance.Info != null && player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
         return player;
     }
+
+    // Every guide of the main scene done.
+    public static void PastTheGuides(Account account) => account.User["FreshStep"] = new JsonObject
+    {
+        ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
+    };
+
+    // A default deck of two level-15 Town Archers: the first levels fall in a few rounds.
+    public static void Archers(Account account)
+    {
+        account.State["cards"] = new JsonArray(Archer("1"), Archer("2"));
+        account.State["decks"] = new JsonArray(new JsonObject { ["GroupId"] = "1", ["Type"] = 0, ["Cards"] = new JsonArray("1", "2"), ["Runes"] = new JsonArray() });
+        account.User["DefaultGroupId"] = "1";
+    }
+
+    static JsonObject Archer(string id) => new JsonObject
+    {
+        ["UserCardId"] = id, ["CardId"] = "2", ["Level"] = 15, ["Exp"] = 0, ["Evolution"] = 0, ["WashTime"] = 0, ["SkillNew"] = "",
+    };
 }

@@ -11,10 +11,7 @@ public class TournamentTests
         var player = NewGame.AtMain(account =>
         {
             account.User["Level"] = "20";
-            account.User["FreshStep"] = new JsonObject
-            {
-                ["1"] = "22", ["2"] = "17", ["3"] = "18", ["4"] = "13", ["5"] = "16", ["6"] = "5", ["7"] = "7", ["8"] = "3", ["9"] = "9", ["10"] = "4",
-            };
+            NewGame.PastTheGuides(account);
             seed?.Invoke(account);
         });
         if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
