@@ -245,14 +245,17 @@ public class ChatTests
     public void AFriendRequestAndAFightFromAPlayersName()
     {
         using var player = AtChat();
-        using var bob = Bob(player);
+        StandInServers.Account them = player.Server.NewAccount();
+        using var bob = new ChatClient(player, them.Uid, "Bob");
+        player.Until(() => bob.Got("").Contains("101 1"), 3f);
         bob.Send(110, 101, "chat_world", "hi");
         player.Until(() => player.Show().Contains(L + "/Link0  Bob"), 3f);
 
-        // Their answers are the friends' (issue 16) and the arena's: here only the calls are seen.
+        // The fight's answer is the arena's: here only its call is seen.
         player.Click(L + "/Link0");
         player.Call("UserOperationMsgBox", "OnInviteButton", null);
-        Assert.True(player.Until(() => player.Server.Calls.Contains("friend.php/Apply"), 3f));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your friend request has been sent.", 3f));
+        player.Click("Alpha_MsgBox");
         player.Click(L + "/Link0");
         player.Call("UserOperationMsgBox", "OnFightButton", null);
         Assert.True(player.Until(() => player.Server.Calls.Contains("arena.php/FreeFight"), 3f));

@@ -93,11 +93,11 @@ public class FriendsTests
 
         int energy = Energy(me);
         player.Click(Row + "/Surplus");
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  GetEnergyOk"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You took 1 energy from Ann. You can take energy 12 times a day."));
         Assert.Equal(energy + 1, Energy(me));
         player.Click("Alpha_MsgBox");
         player.Click(Row + "/Send");
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  SentEnergyOk"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You sent 1 energy to Ann. You can send energy 20 times a day."));
         Assert.Equal(1, (int)Tie(ann, me)["FEnergySurplus"]);
         player.Click("Alpha_MsgBox");
 
@@ -133,11 +133,11 @@ public class FriendsTests
         int energy = Energy(me);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  yijianlingqu"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You took the energy your friends sent you. You can take energy 12 times a day."));
         Assert.Equal(energy + 2, Energy(me));
         player.Click("Alpha_MsgBox");
         player.Call(F, "OnClickSendButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  yijianzengsong"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You sent energy to your friends. You can send energy 20 times a day."));
         Assert.Equal(1, (int)Tie(ann, me)["FEnergySurplus"]);
         Assert.Equal(1, (int)Tie(cid, me)["FEnergySurplus"]);
         Assert.True(Ties(me).All(t => (int)t["FEnergySurplus"] == 0 && (int)t["FEnergySend"] == 0));
@@ -164,10 +164,10 @@ public class FriendsTests
         OpenFriendList(player);
 
         player.Call(F, "OnClickGetButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  meiyoutililingqu"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  No friend has sent you energy to take."));
         player.Click("Alpha_MsgBox");
         player.Call(F, "OnClickSendButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  tilizengsongwanbi"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You have sent energy to all your friends today."));
     }
 
     [Fact]
@@ -187,7 +187,7 @@ public class FriendsTests
         Assert.Contains(SF + "/Panel/Grid/friendPanel_black_0/m_objLevel  Lv 30", player.Show());
         player.Call(SF + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  havesendapplay"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your friend request has been sent."));
         Assert.Equal(me.Uid, (string)zed.State["friendApplys"][0]);
         Assert.Equal("1", zed.User["FriendApplyNum"].ToString());
     }
@@ -201,14 +201,14 @@ public class FriendsTests
         player.Shows(SF + "/m_objLabelFriendCnt  0/10");
 
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Record_Friend"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Choose a player first."));
         player.Click("Alpha_MsgBox");
         player.Type(SF + "/m_bojSearchLabel", (string)me.User["NickName"]);
         player.Call(SF, "OnSearchButton", null);
         player.Shows(SF + "/Panel/Grid/friendPanel_black_0");
         player.Call(SF + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(SF, "OnClickApplyButton", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  CannotAddSelf"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  You cannot add yourself as a friend."));
         Assert.Null(me.State["friendApplys"]);
     }
 
@@ -232,7 +232,7 @@ public class FriendsTests
         Assert.NotNull(Tie(cid, me));
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnDelete", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  curnobodysendapply"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  No one has sent you a friend request."));
         Assert.Null(Tie(dan, me));
         Assert.Empty(me.State["friendApplys"].AsArray());
 
@@ -254,7 +254,7 @@ public class FriendsTests
         player.Shows(Apply + "/Panel/Grid/friendPanel_black_0");
         player.Call(Apply + "/Panel/Grid/friendPanel_black_0", "OnClick", null);
         player.Call(Apply, "OnAgree", null);
-        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  haoyouyiman"));
+        Assert.True(player.Shows("Alpha_MsgBox/m_pobjInfo  Your friends list is full."));
         Assert.Null(Tie(cid, me));
         Assert.Single(me.State["friendApplys"].AsArray());
     }
@@ -281,7 +281,7 @@ public class FriendsTests
         Assert.Contains("FriendDetailInterface/m_objLastLoginLabel  Last login: " + ann.State["LastLogin"], show);
 
         player.Call("FriendDetailInterface", "OnDeleteFriend", null);
-        Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  deletefriendconfirm", player.Show());
+        Assert.Contains("Agree_Cancel_MsgBox/m_pobjLabel  Remove this player from your friends?", player.Show());
         player.Click("Agree_Cancel_MsgBox/m_objAgree");
         Assert.True(player.Shows(F + "/m_objLabelFriendCnt  1/10"));
         Assert.DoesNotContain("FriendDetailInterface", player.Show());

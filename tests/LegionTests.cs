@@ -254,7 +254,7 @@ public class LegionTests
 
         player.Click(Member + "2");
         player.Call(Members, "OnClickAddFriend", null);
-        Assert.True(player.Shows(Box + "havesendapplay"));
+        Assert.True(player.Shows(Box + "Your friend request has been sent."));
         Assert.Contains(me.Uid, eve.State["friendApplys"].AsArray().Select(uid => (string)uid));
         player.Click("Alpha_MsgBox");
         player.Call(Members, "OnClickReject", null);
@@ -281,7 +281,7 @@ public class LegionTests
 
         player.Call(Members, "OnClickAddFriend", null);
 
-        Assert.Contains(Box + "Record_Friend", player.Show());
+        Assert.Contains(Box + "Choose a player first.", player.Show());
         Assert.Equal(0, Calls(player, "friend.php/Apply"));
     }
 

@@ -220,7 +220,7 @@ public class MazeTests
             Floors(account, "2", Floor(false, new int[0], (1, 4), (2, 2), (27, 5)));
         });
         player.Click(Brick(2));
-        Assert.True(player.Shows("ShowStaminaEmpty_Dialog"));
+        Assert.True(player.Shows("ShowStaminaEmpty_Dialog/m_strlabelContent  You are out of energy! It comes back over time, and you can buy more at once."));
         Assert.DoesNotContain("maze.php/Battle", player.Server.Calls);
         player.Click("ShowStaminaEmpty_Dialog");
         Assert.Contains("ClickAddStimateBtn_Dialog", player.Show());
