@@ -48,7 +48,7 @@ public class MapStageTests
     [Fact]
     public void TheMapShowsItsStagesAndStarsAndAMapButtonLoadsThatMap()
     {
-        using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4"));
+        using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4", "5", "6", "7", "8"));
         string show = player.Show();
         Assert.Contains("MapUI_en/m_strLbName  Green Vale", show);
         Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
@@ -57,8 +57,12 @@ public class MapStageTests
         player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
         show = player.Show();
         Assert.Contains("MapUI_en/m_strLbName  Misty Woods", show);
-        Assert.Contains("MapUI_en/m_pobjStarCount  0/12", show);
+        Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjName_en  Fern Path", show);
+
+        // A map whose maze stage is still locked lists its stages too.
+        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab003");
+        Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjName_en  Quarry Road", player.Show());
     }
 
     [Fact]
