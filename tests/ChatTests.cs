@@ -23,9 +23,12 @@ public class ChatTests
         return player;
     }
 
-    static ChatClient Bob(Host.Player player, params string[] channels)
+    static ChatClient Bob(Host.Player player, params string[] channels) => Bob(player, "2002", channels);
+
+    // Bob as the given player (a game server account where the test needs the server to know him).
+    static ChatClient Bob(Host.Player player, string uid, string[] channels)
     {
-        var bob = new ChatClient(player, "2002", "Bob");
+        var bob = new ChatClient(player, uid, "Bob");
         foreach (string channel in channels) bob.Send(107, channel);
         player.Until(() => bob.Got("108 ").Count == channels.Length && bob.Got("").Contains("101 1"), 3f);
         return bob;
@@ -245,9 +248,7 @@ public class ChatTests
     public void AFriendRequestAndAFightFromAPlayersName()
     {
         using var player = AtChat();
-        StandInServers.Account them = player.Server.NewAccount();
-        using var bob = new ChatClient(player, them.Uid, "Bob");
-        player.Until(() => bob.Got("").Contains("101 1"), 3f);
+        using var bob = Bob(player, player.Server.NewAccount().Uid, new string[0]);
         bob.Send(110, 101, "chat_world", "hi");
         player.Until(() => player.Show().Contains(L + "/Link0  Bob"), 3f);
 
