@@ -198,6 +198,7 @@ public class LobbyTests
     {
         using var player = NewGame.AtMain();
         player.Call("MainInterface", "OnMenu", null);
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en")));
         player.Call("GameMenu_en", "OnClickUpdateRecord", null);
         Assert.True(player.Until(() => player.Show().Contains("Menu_UpdateRecord/m_objListGrids/001/m_objRecordName  Version 0.9.0"), 2f));
         player.Call("Menu_UpdateRecord/m_objListGrids/000", "OnClickRecord", null);
@@ -217,6 +218,7 @@ public class LobbyTests
     {
         using var player = NewGame.AtMain(account => account.User["Level"] = "9");
         player.Call("MainInterface", "OnMenu", null);
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en")));
         player.Call("GameMenu_en", "OnClickGiftCode", null);
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  Gift codes can be used from level 10.", player.Show());
         Assert.DoesNotContain("Menu_Gift", player.Show());
