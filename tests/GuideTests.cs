@@ -59,6 +59,43 @@ public class GuideTests
         return player;
     }
 
+    // Logs out from the menu, registers a new account on this device and plays its opening.
+    static void LogOutAndRegister(Host.Player player, string email)
+    {
+        player.Call("MainInterface", "OnMenu", null);
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en") && !player.Show().Contains("LoadingUI")));
+        player.Call("GameMenu_en", "OnExitGame", null);
+        player.Click("Agree_Cancel_MsgBox/m_objAgree");
+        Assert.True(player.Until(() => player.Show().StartsWith("LoginRegisterUI"), 2f));
+        player.Wait(0.5f);
+        player.Click("LoginRegisterUI/m_objAccount");
+        Assert.True(player.Shows("\nAccountLogin\n"));
+        player.Call("AccountLogin", "OnRegister", null);
+        player.Type("AccountLogin_Register/m_objAccount", email);
+        player.Type("AccountLogin_Register/m_objPassword1", "secret1");
+        player.Type("AccountLogin_Register/m_objPassword2", "secret1");
+        player.Call("AccountLogin_Register", "OnRegister", null);
+        player.Click("Alpha_MsgBox");
+        player.Opening();
+    }
+
+    [Fact]
+    public void ALogOutDropsTheGuidesSoEachAccountHasItsOwn()
+    {
+        // The device's new player, then a registered player past the guides, then a new registered player.
+        int made = 0;
+        using var player = NewGame.ThroughOpening(account => { if (++made == 2) NewGame.PastTheGuides(account); });
+        Assert.StartsWith("Where... where am I?", Tap(player, 1)[0]);
+
+        LogOutAndRegister(player, "past@example.com");
+        Assert.True(player.Shows("ActivityInterface"));
+        Assert.DoesNotContain("White_Dialog", player.Show());
+
+        LogOutAndRegister(player, "new@example.com");
+        Assert.Equal(3, made);
+        Assert.StartsWith("Where... where am I?", Tap(player, 1)[0]);
+    }
+
     [Fact]
     public void ANewPlayerPlaysTheOpeningBattleThenTakesANameAndReachesMain()
     {

@@ -57,6 +57,12 @@ static class NewGame
         player.Click("LogoScene");
         player.Wait(0.5f);
         player.Click("LoginRegisterUI/m_objUIID");
+        return player.Opening();
+    }
+
+    // A new account's opening, from its first title to the main scene, its loading ended.
+    public static Host.Player Opening(this Host.Player player)
+    {
         player.Until(() => player.Show().Contains("Subtitle(Clone)"));
         player.Wait(1.1f);
         player.Click("Subtitle(Clone)");

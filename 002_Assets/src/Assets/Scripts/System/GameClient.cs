@@ -326,6 +326,7 @@ public class GameClient : MonoBehaviour
             MsgHandler.Instance.Disconnect();
         }
         UserData.Instance.Clear();
+        GuideSystem.Instance.Clear();
         HttpClient.Instance.ClearCookie();
         LoadScene("login");
     }
