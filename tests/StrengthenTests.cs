@@ -45,6 +45,13 @@ public class StrengthenTests
         Assert.True(player.Until(() => !player.Show().Contains("SelectBase")));
     }
 
+    // The compose list's row that the player reads the card's name on ("name#n" of the Player's paths).
+    static string ChipRow(Host.Player player, string card)
+    {
+        var names = player.Show().Split('\n').Where(l => l.StartsWith("FragCompose/Panel/Grid/m_FragMaterialCard(Clone)/m_labelName  ")).ToList();
+        return "FragCompose/Panel/Grid/m_FragMaterialCard(Clone)#" + (names.FindIndex(l => l.EndsWith("  " + card)) + 1);
+    }
+
     static int Coins(Account me) => int.Parse((string)me.User["Coins"]);
 
     static JsonNode Card(Account me, string id) => me.State["cards"].AsArray().FirstOrDefault(c => (string)c["UserCardId"] == id);
@@ -192,7 +199,7 @@ public class StrengthenTests
         player.Call(Room, "OnGUICompose", null);
         Assert.True(Shows(player, "m_FragMaterialCard(Clone)/m_ChipNum  20/20"));
         Assert.Contains("FragCompose/m_objFrag2  10", player.Show());
-        player.Click("FragCompose/Panel/Grid/m_FragMaterialCard(Clone)");
+        player.Click(ChipRow(player, "Moon Huntress"));
         Assert.Contains("FragCompose/m_objNeedCoin  3000", player.Show());
 
         player.Call("FragCompose", "OnCompose", null);
@@ -209,7 +216,7 @@ public class StrengthenTests
         using var player = AtRoom(out Account me, a => a.State["chips"] = new JsonObject { ["13"] = 5, ["6002"] = 10 });
         player.Call(Room, "OnGUICompose", null);
         Assert.True(Shows(player, "m_FragMaterialCard(Clone)/m_ChipNum  5/40"));
-        player.Click("FragCompose/Panel/Grid/m_FragMaterialCard(Clone)");
+        player.Click(ChipRow(player, "Silver Unicorn"));
         player.Call("FragCompose", "OnCompose", null);
         Assert.True(Shows(player, "Agree_Cancel_MsgBox/m_pobjLabel  This uses 10 universal chips. Go on?"));
         player.Click("Agree_Cancel_MsgBox/m_objAgree");

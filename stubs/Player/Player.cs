@@ -152,14 +152,16 @@ public class Player : IDisposable
         throw new ArgumentException("no active object at " + path);
     }
 
-    // The first active object down names[i..] from parent, trying each child of a name.
+    // The first active object down names[i..] from parent, trying each child of a name ("name#n": its n-th active one).
     static Transform Find(Transform parent, string[] names, int i)
     {
         if (i == names.Length) return parent;
+        int mark = names[i].LastIndexOf('#'), nth = 0, seen = 0;
+        string name = mark > 0 && int.TryParse(names[i].Substring(mark + 1), out nth) ? names[i].Substring(0, mark) : names[i];
         for (int c = 0; c < parent.childCount; c++)
         {
             Transform child = parent.GetChild(c);
-            if (child.name != names[i] || !child.gameObject.activeInHierarchy) continue;
+            if (child.name != name || !child.gameObject.activeInHierarchy || (nth > 0 && ++seen != nth)) continue;
             Transform node = Find(child, names, i + 1);
             if (node != null) return node;
         }
