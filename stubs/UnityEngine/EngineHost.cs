@@ -414,7 +414,8 @@ namespace UnityEngine
         }
 
         // Ends the scene (objects not kept by DontDestroyOnLoad go) and builds the next one from prefabs.txt: a UIRoot
-        // holding a UICamera holding the scene's root layer; the first scene also gets the GameClient.
+        // holding the 2D camera of the background (layer 25) and a UICamera holding the scene's root layer; the first
+        // scene also gets the GameClient.
         private static void LoadPendingLevel()
         {
             string name = s_strPendingLevel;
@@ -439,6 +440,9 @@ namespace UnityEngine
             GameObject root = new GameObject("UI Root");
             root.m_bAsset = true;
             AddByName(root, "UIRoot");
+            GameObject back = new GameObject("Camera2D");
+            back.transform.parent = root.transform;
+            back.AddComponent<Camera>().cullingMask = 1 << 25;
             GameObject camera = new GameObject("Camera");
             camera.transform.parent = root.transform;
             Camera cam = camera.AddComponent<Camera>();
