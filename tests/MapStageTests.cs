@@ -98,6 +98,7 @@ public class MapStageTests
         show = player.Show();
         Assert.Contains("MapUI_en/m_pobjStarCount  1/12", show);
         Assert.Contains("NoticeUI(Clone)/m_pobjNoticeLabel  Old Bridge is unlocked!", show);
+        Assert.True(player.Until(() => !player.Show().Contains("NoticeUI"), 5f));
         Assert.Equal(1, Battle.Int(Stage(player, "1")["FinishedStage"]));
         Assert.Equal(energy - 2, Battle.Int(player.Server.Accounts.Values.First().User["Energy"]));
     }
@@ -176,6 +177,7 @@ public class MapStageTests
         Assert.Contains("Scalable_MsgBox", player.Show());
         Assert.Contains("  Quadruple speed opens with your first recharge.", player.Show());
         Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
+        Assert.True(player.Until(() => !player.Show().Contains("Scalable_MsgBox"), 4f));
     }
 
     [Fact]
