@@ -114,6 +114,7 @@ public class LoginTests
         player.Type("AccountLogin_Register/m_objPassword2", "secret1");
         player.Call("AccountLogin_Register", "OnRegister", null);
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  Please enter a valid e-mail address.", player.Show());
+        Assert.Contains("Alpha_MsgBox/m_pobjHints  Tap anywhere to close", player.Show());
         player.Click("Alpha_MsgBox");
 
         player.Type("AccountLogin_Register/m_objAccount", "alice@example.com");
