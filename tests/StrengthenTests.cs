@@ -254,6 +254,8 @@ public class StrengthenTests
         player.Call(Room, "OnClickCardStrengthen", null);
         player.Call("CardRuneMsg", "OnClickSelectCard", null);
         Assert.True(Shows(player, Grid + "CardElement_4/m_labName  Town Archer"));
+        Assert.Contains("SelectBase/Star  All stars", player.Show());
+        Assert.Contains("SelectBase/RaceProperty  All factions", player.Show());
         player.Click("SelectBase/m_objCheckBox");
         Assert.True(Shows(player, Grid + "CardElement_0/m_labName  Town Archer"));
         Assert.DoesNotContain(Grid + "CardElement_1", player.Show());
