@@ -82,6 +82,9 @@ public class LegionWarTests
         string show = player.Show();
         Assert.Contains(Map(1) + "/Flag/Frame\n", show);
         Assert.DoesNotContain(Map(1) + "/m_uiSpriteBattle", show);
+        Assert.DoesNotContain(Map(6) + "/m_uiSpriteBattle", show);
+        Assert.DoesNotContain(Map(7) + "/Flag", show);
+        Assert.DoesNotContain("/m_playButton", show);
         foreach (int n in new[] { 3, 4 })
         {
             Assert.Contains(Map(n) + "/m_uiSpriteBattle\n", show);
@@ -172,6 +175,8 @@ public class LegionWarTests
         Assert.Contains(R + "/m_labelLeftLegionName  Open Hall", show);
         Assert.Contains(R + "/Left/P0/m_labelPlayerName  " + me.User["NickName"], show);
         Assert.Contains(R + "/Right/P0/m_labelPlayerName  " + foe.User["NickName"], show);
+        Assert.DoesNotContain(R + "/Left/P1", show);
+        Assert.DoesNotContain(R + "/m_strLabelResult", show);
         Assert.Contains(R + "/m_strPersonCountLeft  1", show);
         Assert.Contains(R + "/m_strPersonCountRight  1", show);
         Assert.Contains(me.Uid, War(player, 3)["Atk"].AsArray().Select(u => (string)u));

@@ -53,6 +53,7 @@ public class MapStageTests
         Assert.Contains("MapUI_en/m_strLbName  Green Vale", show);
         Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton/m_pobjName_en  Bandit Camp", show);
+        Assert.DoesNotContain("/m_pobjCounterAttack", show);
 
         player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
         show = player.Show();

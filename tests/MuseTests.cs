@@ -205,8 +205,10 @@ public class MuseTests
         Assert.Contains("ExChange/Panel/Grid/000/m_LabelRuneName  Iron Will", show);
         Assert.Contains("ExChange/Panel/Grid/000/m_strLabelCondition  Costs 20 blue chips", show);
         Assert.Contains("ExChange/Panel/Grid/003/m_strLabelCondition  Costs 80 gold chips", show);
+        Assert.DoesNotContain("/m_objSelectIcon", show);
 
         player.Call("ExChange/Panel/Grid/000", "OnClickRune", null);
+        Assert.Contains("ExChange/Panel/Grid/000/m_objSelectIcon", player.Show());
         player.Call("ExChange", "OnClickExchange", null);
         Assert.True(player.Until(() => player.Show().Contains("ExChange/m_strLabel1  Blue chips: 5"), 2f));
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  Exchanged: the rune is yours.", player.Show());
