@@ -81,6 +81,8 @@ public class FriendsTests
         Assert.Contains(F + "/Panel/Grid/00001/m_objRank  -", show);
         Assert.Contains(F + "/m_objLabelFriendCnt  2/10", show);
         Assert.Contains(F + "/m_objNoticeButton/m_objLabel_newPrefab(Clone)", show);
+        Assert.DoesNotContain(F + "/m_objFriendPanel", show);
+        Assert.DoesNotContain("m_scriptFriendRecord", show);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 public class LegionTests
 {
     const string L = "LegionTab/m_objPrefab_LegionList(Clone)";
-    const string Row = L + "/m_objListAnchor/m_objLegionListPrefab(Clone)/Panel/Grid/LegionPanel";
+    const string Row = L + "/m_objListAnchor/LegionListPanel(Clone)/Panel/Grid/LegionPanel";
     const string M = "LegionTab/MyLegionInterface_en(Clone)";
     const string Members = "LegionTab/m_objPrefab_LegionMember(Clone)";
     const string Member = Members + "/m_objGrids/0000";
@@ -72,6 +72,7 @@ public class LegionTests
         using var player = AtLegion(out _);
         Assert.Contains(L + "/m_objPageLabel  1/2", player.Show());
         Assert.Contains(Row + "9/m_objLegionName  Ember Circle", player.Show());
+        Assert.DoesNotContain("$0", player.Show());
 
         player.Call(L, "OnClickRight", null);
         Assert.True(player.Shows(L + "/m_objPageLabel  2/2"));
@@ -133,9 +134,9 @@ public class LegionTests
         using var player = AtLegion(out Account me, level: "12");
 
         player.Call(L, "OnClickCreateLegion", null);
-        Assert.Contains(L + "/m_objCreatelegionPrefab(Clone)/m_objLimit  Creating a legion needs level 10 and 100 gems.", player.Show());
-        player.Type(L + "/m_objCreatelegionPrefab(Clone)/m_InputLegionName", "Ironmen");
-        player.Call(L + "/m_objCreatelegionPrefab(Clone)", "OnClickCreate", null);
+        Assert.Contains(L + "/CreateLegion(Clone)/m_objLimit  Creating a legion needs level 10 and 100 gems.", player.Show());
+        player.Type(L + "/CreateLegion(Clone)/m_InputLegionName", "Ironmen");
+        player.Call(L + "/CreateLegion(Clone)", "OnClickCreate", null);
 
         Assert.True(player.Shows(M + "/m_objLegionName  Ironmen"));
         Assert.Contains(M + "/m_objDuty  Leader", player.Show());
@@ -150,8 +151,8 @@ public class LegionTests
         using var player = AtLegion(out Account me, level: "12");
 
         player.Call(L, "OnClickCreateLegion", null);
-        player.Type(L + "/m_objCreatelegionPrefab(Clone)/m_InputLegionName", "Iron,men");
-        player.Call(L + "/m_objCreatelegionPrefab(Clone)", "OnClickCreate", null);
+        player.Type(L + "/CreateLegion(Clone)/m_InputLegionName", "Iron,men");
+        player.Call(L + "/CreateLegion(Clone)", "OnClickCreate", null);
 
         Assert.Contains(Box + "This name cannot be used. Please choose another one.", player.Show());
         Assert.Equal(0, Calls(player, "legion.php/Create"));
@@ -197,9 +198,10 @@ public class LegionTests
     public void TheLeaderChangesTheSloganAndTheEmblemAndUpgradesIt()
     {
         using var player = AtLegion(out Account me, legion: "13", duty: 1);
-        const string S = "LegionTab/m_objChangeSloganInterfacePrefab(Clone)";
-        const string B = "LegionTab/m_objChangeBadgeInterfacePrefab(Clone)";
-        const string U = "LegionTab/m_objUpgradeBadgeInterfacePrefab(Clone)";
+        const string S = "LegionTab/ChangeSloganInterface(Clone)";
+        const string B = "LegionTab/ChangeBadgeInterface(Clone)";
+        const string U = "LegionTab/UpgradeBadgeInterface(Clone)";
+        Assert.DoesNotContain("$0", player.Show());
 
         player.Call(M, "OnClickChangeSlogan", null);
         player.Type(S + "/m_objSlogan", "Onward");
@@ -231,7 +233,7 @@ public class LegionTests
     public void AWordNotAllowedKeepsTheSlogan()
     {
         using var player = AtLegion(out _, legion: "13", duty: 1);
-        const string S = "LegionTab/m_objChangeSloganInterfacePrefab(Clone)";
+        const string S = "LegionTab/ChangeSloganInterface(Clone)";
 
         player.Call(M, "OnClickChangeSlogan", null);
         player.Type(S + "/m_objSlogan", "shit happens");

@@ -311,6 +311,7 @@ public class TournamentTests
         string me = "Player" + Me(player).Uid;
         Assert.Contains(me, Lines(show, "DetailGamesInterface/Panel/Grid/000/m_labelLeftName  ").Concat(Lines(show, "DetailGamesInterface/Panel/Grid/000/m_labelRightName  ")));
         Assert.DoesNotContain("DetailGamesInterface/Panel/Grid/001", show);
+        Assert.DoesNotContain("/m_objTarget", show);
         // Day 1's matches are not replayed.
         Assert.DoesNotContain("DetailGamesInterface/Panel/Grid/000/m_objPlayButton", show);
 
