@@ -414,8 +414,8 @@ namespace UnityEngine
         }
 
         // Ends the scene (objects not kept by DontDestroyOnLoad go) and builds the next one from prefabs.txt: a UIRoot
-        // holding the 2D camera of the background (layer 25) and a UICamera holding the scene's root layer; the first
-        // scene also gets the GameClient.
+        // holding the 2D camera of the background (layer 25) and a UICamera holding the scene's root layer, and the
+        // render-to-texture root (tag RTT) with its UICamera of layer RTTUI; the first scene also gets the GameClient.
         private static void LoadPendingLevel()
         {
             string name = s_strPendingLevel;
@@ -454,6 +454,14 @@ namespace UnityEngine
             layer.m_bAsset = false;
             root.m_bAsset = false;
             RefreshTree(root);
+            GameObject rtt = new GameObject("RTT");
+            rtt.tag = "RTT";
+            GameObject rttCamera = new GameObject("Camera");
+            rttCamera.transform.parent = rtt.transform;
+            Camera rttCam = rttCamera.AddComponent<Camera>();
+            rttCam.cullingMask = 1 << LayerMask.NameToLayer("RTTUI");
+            rttCam.targetTexture = new RenderTexture();
+            AddByName(rttCamera, "UICamera");
         }
 
         private static void AddByName(GameObject go, string className)

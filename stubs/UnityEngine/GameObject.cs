@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.GameObject (Unity engine).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -110,10 +111,14 @@ namespace UnityEngine
         // On a placeholder (a prefab or scene that is not written), a component asked for and missing is added; on
         // one that carries the scripts prefabs.txt or its path names, only an engine component (its collider, camera):
         // the game's scripts it holds are those.
+        // A blank that Fill made for a field of a script (named after it, under the object that carries the script)
+        // does not get that script again: Unity's GetComponent finds none there.
         internal Component LookupOrAdd(Type type)
         {
             Component c = Lookup(type);
             bool add = m_bPlaceholder && (!m_bScripted || type.Assembly == typeof(GameObject).Assembly);
+            Component owner = m_pobjTransform.parent is null ? null : m_pobjTransform.parent.gameObject.Lookup(type);
+            add &= owner is null || owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is null;
             return c is null && add && Prefabs.CanAdd(type) ? AddComponent(type) : c;
         }
 
