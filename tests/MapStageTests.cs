@@ -53,6 +53,7 @@ public class MapStageTests
         Assert.Contains("MapUI_en/m_strLbName  Green Vale", show);
         Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton/m_pobjName_en  Bandit Camp", show);
+        Assert.DoesNotContain("/m_pobjCounterAttack", show);
 
         player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
         show = player.Show();
@@ -98,6 +99,7 @@ public class MapStageTests
         show = player.Show();
         Assert.Contains("MapUI_en/m_pobjStarCount  1/12", show);
         Assert.Contains("NoticeUI(Clone)/m_pobjNoticeLabel  Old Bridge is unlocked!", show);
+        Assert.True(player.Until(() => !player.Show().Contains("NoticeUI"), 5f));
         Assert.Equal(1, Battle.Int(Stage(player, "1")["FinishedStage"]));
         Assert.Equal(energy - 2, Battle.Int(player.Server.Accounts.Values.First().User["Energy"]));
     }
@@ -176,6 +178,7 @@ public class MapStageTests
         Assert.Contains("Scalable_MsgBox", player.Show());
         Assert.Contains("  Quadruple speed opens with your first recharge.", player.Show());
         Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
+        Assert.True(player.Until(() => !player.Show().Contains("Scalable_MsgBox"), 4f));
     }
 
     [Fact]
