@@ -55,14 +55,14 @@ public class MapStageTests
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton/m_pobjName_en  Bandit Camp", show);
         Assert.DoesNotContain("/m_pobjCounterAttack", show);
 
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap002");
         show = player.Show();
         Assert.Contains("MapUI_en/m_strLbName  Misty Woods", show);
         Assert.Contains("MapUI_en/m_pobjStarCount  12/12", show);
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjName_en  Fern Path", show);
 
         // A map whose maze stage is still locked lists its stages too.
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab003");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap003");
         Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjName_en  Quarry Road", player.Show());
     }
 
@@ -70,7 +70,7 @@ public class MapStageTests
     public void ALockedMazeStageSaysToBeatTheBossFirst()
     {
         using var player = AtMap(account => Won(account, 0, "1", "2", "3", "4"));
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap002");
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         Assert.Contains("Alpha_MsgBox/m_pobjInfo  Beat this map's boss stage to enter its maze.", player.Show());
     }
@@ -261,7 +261,7 @@ public class MapStageTests
         Assert.Contains("White_Dialog/m_objContent  The road to Green Vale is guarded. Be ready.", player.Show());
         player.Click("White_Dialog");
 
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap002");
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/02ChapterButton");
         player.Until(() => player.Show().Contains("StageRecord/m_pobjGrid/000"));
         Assert.Contains("StageRecord/m_pobjGrid/000/m_pobjName  Rival", player.Show());

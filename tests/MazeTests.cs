@@ -72,7 +72,7 @@ public class MazeTests
             MapTwoFinished(account);
             seed?.Invoke(account);
         });
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap002");
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         return player;
     }
@@ -241,7 +241,7 @@ public class MazeTests
             account.User["FreshStep"].AsObject().Remove("8");
             Floors(account, "2", Floor(false, new int[0], (1, 4), (3, 5)));
         });
-        player.Click("MapUI_en/m_pobjGrid/m_pobjButtonMapPrefab002");
+        player.Click("MapUI_en/m_pobjGrid/ButtonMap002");
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
         Assert.Equal(new[] { "What is this place?", "A maze. Its floors hide chests and monsters." }, Tap(player, 2));
         Assert.True(player.Shows("ClickMazeButton_Dialog"));
