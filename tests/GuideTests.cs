@@ -145,7 +145,7 @@ public class GuideTests
     }
 
     [Fact]
-    public void AGuidesAwardStepIsGrantedByTheServerAndShown()
+    public void AGuidesAwardIsGrantedByTheServerShownAndSpentOnAStrengthen()
     {
         using var player = AtMain(7, new JsonObject { ["1"] = "22", ["2"] = "17", ["4"] = "13" });
         int coins = int.Parse((string)OnlyAccount(player).User["Coins"]);
@@ -156,6 +156,26 @@ public class GuideTests
         Assert.Equal(1, Count(player, "cards", "CardId", "9"));
         Assert.Equal(4, Count(player, "cards", "CardId", "62"));
         Assert.Equal(coins + 1000, int.Parse(OnlyAccount(player).User["Coins"].ToString()));
+
+        // The player strengthens a card of its own choosing (Town Archer) with the four spirits: the awarded coins pay.
+        player.Call("MainInterface", "OnClickStrength", null);
+        Assert.True(player.Shows("StrengthCard_Dialog"));
+        player.Call("StrengthenMainInterface", "OnClickCardStrengthen", null);
+        foreach (var (method, elements) in new[] { ("OnClickSelectCard", new[] { 5 }), ("OnClickSelectMaterial", new[] { 0, 1, 2, 3 }) })
+        {
+            player.Call("CardRuneMsg", method, null);
+            // The guide scrolls the list to the card it points at; taps wait for the scroll's end.
+            Assert.True(player.Shows("Strength_SelectCard1_Dialog"));
+            foreach (int n in elements)
+            {
+                player.Until(() => player.Find("SelectBase/m_SelectList/m_parentGrid").GetComponent<CardLoop>().m_bEnableClick);
+                player.Click("SelectBase/m_SelectList/m_parentGrid/CardElement_" + n);
+            }
+            player.Call("SelectBase", "OnGUIClickOk", null);
+        }
+        player.Call("CardRuneMsg", "OnButtonStrengthen", null);
+        Assert.True(player.Shows("StrengthenResult/m_labelTitle  Strengthened"));
+        Assert.Equal(coins + 1000 - 2160, int.Parse(OnlyAccount(player).User["Coins"].ToString()));
     }
 
     [Fact]

@@ -429,7 +429,7 @@ public static class Battle
         switch (part[0])
         {
             case "Coins":
-                user["Coins"] = Int(user["Coins"]) + int.Parse(part[1]);
+                user["Coins"] = (Int(user["Coins"]) + int.Parse(part[1])).ToString();
                 break;
             case "Exp":
                 JsonArray levels = server.World["userLevels"].AsArray();
