@@ -191,9 +191,10 @@ public class GuideTests
     static readonly JsonObject s_objBeforeMuse = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["9"] = "9" };
 
     [Fact]
-    public void TheMuseGuideLeadsThroughTheMuseAtLevel21AndEndsAtItsLastStep()
+    public void TheMuseGuideLeadsThroughTheMuseAtLevel21AndEndsAtItsLastStepWithItsCoins()
     {
         using var player = AtMain(21, s_objBeforeMuse.DeepClone().AsObject());
+        int coins = int.Parse((string)OnlyAccount(player).User["Coins"]);
         Assert.Equal("Ah, a young hero. Have you heard of the muses?", Tap(player, 3)[0]);
         Assert.Equal(new[] { "Coins +6000" }, Awards(player, 1));
         Assert.True(player.Until(() => player.Show().Contains("ClickMuse_Dialog")));
@@ -210,6 +211,8 @@ public class GuideTests
         Assert.True(player.Until(() => (string)OnlyAccount(player).User["FreshStep"]["5"] == "16"));
         Assert.DoesNotContain("meditation.php/Npc", player.Server.Calls);
         Assert.Equal(new[] { "user.php/EditFresh" }, player.Server.Calls.Where(c => c == "user.php/EditFresh"));
+        // The coins the award step showed come with the guide's end.
+        Assert.Equal(coins + 6000, int.Parse((string)OnlyAccount(player).User["Coins"]));
     }
 
     [Fact]

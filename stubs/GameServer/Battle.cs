@@ -420,8 +420,8 @@ public static class Battle
         return true;
     }
 
-    // Grants a bonus ("Coins_n", "Exp_n", "Card_id", "Rune_id"); exp raises the level (HP, PrevExp, NextExp) by
-    // world "userLevels" (the exp each level starts at).
+    // Grants a bonus ("Coins_n", "Ticket_n", "Exp_n", "Card_id", "Rune_id"); exp raises the level (HP, PrevExp,
+    // NextExp) by world "userLevels" (the exp each level starts at).
     public static void Grant(GameServer server, Account account, string bonus)
     {
         string[] part = bonus.Split('_');
@@ -429,7 +429,8 @@ public static class Battle
         switch (part[0])
         {
             case "Coins":
-                user["Coins"] = (Int(user["Coins"]) + int.Parse(part[1])).ToString();
+            case "Ticket":
+                user[part[0]] = (Int(user[part[0]]) + int.Parse(part[1])).ToString();
                 break;
             case "Exp":
                 JsonArray levels = server.World["userLevels"].AsArray();
