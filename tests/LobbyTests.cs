@@ -21,8 +21,6 @@ public class LobbyTests
             account.User["Level"] = "12";
             // The tutorial's guides are done: nothing holds the news back.
             NewGame.PastTheGuides(account);
-            account.User["SalaryCount"] = "1";
-            account.State["salary"] = new JsonArray(new JsonObject { ["Type"] = "1", ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardAmount"] = "1", ["Time"] = Now });
         });
         string[] lines = { "MainInterface/m_pobjLvLabel  Lv:12", "MainInterface/m_pobjNameLabel  Player1001", "MainInterface/m_pobjGemLabel  500",
             "MainInterface/m_pobjCoinLabel  5000", "MainInterface/Energy/Value  50/50", "MainInterface/m_objAwardParent/m_objAwardPrefab(Clone)",
@@ -69,19 +67,14 @@ public class LobbyTests
     [Fact]
     public void TheSalaryBoxListsTheAwardsAndReceivingAddsThem()
     {
-        using var player = NewGame.AtMain(account =>
-        {
-            account.User["SalaryCount"] = "2";
-            account.State["salary"] = new JsonArray(
-                new JsonObject { ["Type"] = "1", ["AwardType"] = "1", ["AwardValue"] = "300", ["AwardAmount"] = "1", ["Time"] = Now },
-                new JsonObject { ["Type"] = "1", ["AwardType"] = "2", ["AwardValue"] = "20", ["AwardAmount"] = "1", ["Time"] = Now });
-        });
+        // A new account's salary: world.json's 300 coins and 20 gems.
+        using var player = NewGame.AtMain();
         Assert.True(player.Until(() => player.Show().Contains("m_objAwardParent/m_objAwardPrefab(Clone)"), 1f));
         player.Click("MainInterface/m_objAwardParent/m_objAwardPrefab(Clone)");
         Assert.True(player.Until(() => player.Show().Contains("AwardInterface/m_labelCount  2/50"), 2f));
         Assert.Contains("AwardInterface/m_objGrids/00000/m_LabelValue  300Coins", player.Show());
         Assert.Contains("AwardInterface/m_objGrids/00001/m_LabelValue  20Gems", player.Show());
-        Assert.Contains("log-in award  Daily salary", player.Show());
+        Assert.Contains("AwardInterface/m_objGrids/00000/m_LabelName  " + DateTime.Now.Month + "/" + DateTime.Now.Day + " log-in award  Daily salary", player.Show());
 
         player.Call("AwardInterface", "OnClickReceive", null);
         Assert.True(player.Until(() => player.Show().Contains("Alpha_MsgBox/m_pobjInfo  Award received!"), 2f));

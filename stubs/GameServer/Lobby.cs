@@ -4,9 +4,9 @@
 // Per account: State["salary"] rows {Type, AwardType (1 coins, 2 gems, 3 tickets, 4 a card, 6 energy), AwardValue,
 // AwardAmount, Time}, user SalaryCount their number; State["onlineSince"] (unix seconds the time online counts from),
 // State["onlineTaken"] (reward ids taken); State["signinSince"] (the sign-in's first day), State["signinTaken"] (days).
-// world.json: "onlineRewards" [{id, time (seconds online), reward {coins|cash|ticket: n, card: [CardId]}}],
-// "signinAwards" [{AwardDay, AwardValue (CardId)}], "loginAwards" [{LoginTimes, AwardType, AwardValue}],
-// "updateRecords" [{Title, Content}].
+// world.json: "salary" (a new account's rows, timed at its making), "onlineRewards" [{id, time (seconds online),
+// reward {coins|cash|ticket: n, card: [CardId]}}], "signinAwards" [{AwardDay, AwardValue (CardId)}], "loginAwards"
+// [{LoginTimes, AwardType, AwardValue}], "updateRecords" [{Title, Content}].
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
@@ -20,7 +20,10 @@ static class Lobby
     {
         server.AccountCreated += account =>
         {
-            account.State["salary"] = new JsonArray();
+            JsonArray salary = server.World["salary"].DeepClone().AsArray();
+            foreach (JsonNode row in salary) row["Time"] = DateTimeOffset.Now.ToUnixTimeSeconds();
+            account.State["salary"] = salary;
+            account.User["SalaryCount"] = salary.Count.ToString();
             account.State["onlineSince"] = DateTimeOffset.Now.ToUnixTimeSeconds();
             account.State["onlineTaken"] = new JsonArray();
             account.State["signinSince"] = DateTime.Today.ToString("yyyy-MM-dd");
