@@ -194,16 +194,29 @@ public class MapStageTests
         Assert.Contains("BattleGround/m_pobjAccelerateButton/Label  1x", player.Show());
     }
 
+    // Stage 1's counter-attack has come; stage 2's comes when its last level is won, after world.json's delay (here 0).
     [Fact]
     public void ClearingCounterAttacksPaysTheirCoinsAndExp()
     {
         using var player = AtMap(account =>
         {
             Won(account, 1, "1", "2");
+            account.State["stages"][1]["FinishedStage"] = 2;
+            account.State["stages"][1]["CounterAttackTime"] = 0;
+            NewGame.Archers(account);
             account.User["Level"] = 30;
             account.User["OnCard"] = DateTime.Now.AddDays(10).ToString("yyyy-MM-dd HH:mm:ss");
         });
-        Assert.Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjCounter", player.Show());
+        lock (player.Server) player.Server.World["counterAttackDelay"] = 0;
+        Assert.DoesNotContain("01ChapterButton/m_pobjCounter", player.Show());
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton");
+        player.Click("StageUI_en/m_pobjGrid/2");
+        PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        Assert.True(player.Until(() => player.Show().Contains("MapUI_en/m_pobjStarCount  6/12")));
+        player.Call("MapUI_en", "Backward", null);
+        player.Call("MainInterface", "OnButtonMissson", null);
+        Assert.True(player.Until(() => player.Show().Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton/m_pobjCounter")));
 
         player.Click("MapUI_en/m_pobjButtonClearCounter");
         player.Until(() => player.Show().Contains("Slider_MsgBox"));

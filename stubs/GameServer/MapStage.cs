@@ -1,16 +1,14 @@
 // Stand-in game server, campaign: mapstage.php (the player's stages, stage battles, counter-attacks, map awards, other
 // players' kept wins and their replays) and weixinshare.php. Per account: State "stages" [{MapStageDetailId,
 // MapStageId, FinishedStage (stars), CounterAttackTime}], "stageWins" [{MapStageDetailId, BattleId}], "replays"
-// {BattleId: answer}, "awardClear" [MapStageId], "shared"; stages and levels from world.json "maps".
+// {BattleId: answer}, "awardClear" [MapStageId], "shared"; stages and levels from world.json "maps". A stage whose last
+// level is won is counter-attacked world.json "counterAttackDelay" seconds later.
 using System.Text.Json.Nodes;
 
 namespace StandInServers;
 
 static class MapStage
 {
-    // A stage whose last level is won is counter-attacked this many seconds later.
-    const int CounterAttackDelay = 8 * 3600;
-
     class Play
     {
         public string Uid, StageId;
@@ -173,7 +171,7 @@ static class MapStage
             {
                 mine["FinishedStage"] = play.Level + 1;
                 if (play.Level + 1 == Stage(server, play.StageId)["Levels"].AsArray().Count)
-                    mine["CounterAttackTime"] = Now + CounterAttackDelay;
+                    mine["CounterAttackTime"] = Now + Battle.Int(server.World["counterAttackDelay"]);
                 foreach (string b in List(level["FirstBonusWin"])) first.Add(b);
                 foreach (string b in List(level["AddedBonus"])) added.Add(b);
             }
