@@ -66,12 +66,19 @@ public class ActivityTests
         Assert.Contains("SoftBlogInterface/m_uiSpriteBlogLogo", player.Show());
     }
 
-    // Achievement 1 (one step) is reached, 2 is at 4 of 10: the reached one is renamed to come first.
+    // A level-10 player with two cards wins stage 1-1: achievement 1 (one win) is reached, 2 is at 2 of 10 cards, 6 at
+    // level 10 of 50; the reached one is renamed to come first.
     [Fact]
     public void AchievementsShowTheirProgressAndTheCountReached()
     {
-        using var player = NewGame.AtMain(account => account.State["achievements"] = new JsonArray(
-            new JsonObject { ["AchievementId"] = "1", ["Num"] = 1 }, new JsonObject { ["AchievementId"] = "2", ["Num"] = 4 }));
+        using var player = MapStageTests.AtMap(NewGame.Archers);
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("White_Dialog");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        MapStageTests.PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        player.Until(() => player.Show().Contains("NoticeUI"));
+        player.Call("MapUI_en", "Backward", null);
         player.Call("MainInterface", "OnMenu", null);
         player.Until(() => player.Show().Contains("GameMenu_en/m_btnAchievement"), 3f);
         player.Call("GameMenu_en", "OnClickAchievement", null);
@@ -81,8 +88,9 @@ public class ActivityTests
         Assert.Contains("Menu_Achievement/m_objListGrids/00001/m_objRecordName  First Victory", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00001/m_objStatus  Reached", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objRecordName  1 Star-Collector", show);
-        Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objAmount  4/10", show);
+        Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objAmount  2/10", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000002/m_objStatus  Not reached", show);
+        Assert.Contains("Menu_Achievement/m_objListGrids/00000006/m_objAmount  10/50", show);
         Assert.Contains("Menu_Achievement/m_objListGrids/00000007/m_objRecordName  6 Stars-Legend", show);
         player.Call("Menu_Achievement", "OnClickHelp", null);
         Assert.Contains("Menu_Achievement/HelpInfoUI(Clone)/m_pobjContent  Achievements are goals", player.Show());

@@ -34,7 +34,7 @@ public class MapStageTests
     }
 
     // A battle plays out once it has begun, at double speed: the auto button ends the manual rounds.
-    static string PlayOut(Host.Player player)
+    public static string PlayOut(Host.Player player)
     {
         player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelNickName  "));
         player.Click("BattleGround/m_pobjAccelerateButton");
