@@ -72,13 +72,7 @@ public class ActivityTests
     public void AchievementsShowTheirProgressAndTheCountReached()
     {
         using var player = MapStageTests.AtMap(NewGame.Archers);
-        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
-        player.Click("White_Dialog");
-        player.Click("StageUI_en/m_pobjGrid/0");
-        MapStageTests.PlayOut(player);
-        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
-        player.Until(() => player.Show().Contains("NoticeUI"));
-        player.Call("MapUI_en", "Backward", null);
+        MapStageTests.WinTheFirstStage(player);
         player.Call("MainInterface", "OnMenu", null);
         player.Until(() => player.Show().Contains("GameMenu_en/m_btnAchievement"), 3f);
         player.Call("GameMenu_en", "OnClickAchievement", null);

@@ -34,13 +34,25 @@ public class MapStageTests
     }
 
     // A battle plays out once it has begun, at double speed: the auto button ends the manual rounds.
-    public static string PlayOut(Host.Player player)
+    static string PlayOut(Host.Player player)
     {
         player.Until(() => player.Show().Contains("BattleGround/m_pobjDefender/m_pobjLabelNickName  "));
         player.Click("BattleGround/m_pobjAccelerateButton");
         player.Click("BattleGround/m_pobjAutoButton");
         player.Until(() => player.Show().Contains("Battle_Result_MsgBox"), 40f);
         return player.Show();
+    }
+
+    // From the map: stage 1-1 won (the player's deck able to), back to the main scene.
+    public static void WinTheFirstStage(Host.Player player)
+    {
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/00ChapterButton");
+        player.Click("White_Dialog");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        player.Until(() => player.Show().Contains("NoticeUI"));
+        player.Call("MapUI_en", "Backward", null);
     }
 
     static JsonNode Stage(Host.Player player, string id) => Battle.Find(player.Server.Accounts.Values.First().State["stages"], "MapStageDetailId", id);

@@ -43,6 +43,23 @@ public class ThievesTests
         Assert.Contains("ThieveList/m_labelCDTime/m_labelTimeTxt  00:00:00", show);
     }
 
+    // world.json "thiefFind" (here each won stage fight): a level-1 mystic thief, named after its finder, flees in an hour.
+    [Fact]
+    public void AWonStageFightFindsAThief()
+    {
+        using var player = MapStageTests.AtMap(NewGame.Archers);
+        lock (player.Server) player.Server.World["thiefFind"]["Every"] = 1;
+        MapStageTests.WinTheFirstStage(player);
+        Assert.True(player.Until(() => player.Show().Contains("MainInterface/m_objActivityList/thief_button")));
+        player.Click("MainInterface/m_objActivityList/thief_button");
+        Assert.True(player.Until(() => player.Show().Contains("ThieveList/m_labelCDTime/m_labelTimeTxt  ")));
+        string show = player.Show();
+        Assert.Contains("ThieveList/m_Thieveparent/Thieve_0/m_strIDThieveType  Mystic thief", show);
+        Assert.Contains("ThieveList/m_Thieveparent/Thieve_0/m_labelAttack  1000/1000", show);
+        Assert.Contains("ThieveList/m_Thieveparent/Thieve_0/m_labelDiscoverer  Player1001", show);
+        Assert.Contains("ThieveList/m_Thieveparent/Thieve_0/m_labelRunawayTime/m_labelTimeTxt  00:59:", show);
+    }
+
     [Fact]
     public void TheThiefPickedIsFoughtAndCaughtForItsCardAndChips()
     {

@@ -1,4 +1,5 @@
-// Stand-in game server, the arena (arena.php): the thieves the player has met (State["thieves"], none at first), rows
+// Stand-in game server, the arena (arena.php): the thieves the player has met (State["thieves"], none at first, found in
+// won stage fights by world.json "thiefFind"), rows
 // {UserThievesId, Type (1 mystic), TypeId, HP, HPMax, Round, NickName (the finder), LastAttackerName, Avatar, Sex,
 // Status (2 caught), FleeAt (unix seconds)}. A thief fights with world.json's "thieves" entry of its Type and TypeId
 // (Name, CardList, RuneList), its HP for its hero's; each fight pays the entry's Coins and Exp and starts the player's
@@ -258,6 +259,26 @@ static class Arena
 
     static IEnumerable<Account> Ladder(GameServer server) =>
         server.Accounts.Values.Where(a => a.State["arena"]?["Rank"] != null).OrderBy(a => Rank(server, a)).ToList();
+
+    // Each world.json "thiefFind" Every-th won stage fight finds its thief (Type, TypeId: its level and hero's HP, fleeing
+    // FleeTime seconds later) when the account has none alive, listed first; NickName, Avatar and Sex are the finder's.
+    // The chat tells the player.
+    public static void FindThief(GameServer server, Account account)
+    {
+        JsonNode find = server.World["thiefFind"];
+        JsonArray thieves = account.State["thieves"].AsArray();
+        if (account.State["stageWins"].AsArray().Count % Battle.Int(find["Every"]) != 0
+            || thieves.Any(t => Battle.Int(t["Status"]) != 2 && Battle.Int(t["FleeAt"]) > Now)) return;
+        int hp = Battle.HeroHP(server, Battle.Int(find["TypeId"]));
+        thieves.Insert(0, new JsonObject
+        {
+            ["UserThievesId"] = (thieves.Count + 1).ToString(), ["Type"] = Battle.Int(find["Type"]), ["TypeId"] = find["TypeId"].ToString(),
+            ["HP"] = hp, ["HPMax"] = hp, ["Round"] = 0, ["NickName"] = account.User["NickName"].DeepClone(), ["LastAttackerName"] = "",
+            ["Avatar"] = account.User["Avatar"].DeepClone(), ["Sex"] = account.User["Sex"].DeepClone(), ["Status"] = 0,
+            ["FleeAt"] = Now + Battle.Int(find["FleeTime"]),
+        });
+        server.Chat.Push(113, account.Uid, 100, "thieve");
+    }
 
     // Seconds left of a cooldown.
     static int Left(Account account, string cooldown) => (int)Math.Max(0, Battle.Int(account.State["arena"][cooldown]) - Now);

@@ -179,6 +179,7 @@ static class MapStage
             {
                 ["MapStageDetailId"] = play.StageId, ["BattleId"] = fight.Id,
             });
+            Arena.FindThief(server, account);
             var replay = Battle.Answer(fight, fight.Rounds, null);
             ((account.State["replays"] ??= new JsonObject()).AsObject())[fight.Id] = replay;
         }
