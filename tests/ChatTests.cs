@@ -187,7 +187,8 @@ public class ChatTests
         string show = player.Show();
         Assert.Contains(L + "/Text  [System]Maintenance at noon.", show);
         Assert.Contains(L + "/Text  The world boss", show);
-        Assert.Equal(1, UserData.Instance.Info.FriendApplyNum);
+        // world.json's application waiting from the log-in, and the pushed one.
+        Assert.Equal(2, UserData.Instance.Info.FriendApplyNum);
         Assert.True(UserData.Instance.Info.Boss);
     }
 

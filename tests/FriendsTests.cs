@@ -63,20 +63,18 @@ public class FriendsTests
 
     static JsonNode Tie(Account a, Account b) => Ties(a).FirstOrDefault(t => (string)t["Uid"] == b.Uid);
 
+    // A new player's first list: world.json's friend players Alice (level 20, 30 wins and 10 losses, rank 12) and Bob
+    // (unranked), and Cindy's application waiting.
     [Fact]
     public void TheListShowsEachFriendTheCountAndABadgeWhileApplicationsWait()
     {
-        using var player = AtMain(out Account me);
-        Befriend(me, Other(player, "Ann", "20", "3", "1", "7"));
-        Befriend(me, Other(player, "Bob", "15"));
-        Applies(Other(player, "Cid"), me);
-
+        using var player = NewGame.AtMain();
         OpenFriendList(player);
         string show = player.Show();
-        Assert.Contains(Row + "/m_objName  Ann", show);
+        Assert.Contains(Row + "/m_objName  Alice", show);
         Assert.Contains(Row + "/m_objLevel  Lv 20", show);
         Assert.Contains(Row + "/m_objWinRate  75%", show);
-        Assert.Contains(Row + "/m_objRank  7", show);
+        Assert.Contains(Row + "/m_objRank  12", show);
         Assert.Contains(F + "/Panel/Grid/00001/m_objName  Bob", show);
         Assert.Contains(F + "/Panel/Grid/00001/m_objRank  -", show);
         Assert.Contains(F + "/m_objLabelFriendCnt  2/10", show);

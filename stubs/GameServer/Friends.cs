@@ -15,6 +15,9 @@ static class Friends
         {
             account.User["InviteCode"] = (int.Parse(account.Uid) * 7919).ToString("X");
             account.State["LastLogin"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            // The applications it meets at its first friend.php call wait from its first log-in.
+            account.User["FriendApplyNum"] = (server.World["friendPlayers"]?.AsArray() ?? new JsonArray())
+                .Count(p => ((string)p["with"]).Contains("application"));
         };
 
         // A player whose friends nobody has set yet meets world.json's friend players (made as accounts the first time).
