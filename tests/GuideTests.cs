@@ -182,7 +182,7 @@ public class GuideTests
     }
 
     [Fact]
-    public void AGuidesAwardStepIsGrantedByTheServerAndShown()
+    public void AGuidesAwardIsGrantedByTheServerShownAndSpentOnAStrengthen()
     {
         using var player = AtMain(7, new JsonObject { ["1"] = "22", ["2"] = "17", ["4"] = "13" });
         int coins = int.Parse((string)OnlyAccount(player).User["Coins"]);
@@ -193,6 +193,26 @@ public class GuideTests
         Assert.Equal(1, Count(player, "cards", "CardId", "9"));
         Assert.Equal(4, Count(player, "cards", "CardId", "62"));
         Assert.Equal(coins + 1000, int.Parse(OnlyAccount(player).User["Coins"].ToString()));
+
+        // The player strengthens a card of its own choosing (Town Archer) with the four spirits: the awarded coins pay.
+        player.Call("MainInterface", "OnClickStrength", null);
+        Assert.True(player.Shows("StrengthCard_Dialog"));
+        player.Call("StrengthenMainInterface", "OnClickCardStrengthen", null);
+        foreach (var (method, elements) in new[] { ("OnClickSelectCard", new[] { 5 }), ("OnClickSelectMaterial", new[] { 0, 1, 2, 3 }) })
+        {
+            player.Call("CardRuneMsg", method, null);
+            // The guide scrolls the list to the card it points at; taps wait for the scroll's end.
+            Assert.True(player.Shows("Strength_SelectCard1_Dialog"));
+            foreach (int n in elements)
+            {
+                player.Until(() => player.Find("SelectBase/m_SelectList/m_parentGrid").GetComponent<CardLoop>().m_bEnableClick);
+                player.Click("SelectBase/m_SelectList/m_parentGrid/CardElement_" + n);
+            }
+            player.Call("SelectBase", "OnGUIClickOk", null);
+        }
+        player.Call("CardRuneMsg", "OnButtonStrengthen", null);
+        Assert.True(player.Shows("StrengthenResult/m_labelTitle  Strengthened"));
+        Assert.Equal(coins + 1000 - 2160, int.Parse(OnlyAccount(player).User["Coins"].ToString()));
     }
 
     [Fact]
@@ -208,9 +228,10 @@ public class GuideTests
     static readonly JsonObject s_objBeforeMuse = new JsonObject { ["1"] = "22", ["2"] = "17", ["3"] = "17", ["4"] = "13", ["9"] = "9" };
 
     [Fact]
-    public void TheMuseGuideLeadsThroughTheMuseAtLevel21AndEndsAtItsLastStep()
+    public void TheMuseGuideLeadsThroughTheMuseAtLevel21AndEndsAtItsLastStepWithItsCoins()
     {
         using var player = AtMain(21, s_objBeforeMuse.DeepClone().AsObject());
+        int coins = int.Parse((string)OnlyAccount(player).User["Coins"]);
         Assert.Equal("Ah, a young hero. Have you heard of the muses?", Tap(player, 3)[0]);
         Assert.Equal(new[] { "Coins +6000" }, Awards(player, 1));
         Assert.True(player.Until(() => player.Show().Contains("ClickMuse_Dialog")));
@@ -227,6 +248,8 @@ public class GuideTests
         Assert.True(player.Until(() => (string)OnlyAccount(player).User["FreshStep"]["5"] == "16"));
         Assert.DoesNotContain("meditation.php/Npc", player.Server.Calls);
         Assert.Equal(new[] { "user.php/EditFresh" }, player.Server.Calls.Where(c => c == "user.php/EditFresh"));
+        // The coins the award step showed come with the guide's end.
+        Assert.Equal(coins + 6000, int.Parse((string)OnlyAccount(player).User["Coins"]));
     }
 
     [Fact]
