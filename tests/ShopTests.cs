@@ -319,12 +319,21 @@ public class ShopTests
         Assert.Equal(0, Served(player, "activityCoins.php/GetActReward"));
     }
 
-    // At level 5 the level 5 award is due; the recharge awards are not reached (nothing was paid).
+    // A won stage fight takes the player to level 5: the level 5 award is due; the recharge awards are not reached
+    // (nothing was paid).
     [Fact]
     public void WelfareGivesAReachedLevelsAward()
     {
         const string Level = "WelfareInterface/m_LevelGrid/";
-        using var player = NewGame.AtMain(account => account.User["Level"] = "5");
+        using var player = MapStageTests.AtMap(account =>
+        {
+            NewGame.Archers(account);
+            account.User["Level"] = "4";
+            account.User["Exp"] = "990";
+        });
+        MapStageTests.WinTheFirstStage(player);
+        Assert.Equal("5", Me(player).User["Level"].ToString());
+        int coins = int.Parse(Me(player).User["Coins"].ToString());
         player.Call("MainInterface", "OnClickActivity", null);
         player.Until(() => player.Show().Contains("ActivityInterface/m_labelServerTime  2"), 3f);
         player.Call("ActivityInterface", "OnClickWelfare", null);
@@ -339,7 +348,7 @@ public class ShopTests
 
         Assert.True(player.Until(() => player.Show().Contains(Level + "100/Back/Button/Label  Received"), 2f));
         Assert.Contains("m_pobjLabelTitle  Coins +2000", player.Show());
-        Assert.Equal("7000", Me(player).User["Coins"].ToString());
+        Assert.Equal((coins + 2000).ToString(), Me(player).User["Coins"].ToString());
         Assert.Equal(2001, (int)Me(player).State["welfare"][0]);
     }
 

@@ -421,7 +421,7 @@ public static class Battle
     }
 
     // Grants a bonus ("Coins_n", "Ticket_n", "Exp_n", "Card_id", "Rune_id"); exp raises the level (HP, PrevExp,
-    // NextExp) by world "userLevels" (the exp each level starts at).
+    // NextExp) by world "userLevels" (the exp each level starts at). The user's numbers stay strings, as areas read them.
     public static void Grant(GameServer server, Account account, string bonus)
     {
         string[] part = bonus.Split('_');
@@ -434,14 +434,14 @@ public static class Battle
                 break;
             case "Exp":
                 JsonArray levels = server.World["userLevels"].AsArray();
-                user["Exp"] = Int(user["Exp"]) + int.Parse(part[1]);
+                user["Exp"] = (Int(user["Exp"]) + int.Parse(part[1])).ToString();
                 JsonNode next;
                 while ((next = Find(levels, "Level", (Int(user["Level"]) + 1).ToString())) != null && Int(user["Exp"]) >= Int(next["Exp"]))
                 {
-                    user["Level"] = Int(next["Level"]);
-                    user["HP"] = Int(next["HP"]);
+                    user["Level"] = next["Level"].ToString();
+                    user["HP"] = next["HP"].ToString();
                 }
-                user["PrevExp"] = Int(Find(levels, "Level", user["Level"].ToString())["Exp"]);
+                user["PrevExp"] = Find(levels, "Level", user["Level"].ToString())["Exp"].ToString();
                 user["NextExp"] = next == null ? "MAX" : next["Exp"].ToString();
                 break;
             case "Card":
