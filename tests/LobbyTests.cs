@@ -23,7 +23,7 @@ public class LobbyTests
             NewGame.PastTheGuides(account);
         });
         string[] lines = { "MainInterface/m_pobjLvLabel  Lv:12", "MainInterface/m_pobjNameLabel  Player1001", "MainInterface/m_pobjGemLabel  500",
-            "MainInterface/m_pobjCoinLabel  5000", "MainInterface/Energy/Value  50/50", "MainInterface/m_objAwardParent/m_objAwardPrefab(Clone)",
+            "MainInterface/m_pobjCoinLabel  5000", "MainInterface/Energy/Value  50/50", "MainInterface/m_objAwardParent/AwardHint(Clone)",
             "MainInterface/m_objActivityList/Sign_button", "MainInterface/m_objCDAwardRegion/CDAwardNotice(Clone)/m_strTimeTxt  0",
             "MainInterface/m_pobjShopButton/m_LabelFree(Clone)", "MainInterface/m_pobjRechargePanel", "\nActivityInterface\n" };
         // The online rewards' and free packs' answers may come after the loading's end.
@@ -69,8 +69,8 @@ public class LobbyTests
     {
         // A new account's salary: world.json's 300 coins and 20 gems.
         using var player = NewGame.AtMain();
-        Assert.True(player.Until(() => player.Show().Contains("m_objAwardParent/m_objAwardPrefab(Clone)"), 1f));
-        player.Click("MainInterface/m_objAwardParent/m_objAwardPrefab(Clone)");
+        Assert.True(player.Until(() => player.Show().Contains("m_objAwardParent/AwardHint(Clone)"), 1f));
+        player.Click("MainInterface/m_objAwardParent/AwardHint(Clone)");
         Assert.True(player.Until(() => player.Show().Contains("AwardInterface/m_labelCount  2/50"), 2f));
         Assert.Contains("AwardInterface/m_objGrids/00000/m_LabelValue  300Coins", player.Show());
         Assert.Contains("AwardInterface/m_objGrids/00001/m_LabelValue  20Gems", player.Show());
@@ -85,7 +85,7 @@ public class LobbyTests
         player.Click("Alpha_MsgBox");
         Assert.DoesNotContain("\nAwardInterface", "\n" + player.Show());
         Assert.Contains("MainInterface/m_pobjCoinLabel  5300", player.Show());
-        Assert.DoesNotContain("m_objAwardPrefab(Clone)", player.Show());
+        Assert.DoesNotContain("AwardHint(Clone)", player.Show());
     }
 
     [Fact]
