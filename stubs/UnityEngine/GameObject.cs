@@ -116,10 +116,13 @@ namespace UnityEngine
         internal Component LookupOrAdd(Type type)
         {
             Component c = Lookup(type);
-            bool add = m_bPlaceholder && (!m_bScripted || type.Assembly == typeof(GameObject).Assembly);
+            if (!(c is null) || !m_bPlaceholder || (m_bScripted && type.Assembly != typeof(GameObject).Assembly) || !Prefabs.CanAdd(type))
+            {
+                return c;
+            }
             Component owner = m_pobjTransform.parent is null ? null : m_pobjTransform.parent.gameObject.Lookup(type);
-            add &= owner is null || owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is null;
-            return c is null && add && Prefabs.CanAdd(type) ? AddComponent(type) : c;
+            bool fieldBlank = !(owner is null) && !(owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is null);
+            return fieldBlank ? null : AddComponent(type);
         }
 
         public T GetComponent<T>() where T : Component
