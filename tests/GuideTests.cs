@@ -288,6 +288,29 @@ public class GuideTests
         Assert.True(UserSettings.HaveDoRechargeGuide);
     }
 
+    // On the map with a ticket, stage 1-2 won and 1-3 not yet: the guide shows the shop's packs, gives a ticket (the
+    // server's too) and ends at a draw.
+    [Fact]
+    public void TheTicketGuideStartsOnTheMapBeforeStage1_3IsWonAndEndsAtADraw()
+    {
+        using var player = MapStageTests.AtMap(account =>
+        {
+            account.State["stages"] = new JsonArray(
+                new JsonObject { ["MapStageDetailId"] = "1", ["MapStageId"] = "1", ["FinishedStage"] = 3, ["CounterAttackTime"] = 0 },
+                new JsonObject { ["MapStageDetailId"] = "2", ["MapStageId"] = "1", ["FinishedStage"] = 1, ["CounterAttackTime"] = 0 });
+            account.User["Ticket"] = "1";
+        });
+        Assert.Equal("The shop has card packs. Let me show you how to open one.", Tap(player, 1)[0]);
+        Assert.True(player.Shows("Dialog_ClickButtonShop"));
+        player.Call("MainInterface", "OnShop", null);
+        Assert.Equal("Here is a ticket. Try it on a pack!", Tap(player, 7)[6]);
+        Assert.Equal(new[] { "Tickets +1" }, Awards(player, 1));
+        Assert.True(player.Shows("Dialog_ClickShopTicketBug"));
+        player.Click("UIStore/m_UIGrid/storeElement3");
+        Assert.True(player.Until(() => UserSettings.HaveDoTicketBugGuide));
+        Assert.Equal("2", (string)OnlyAccount(player).User["Ticket"]);
+    }
+
     [Fact]
     public void AGuideTheDeviceHasDoneIsNotBuilt()
     {

@@ -131,7 +131,7 @@ public class MapStageTests
     {
         using var player = AtMap(account =>
         {
-            Won(account, 0, "1", "2");
+            Won(account, 0, "1", "2", "3");
             NewGame.Archers(account);
         });
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/03ChapterButton");
