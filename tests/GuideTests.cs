@@ -295,9 +295,8 @@ public class GuideTests
     {
         using var player = MapStageTests.AtMap(account =>
         {
-            account.State["stages"] = new JsonArray(
-                new JsonObject { ["MapStageDetailId"] = "1", ["MapStageId"] = "1", ["FinishedStage"] = 3, ["CounterAttackTime"] = 0 },
-                new JsonObject { ["MapStageDetailId"] = "2", ["MapStageId"] = "1", ["FinishedStage"] = 1, ["CounterAttackTime"] = 0 });
+            MapStageTests.Won(account, 0, "1", "2");
+            account.State["stages"][1]["FinishedStage"] = 1;
             account.User["Ticket"] = "1";
         });
         Assert.Equal("The shop has card packs. Let me show you how to open one.", Tap(player, 1)[0]);

@@ -22,7 +22,7 @@ public class MapStageTests
     }
 
     // Stages won with all their stars (a CounterAttackTime of 1 has long passed).
-    static void Won(Account account, int counterAttackTime, params string[] stages)
+    public static void Won(Account account, int counterAttackTime, params string[] stages)
     {
         var list = new JsonArray();
         foreach (string id in stages)
