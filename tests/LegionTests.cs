@@ -209,6 +209,8 @@ public class LegionTests
         Assert.True(player.Shows(Box + "The legion's slogan has changed."));
         player.Click("Alpha_MsgBox");
         player.Call(M, "OnClickChangeBadge", null);
+        Assert.Contains(B + "/m_objGrids/badge0050", player.Show());
+        Assert.DoesNotContain(B + "/m_objBadgePrefab", player.Show());
         player.Click(B + "/m_objGrids/badge0005");
         player.Call(B, "OnClickSave", null);
         Assert.True(player.Shows(Box + "The legion's emblem has changed."));
@@ -327,6 +329,9 @@ public class LegionTests
         const string Coins = T + "/m_objDonateResourceWindowPrefab(Clone)";
         player.Call("LegionTab", "OnTech", null);
         Assert.True(player.Shows(T + "/m_objSelectTechHints  The legion's warehouse: coins given to the legion."));
+        string show = player.Show();
+        foreach (string template in new[] { "m_objTechIconPrefab", "m_objDonateResourceWindowPrefab", "m_objDateTypeWindowPrefabe", "m_objLegionShopPrefab" })
+            Assert.DoesNotContain(T + "/" + template, show);
 
         player.Call(T, "OnClickDonate", null);
         player.Call(Coins, "OnClickAdd", null);
