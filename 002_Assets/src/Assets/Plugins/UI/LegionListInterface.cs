@@ -372,6 +372,8 @@ public class LegionListInterface : MonoBehaviour {
 		int search = -1;
 		for(int i = 0 ; i < m_objLegions.Length ; i++)
 		{
+			if(m_objLegions[i] == null)
+				continue;
 			LegionPanel panel = m_objLegions[i].GetComponent<LegionPanel>();
 			if(panel.GetLegionId() == strlegionId)
 			{
