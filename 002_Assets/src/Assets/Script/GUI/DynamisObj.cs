@@ -115,7 +115,7 @@ public class DynamisObj : MonoBehaviour {
 				m_objRecords.Add(item);
 
 				item.m_pobjGameObject.transform.localPosition = new Vector3(0, -item.m_n32Index * m_objGrids.cellHeight, 0);
-				if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
+				if (m_JsData == null || item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
 				{
 					item.m_pobjGameObject.SetActive(false);
 				}
@@ -150,7 +150,7 @@ public class DynamisObj : MonoBehaviour {
 
 				item.m_pobjGameObject.transform.localPosition = new Vector3(0, -item.m_n32Index * m_objGrids.cellHeight, 0);
 
-				if (item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
+				if (m_JsData == null || item.m_n32Index >= m_JsData.Count || item.m_n32Index < 0)
 				{
 					item.m_pobjGameObject.SetActive(false);
 				}
