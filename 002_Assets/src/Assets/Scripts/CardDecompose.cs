@@ -94,6 +94,9 @@ public class CardDecompose : MonoBehaviour
                 JsonData rData = ret.Body;
                 if (effect == null)
                 {
+                    m_objBtnSelect.GetComponent<BoxCollider>().enabled = true;
+                    m_objBtnDecompose.GetComponent<BoxCollider>().enabled = true;
+                    m_objBtnBack.GetComponent<BoxCollider>().enabled = true;
                     m_SelectElementData.m_strIDs.Clear();
                     ShowSelectCard();
                     UISystem.Instance.CreateLayer("StrengthenRoom/FragResult", delegate(GameObject layer)
