@@ -107,6 +107,23 @@ public class ChatTests
         Assert.DoesNotContain("to the world", show);
     }
 
+    // An application agreed during the session: the server's "joinlegion" notice opens the legion's channel.
+    [Fact]
+    public void JoiningALegionDuringTheSessionOpensItsChannel()
+    {
+        using var player = AtChat();
+        using var bob = Bob(player, "Legion_7");
+        string uid = UserData.Instance.Info.UID;
+        player.Server.Accounts[uid].State["legion"] = new System.Text.Json.Nodes.JsonObject { ["LegionId"] = "7", ["Duty"] = 5 };
+        player.Server.Chat.Push(113, uid, 100, "joinlegion");
+        Assert.True(player.Until(() => player.Show().Contains("You have joined the legion"), 3f));
+        player.Wait(0.5f);
+
+        bob.Send(110, 101, "Legion_7", "welcome");
+        player.Call("ChatUI", "OnChannelLegion", null);
+        Assert.True(player.Until(() => player.Show().Contains(L + "/Text  [Legion]Bob:welcome"), 3f));
+    }
+
     [Fact]
     public void OutOfALegionTheLegionChannelSendsNothing()
     {

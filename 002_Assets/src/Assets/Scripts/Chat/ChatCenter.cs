@@ -649,6 +649,7 @@ public class ChatCenter : MonoBehaviour
         }
 
         UserData.Instance.Legion = new UserLegion(res.Data);
+        EnterChannel();
 
         string[] formatinfo = new string[1];
         // 判断是否加入公会  UserData.Instance.Legion.LegionID = 0
