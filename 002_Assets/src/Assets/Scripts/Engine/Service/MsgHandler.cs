@@ -999,6 +999,10 @@ internal class MsgHandler : Singleton<MsgHandler>
                 }
                 else
                 {
+                    if (IsConnected() && m_bLogined)
+                    {
+                        m_bReconnect = true; // heartbeat unanswered, drop the connection
+                    }
                     Connect(); // try reconnect
                 }
             }
