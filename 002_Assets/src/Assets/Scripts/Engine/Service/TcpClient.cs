@@ -157,7 +157,7 @@ public class TcpClient : Protocol
 
         try
         {
-            while (clientSocket.Available > 1)
+            while (clientSocket.Available > 0)
             {
                 /*
                  * Store UnComplete Packet
