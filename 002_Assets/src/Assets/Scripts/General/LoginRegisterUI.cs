@@ -159,7 +159,7 @@ public class LoginRegisterUI : MonoBehaviour
 
 		JsonData channelInfo = updateData[GameClient.Instance.m_strUmengChannel];
 		string version = channelInfo["appver"].ToString();
-		if(string.Compare(version, GameClient.Instance.m_strGameFullVersion) <= 0)
+		if(CompareVersion(version, GameClient.Instance.m_strGameFullVersion) <= 0)
 		{
 			m_bForcedUpdate = false;
 			return;
@@ -205,6 +205,22 @@ public class LoginRegisterUI : MonoBehaviour
 				m_bForcedUpdate = true;
 		}
 	}	
+
+	private static int CompareVersion(string a, string b)
+	{
+		string[] pa = a.Split('.');
+		string[] pb = b.Split('.');
+		for(int i = 0; i < Mathf.Max(pa.Length, pb.Length); i++)
+		{
+			string sa = i < pa.Length ? pa[i] : "0";
+			string sb = i < pb.Length ? pb[i] : "0";
+			int na, nb;
+			int c = (int.TryParse(sa, out na) && int.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.Compare(sa, sb);
+			if(c != 0)
+				return c;
+		}
+		return 0;
+	}
 
 	void OnClickCrt()
 	{
@@ -327,9 +343,9 @@ public class LoginRegisterUI : MonoBehaviour
 
 	void UDIDLogin()
 	{
-		UISystem.Instance.ShowLoading(gameObject);
 		if(GameClient.Instance.isSpp)
 		{
+			UISystem.Instance.ShowLoading(gameObject);
 			if(Renbemex.SPP.ServerInfo == null)
 			{
 				UISystem.Instance.OnLoadOK(gameObject);
