@@ -400,7 +400,7 @@ public class GuideSystem : Singleton<GuideSystem>
             m_bActive = false;
             m_bPrepared = false;
             m_n32CurrStep = 0;
-            m_queUIControllList = null;
+            m_queUIControllList.Clear();
 
             GuideSystem.Instance.OnGuideError();
         }
