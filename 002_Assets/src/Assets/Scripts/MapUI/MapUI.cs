@@ -91,7 +91,7 @@ public class MapUI : MonoBehaviour {
 		//构造任务数据
 		mapDataCount = Singleton<MapDataBase>.Instance.MapArray.Length;
 
-        int level = 0;
+        int level = mapDataCount;
         if (FunctionCtlSystem.m_objLanguageTable != null)
         {
             if (FunctionCtlSystem.m_objLanguageTable.Contains("map"))
