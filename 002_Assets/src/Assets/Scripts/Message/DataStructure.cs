@@ -235,7 +235,7 @@ public class Common
     {
         int intResult = 0;
         System.DateTime startTime = new DateTime(1970, 1, 1);
-        intResult = (int)(time - startTime).TotalSeconds;
+        intResult = (int)(time.ToUniversalTime() - startTime).TotalSeconds;
         return intResult;
     }
 
