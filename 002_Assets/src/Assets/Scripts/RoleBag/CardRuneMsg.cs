@@ -786,7 +786,7 @@ public class CardRuneMsg : MonoBehaviour
 	private bool OnCanShow_CardMaterial(string userID, bool bCheckbox)
 	{
 		UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
-		CardInfo cardForID = Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId);
+		CardInfo cardForID = (userCardInfo != null) ? Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId) : null;
 		return userCardInfo != null && cardForID != null && (!bCheckbox || userCardInfo.Level <= 0) && (this.m_SelectData.m_strIDs.Count <= 0 || !userID.Equals(this.m_SelectData.m_strIDs[0])) && UserData.Instance.CardGroup.GetUserCardInfo(userID) == null;
 	}
 
@@ -812,7 +812,7 @@ public class CardRuneMsg : MonoBehaviour
 	private bool OnCanShow_RuneMaterial(string userID, bool bCheckbox)
 	{
 		UserRuneInfo userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(userID);
-		RuneInfo runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId);
+		RuneInfo runeForID = (userRuneInfo != null) ? Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId) : null;
 		return userRuneInfo != null && runeForID != null && (!bCheckbox || userRuneInfo.Level <= 0) && (this.m_SelectData.m_strIDs.Count <= 0 || !userID.Equals(this.m_SelectData.m_strIDs[0])) && UserData.Instance.CardGroup.GetUserRuneInfo(userID) == null;
 	}
 
@@ -823,7 +823,7 @@ public class CardRuneMsg : MonoBehaviour
 			return false;
 		}
 		UserCardInfo userCardInfo = UserData.Instance.Cards.GetUserCardInfo(userID);
-		CardInfo cardForID = Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId);
+		CardInfo cardForID = (userCardInfo != null) ? Singleton<CardDataBase>.Instance.GetCardForID(userCardInfo.CardId) : null;
 		if (userCardInfo == null || cardForID == null)
 		{
 			return false;
@@ -850,7 +850,7 @@ public class CardRuneMsg : MonoBehaviour
 			return false;
 		}
 		UserRuneInfo userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(userID);
-		RuneInfo runeForID = Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId);
+		RuneInfo runeForID = (userRuneInfo != null) ? Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId) : null;
 		if (userRuneInfo == null || runeForID == null)
 		{
 			return false;
