@@ -149,7 +149,8 @@ public class ChopShopInterface : MonoBehaviour
         {
             m_DialogBoxCollider.enabled = false;
         }
-        m_strDialog = new string[m_n32DialogCnt];
+        m_strDialog = new string[Math.Max(m_n32DialogCnt, 4)];
+        m_n32DialogCnt = m_strDialog.Length;
 
         if (data["actStatus"].Contains("actInfo"))
         {
@@ -236,7 +237,8 @@ public class ChopShopInterface : MonoBehaviour
         {
             m_DialogBoxCollider.enabled = false;
         }
-        m_strDialog = new string[m_n32DialogCnt];
+        m_strDialog = new string[Math.Max(m_n32DialogCnt, 4)];
+        m_n32DialogCnt = m_strDialog.Length;
 
         if (res.Data["actStatus"].Contains("dialog"))
         {
