@@ -73,7 +73,7 @@ public class UIRuneGroupElement : MonoBehaviour
         if (userruneInfo == null)
             DebugLog.LogError("userruneInfo == null---: " + m_n32ID.ToString());
 
-        RuneInfo runeInfo = Singleton<RuneDataBase>.Instance.GetRuneForID(userruneInfo.RuneId);
+        RuneInfo runeInfo = userruneInfo != null ? Singleton<RuneDataBase>.Instance.GetRuneForID(userruneInfo.RuneId) : null;
         if ( runeInfo != null )
         {
             setProperty( runeInfo.Property );
