@@ -185,26 +185,26 @@ public class UIStoreContinueBuy : MonoBehaviour
 
 	private void BuyTenCard( Response ret )
 	{
+		m_n32CoinsCardCount--;
 		if(ret.Success)
 			{
-				m_n32CoinsCardCount--;
-				if(m_n32CoinsCardCount ==0)
-				{
-					m_strCardIDs += (string)ret.Data ;
-				}
-				else
-				{
-					m_strCardIDs = m_strCardIDs + (string)ret.Data+"_";
-				}
+				UserData.Instance.Info.Coins -=m_n32CutCoins;
+				m_strCardIDs += (string.IsNullOrEmpty(m_strCardIDs) ? "" : "_") + (string)ret.Data;
 
 				if(ret.Body.Contains("chips"))
 				{
 					m_strFragIDs += (string.IsNullOrEmpty(m_strFragIDs) ? "" : "_") + ret.Body["chips"].ToString();
 				}
 				
+			}
 				if(m_n32CoinsCardCount == 0)
 				{
-					if (m_UIStore.Skip)
+					m_n32CoinsCardCount = 10;
+					if (string.IsNullOrEmpty(m_strCardIDs))
+					{
+						OnGUIRetrun ();
+					}
+					else if (m_UIStore.Skip)
 					{
 						UpdateCardList(m_strCardIDs , m_strFragIDs );
 						ShowBlogMsg(m_strCardIDs);
@@ -214,12 +214,9 @@ public class UIStoreContinueBuy : MonoBehaviour
 						IxleniaCardDetails.CreateBaseCards( m_strCardIDs,true,OnGUIEndShowCards);
 					}
 
-					UserData.Instance.Info.Coins -=m_n32CutCoins*10;
 					m_labelCoins.text = UserData.Instance.Info.Coins.ToString();
 					m_UIStore.NetSGetGoods();
-					m_n32CoinsCardCount = 10;
 				}
-			}
 	}
 
 	private void OnGUIEndShowCards(string id,int btnid)
@@ -235,7 +232,7 @@ public class UIStoreContinueBuy : MonoBehaviour
 			{
 		if (m_strCards.Length ==50)
 		{
-			if (m_n32CutCoins>0 && UserData.Instance.Info.Coins<m_n32CutCoins)
+			if (m_n32CutCoins>0 && UserData.Instance.Info.Coins<m_n32CutCoins*10)
 			{
 				UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox",delegate(GameObject layer)
 			                                       {
