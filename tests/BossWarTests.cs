@@ -123,6 +123,10 @@ public class BossWarTests
         Assert.True(player.Until(() => !player.Show().Contains("MainInterface/m_objActivityList/boss_button"), 2f));
         Assert.Contains("BossWar/m_TimeCount/m_labelTimeTxt  00:04:", player.Show());
         Assert.Equal(500, Battle.Int(Mine(player).User["Cash"]));
+        // The lobby's activity list hidden and shown again: the boss's button stays gone.
+        player.Call("MainInterface", "OnCommonActivity", null);
+        player.Call("MainInterface", "OnCommonActivity", null);
+        Assert.DoesNotContain("MainInterface/m_objActivityList/boss_button", player.Show());
     }
 
     [Fact]

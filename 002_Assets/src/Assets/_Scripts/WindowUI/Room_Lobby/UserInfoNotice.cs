@@ -227,6 +227,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroySignNotice()
     {
+        m_activityStatusList[(int)ActivityType.Sign] = 0;
         if (m_objSignNotice != null)
         {
             Destroy(m_objSignNotice);
@@ -274,6 +275,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyCoinNotice()
     {
+        m_activityStatusList[(int)ActivityType.Coin] = 0;
         if (m_objCoinNotice != null)
         {
             Destroy(m_objCoinNotice);
@@ -308,6 +310,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyThievesNotice()
     {
+        m_activityStatusList[(int)ActivityType.Thieve] = 0;
         if (m_objThieveNotice != null)
         {
             Destroy(m_objThieveNotice);
@@ -391,6 +394,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyBossLabel()
     {
+        m_activityStatusList[(int)ActivityType.Boss] = 0;
         if (m_objBossNotice != null)
         {
             Destroy(m_objBossNotice);
@@ -438,6 +442,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyChopshopNotice()
     {
+        m_activityStatusList[(int)ActivityType.Chopshop] = 0;
         if (m_objChopshopNotice != null)
         {
             Destroy(m_objChopshopNotice);
@@ -485,6 +490,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyMisteryNotice()
     {
+        m_activityStatusList[(int)ActivityType.Mistery] = 0;
         if (m_objMisteryNotice != null)
         {
             Destroy(m_objMisteryNotice);
@@ -532,6 +538,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyRenLoadNotice()
     {
+        m_activityStatusList[(int)ActivityType.Renload] = 0;
         if (m_objRenLoad != null)
         {
             Destroy(m_objRenLoad);
