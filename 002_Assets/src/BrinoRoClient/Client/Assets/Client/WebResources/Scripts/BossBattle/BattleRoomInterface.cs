@@ -518,9 +518,13 @@ public class BattleRoomInterface : MonoBehaviour
 
             if (m_JsBattleDatas[i][m_n32Counts[i]]["atk"][0].ToString() != "0")
             {
-                int index = FindOtherAttack(m_JsBattleDatas[i][m_n32Counts[i]]["atk"][0].ToString());
-                HideAttack(m_ListOther[index]["Uid"].ToString());
-                m_objAttacks[i].Up(m_ListOther[index], null);
+                string atkUid = m_JsBattleDatas[i][m_n32Counts[i]]["atk"][0].ToString();
+                int index = FindOtherAttack(atkUid);
+                if (index >= 0)
+                {
+                    HideAttack(atkUid);
+                    m_objAttacks[i].Up(m_ListOther[index], null);
+                }
                 count--;
                 if (count == 0)
                 {
@@ -532,9 +536,13 @@ public class BattleRoomInterface : MonoBehaviour
 
             if (jsStep["def"][0].ToString() != "0")
             {
-                int index = FindOtherAttack(jsStep["def"][0].ToString());
-                HideAttack(m_ListOther[index]["Uid"].ToString());
-                m_objAttacks[i].Up(null, m_ListOther[index]);
+                string defUid = jsStep["def"][0].ToString();
+                int index = FindOtherAttack(defUid);
+                if (index >= 0)
+                {
+                    HideAttack(defUid);
+                    m_objAttacks[i].Up(null, m_ListOther[index]);
+                }
                 count--;
                 if (count == 0)
                 {
