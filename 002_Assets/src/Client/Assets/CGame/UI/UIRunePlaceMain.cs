@@ -100,7 +100,7 @@ public class UIRunePlaceMain : MonoBehaviour {
 
         string[] ids = new string[m_32MaxEquipNum];
 
-        for (int i = 0; i < m_32MaxEquipNum; ++i) {
+        for (int i = 0; i < m_32MaxEquipNum && i < m_UIRunePlaceElements.Length; ++i) {
             if (m_UIRunePlaceElements[i].IsEquipRune) {
                 ids[i] = m_UIRunePlaceElements[i].RuneID;
             }
