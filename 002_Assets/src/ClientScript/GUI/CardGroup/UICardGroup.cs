@@ -94,6 +94,7 @@ public class UICardGroup : MonoBehaviour
 				else
 				{
 					UserData.Instance.Info.DefaultGroup = m_strNowGroupId;
+					OnGUIGetCardGroup();
 				}
 			});
 		}
@@ -155,7 +156,8 @@ public class UICardGroup : MonoBehaviour
                 j++;
 		    }
 
-            sg.setSelectElement(Int32.Parse(UserData.Instance.Info.DefaultGroup));
+            if (!string.IsNullOrEmpty(UserData.Instance.Info.DefaultGroup))
+                sg.setSelectElement(Int32.Parse(UserData.Instance.Info.DefaultGroup));
 			sg.ShowGroup(OnClickCardGroupChg);
 		});        
 	}
@@ -279,7 +281,8 @@ public class UICardGroup : MonoBehaviour
 
         m_UICardUserInfo.updateUserInfo();
 
-        m_GroupType = UserData.Instance.CardGroup.GetUserCardGroup(m_strNowGroupId).Type;
+        if (UserData.Instance.CardGroup.GetUserCardGroup(m_strNowGroupId) != null)
+            m_GroupType = UserData.Instance.CardGroup.GetUserCardGroup(m_strNowGroupId).Type;
 	}
 	
 	void showCardsRunesSet(bool bShowCards)
