@@ -75,7 +75,7 @@ public class JourneyShow : MonoBehaviour {
 
     void SetContent(JsonData data)
     {
-        if (data["JourneyName"].ToString() == null)
+        if (data["JourneyName"] == null)
         {
             m_labelBossName.text = string.Empty;
         }
@@ -163,6 +163,8 @@ public class JourneyShow : MonoBehaviour {
             return;
         }
 
+        m_objLeft.SetActive(pos > 0);
+        m_objRight.SetActive(pos < m_JsPlayers.Count - 1);
         if (pos == 0)
         {
             m_objLeft.SetActive(false);
