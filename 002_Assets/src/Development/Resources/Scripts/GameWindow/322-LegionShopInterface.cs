@@ -215,7 +215,7 @@ public class LegionShopInterface : MonoBehaviour
 
     void OnClickCountDown ()
     {
-        if (m_objCountDown.text == "00:00:00")
+        if (m_n32BuyTime <= 0)
             return;
 
         int ret = m_n32BuyTime / 60 + (m_n32BuyTime % 60 == 0 ? 0 : 1);
