@@ -175,18 +175,19 @@ public class ActivityInterface : MonoBehaviour
             return;
         }
 
-        if (www.texture != null)
+        Texture2D tex = www.texture;
+        if (tex != null)
         {
             string[] mm = www.url.Split('/', '\\');
             string mURLitem = mm[mm.Length - 1];
-            UserData.Instance.AddTexture(mURLitem, www.texture);
+            UserData.Instance.AddTexture(mURLitem, tex);
 			if(m_objActivity!=null)
 			{
 				if (m_objActivity.ContainsKey(mURLitem))
 				{
 					GameObject obj = m_objActivity[mURLitem] as GameObject;
 					ActivityPrefab AP = obj.GetComponent<ActivityPrefab>();
-					AP.Init(www.texture);
+					AP.Init(tex);
 				}
 			}
 			else
