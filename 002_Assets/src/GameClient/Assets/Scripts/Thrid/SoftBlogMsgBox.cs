@@ -9,6 +9,7 @@ public class SoftBlogMsgBox : MessageBox
     public UITexture m_objTexHeader = null;
 
     private string m_strText = null;
+    private bool m_bCanceled = false;
     public UILabel m_strName = null;
     public StringIDLabel m_strLabelTip = null;
     public StringIDLabel m_strLabelTitle = null;
@@ -80,6 +81,9 @@ public class SoftBlogMsgBox : MessageBox
 
     void OnClickCanel()
     {
+        if (m_bCanceled)
+            return;
+        m_bCanceled = true;
         UISystem.Instance.DestroyMessageBox(this.gameObject);
 
         if (m_pfunCallback != null)
