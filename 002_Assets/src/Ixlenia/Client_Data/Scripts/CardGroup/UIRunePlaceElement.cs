@@ -94,9 +94,10 @@ public class UIRunePlaceElement : MonoBehaviour
             if (userRuneInfo == null && UserData.Instance.Runes != null)
                 userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(this.m_n32ID);
             if (userRuneInfo == null)
+            {
                 DebugLog.LogError("userruneInfo == null---: " + this.m_n32ID);
-            if (userRuneInfo == null)
-                DebugLog.LogError("userruneInfo == null---: " + this.m_n32ID);
+                return;
+            }
             this.gameObject.GetComponent<BoxCollider>().enabled = true;
             RuneInfo runeForId = Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId);
             ResourceSystem.Load(Common.GetRuneIconPath(userRuneInfo.RuneId), (ResourceSystem.OnResourceLoad)(asset =>
