@@ -129,7 +129,14 @@ public class UICardPlaceElement : MonoBehaviour
             if (usercardInfo == null && UserData.Instance.Cards != null)
                 usercardInfo = UserData.Instance.Cards.GetUserCardInfo(this.m_n32ID.ToString());
             if (usercardInfo == null)
+            {
                 DebugLog.LogError("usercardInfo == null---: " + this.m_n32ID.ToString());
+                this.m_n32Cost = 0;
+                this.m_CardQualityManager.gameObject.SetActive(false);
+                this.m_labelTimeWait.text = "0";
+                this.m_uitexCardTex.mainTexture = (Texture)null;
+                return;
+            }
             CardInfo cardForId = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
             if (cardForId != null)
             {
