@@ -505,6 +505,10 @@ public class RouletteInterface : MonoBehaviour {
 			if( !ret.Success )
 			{
 				Clear(false);
+				m_dictBetTable = new Dictionary<int,int>();
+				m_bConfirmed = false;
+				BroadcastMessage("OnRefreshTokens", SendMessageOptions.DontRequireReceiver);
+				Panel.UpdateStatus();
 				m_pobjTokens.text = Singleton<PlayGroundData>.Instance.m_n32Tokens.ToString();
 
 				return;
