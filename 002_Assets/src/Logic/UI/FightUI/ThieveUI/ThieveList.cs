@@ -34,6 +34,19 @@ public class ThieveList : MonoBehaviour
             }
             m_Thieveparent.transform.DetachChildren();
 
+            bool bSelectFound = false;
+            for (int i = 0; i < UserData.Instance.Thieves.Count; ++i)
+            {
+                if (UserData.Instance.Thieves.Get(i).ID.Equals(m_strSelectThief))
+                {
+                    bSelectFound = true;
+                }
+            }
+            if (!bSelectFound)
+            {
+                m_strSelectThief = null;
+            }
+
             for (int i = 0; i < UserData.Instance.Thieves.Count; ++i)
             {
                 Thief thief = UserData.Instance.Thieves.Get(i);
