@@ -139,7 +139,7 @@ public class IxleniaCardDetails : MessageBox
 
     public static void CreateBaseCards(string ids, bool showSkip, OnClickBtn callback)
     {
-        CreateBaseCards(ids, null, false, callback);
+        CreateBaseCards(ids, null, showSkip, callback);
     }
 
     public static void CreateBaseCards(string ids, string frags, bool showSkip, OnClickBtn callback)
@@ -200,6 +200,7 @@ public class IxleniaCardDetails : MessageBox
         else
         {
             UISprite btnIconDown = m_BtnDown.GetComponentInChildren<UISprite>();
+            btnIconDown.spriteName = btnDown;
         }
 
         m_onClickCallBack = callback;
