@@ -276,7 +276,7 @@ public class Menu_Cards : MonoBehaviour
                     it.m_n32Index = m_objRecords[m_objRecords.Count - 1].m_n32Index + 1;
                     m_objRecords.Add(it);
                     it.SetLocalPos(new Vector3(0.0f, -it.m_n32Index * m_objGrids.cellHeight, 0.0f), m_objGrids.cellWidth);
-                    if (it.m_n32Index >= (m_cardListArray.Count / 5) || it.m_n32Index < 0)
+                    if (it.m_n32Index >= ((m_cardListArray.Count + ROW_NUM - 1) / ROW_NUM) || it.m_n32Index < 0)
                     {
                         it.Active = false;
                     }
@@ -308,7 +308,7 @@ public class Menu_Cards : MonoBehaviour
                     it.m_n32Index = m_objRecords[0].m_n32Index - 1;
                     m_objRecords.Insert(0, it);
                     it.SetLocalPos(new Vector3(0.0f, -it.m_n32Index * m_objGrids.cellHeight, 0.0f), m_objGrids.cellWidth);
-                    if (it.m_n32Index >= (m_cardListArray.Count / 5) || it.m_n32Index < 0)
+                    if (it.m_n32Index >= ((m_cardListArray.Count + ROW_NUM - 1) / ROW_NUM) || it.m_n32Index < 0)
                     {
                         it.Active = false;
                     }
@@ -458,7 +458,13 @@ public class Menu_Cards : MonoBehaviour
         {
             for (int i = 0; i < m_pobjGameObjects.Length; i++)
             {
-                CardInfo cardInfo = cardsInfo[rowIndex * ROW_NUM + i];
+                int cardIndex = rowIndex * ROW_NUM + i;
+                if (cardIndex >= cardsInfo.Count)
+                {
+                    m_pobjGameObjects[i].gameObject.SetActive(false);
+                    continue;
+                }
+                CardInfo cardInfo = cardsInfo[cardIndex];
 
                 m_pobjGameObjects[i].GetComponent<CardElement>().Init(cardInfo);
                 m_pobjGameObjects[i].GetComponent<CardElement>().Active(cardInfo, userCards.ContainsKey(cardInfo.CardId));
