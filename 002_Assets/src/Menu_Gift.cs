@@ -82,7 +82,7 @@ public class Menu_Gift : MonoBehaviour
         if (data.Contains("Cash"))      // 泡泡币
         {
             DebugLog.Log(data["Cash"].ToString());
-            DebugLog.Log((int.Parse(data["Cash"].ToString())));
+            if (!string.IsNullOrEmpty(data["Cash"].ToString())) DebugLog.Log((int.Parse(data["Cash"].ToString())));
             if (!string.IsNullOrEmpty(data["Cash"].ToString()) && int.Parse(data["Cash"].ToString()) != 0)
             {
                 UserData.Instance.Info.Cash += int.Parse(data["Cash"].ToString());
