@@ -59,7 +59,13 @@ public class RouletteResult : MonoBehaviour
             return;
         }
         else if (id == -1)
+        {
+            flag = false;
+            m_strCardID = null;
+            m_strlabelName.text = "";
+            m_Tex.mainTexture = null;
             return;
+        }
         CardInfo info = Singleton<CardDataBase>.Instance.GetCardForID(id.ToString());
         m_strlabelName.text = info.CardName; 
         m_strlabelName.color = info.StarColor;
