@@ -490,6 +490,8 @@ public class TournamentMainInterface : MonoBehaviour
 	void OnPreviewAckTournamentCardGroup_Coin(Response res)
 	{
 		UISystem.Instance.OnLoadOK(gameObject);
+		if( res.NetError || !res.Success )
+			return;
 		string[] strArr = res.Data["OtherCardId"].ToString().Split('_');
 		if( res.Data["PrizeCardId"].ToString() == string.Empty ||
 		   strArr.Length == 0)
@@ -508,6 +510,8 @@ public class TournamentMainInterface : MonoBehaviour
 	void OnPreviewAckTournamentCardGroup_Cash(Response res)
 	{
 		UISystem.Instance.OnLoadOK(gameObject);
+		if( res.NetError || !res.Success )
+			return;
 		string[] strArr = res.Data["OtherCardId"].ToString().Split('_');
 		if( res.Data["PrizeCardId"].ToString() == string.Empty ||
 		   strArr.Length == 0)
