@@ -113,8 +113,10 @@ public class JourneyInterface : MonoBehaviour
             CardInfo cardInfo = Singleton<CardDataBase>.Instance.GetCardForID(ret.Data["journeyList"]["nextPointAward"]["value"].ToString());
             if (cardInfo == null)
             {
-                return;
+                m_objNext.SetActive(false);
             }
+            else
+            {
             ResourceSystem.Load(Common.GetCardHeadPath(cardInfo.CardId), (asset) =>
                 {
                     m_uitexCardTex.mainTexture = asset as Texture;
@@ -126,6 +128,7 @@ public class JourneyInterface : MonoBehaviour
             m_Value.gameObject.SetActive(false);
             m_qualityManager.setCardQuality(cardInfo.Star, CardQualityManager.IconSize.Null);
             m_qualityManager.gameObject.SetActive(true);
+            }
         }
         else
         {
