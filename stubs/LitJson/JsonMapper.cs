@@ -17,9 +17,16 @@ namespace LitJson
             {
                 return null;
             }
-            using (JsonDocument doc = JsonDocument.Parse(json.Trim('\uFEFF', ' ', '\t', '\r', '\n'), s_pobjOptions))
+            try
             {
-                return Convert(doc.RootElement);
+                using (JsonDocument doc = JsonDocument.Parse(json.Trim('\uFEFF', ' ', '\t', '\r', '\n'), s_pobjOptions))
+                {
+                    return Convert(doc.RootElement);
+                }
+            }
+            catch (System.Text.Json.JsonException e)
+            {
+                throw new JsonException(e.Message);
             }
         }
 
@@ -66,6 +73,14 @@ namespace LitJson
                     return new JsonData(false);
             }
             return null;
+        }
+    }
+
+    // LitJson's error for text that is not JSON.
+    public class JsonException : System.Exception
+    {
+        public JsonException(string message) : base(message)
+        {
         }
     }
 }

@@ -611,13 +611,21 @@ public class HttpClient : MonoBehaviour
             return null ;
         }
 
-        if (bUTF8)
+        try
         {
-            return JsonMapper.ToObject(System.Text.Encoding.UTF8.GetString(www.bytes, 0, www.bytes.Length));
+            if (bUTF8)
+            {
+                return JsonMapper.ToObject(System.Text.Encoding.UTF8.GetString(www.bytes, 0, www.bytes.Length));
+            }
+            else
+            {
+	            return JsonMapper.ToObject(www.text);
+            }
         }
-        else
+        catch (JsonException e)
         {
-	        return JsonMapper.ToObject(www.text);
+            DebugLog.LogError("Process parse failed " + www.url + " " + e.Message);
+            return null;
         }
     }
 	
