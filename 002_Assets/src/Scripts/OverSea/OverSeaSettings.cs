@@ -33,7 +33,7 @@ public enum CardMask
     Star_2 = 1 << 5,
     Star_3 = 1 << 6,
     Star_4 = 1 << 7,
-    Star_5 = Star_1 | Star_2 | Star_3 | Star_4,
+    Star_5 = 1 << 8,
     Star_All = 0xff0,
 
     None = 0,
