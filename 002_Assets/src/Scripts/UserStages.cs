@@ -189,7 +189,7 @@ public class UserStages
     {
         get
         {
-            return m_pobjData.Count;
+            return m_pobjUserStages.Count;
         }
     }
 
