@@ -141,10 +141,9 @@ public class ChapterInstance : MonoBehaviour
 
     private void DestoryChapters(ref Dictionary<int, GameObject> dict)
     {
-        int dictCount = dict.Count;
         GameObject targetObj = null;
         
-        for (int i = 0; i < dictCount; ++i)
+        foreach (int i in new List<int>(dict.Keys))
         {
             if (dict.TryGetValue(i, out targetObj))
             {
