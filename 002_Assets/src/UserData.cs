@@ -493,7 +493,7 @@ public class UserData : MonoBehaviour
         }
 
 
-        if (GameClient.Instance.hasPlatform(GameClient.MasterPlatform.TXWY) || GameClient.Instance.hasPlatform(GameClient.MasterPlatform.IOS_TXWY))
+        if (mainInterface != null && (GameClient.Instance.hasPlatform(GameClient.MasterPlatform.TXWY) || GameClient.Instance.hasPlatform(GameClient.MasterPlatform.IOS_TXWY)))
         {
             for (int i = 0; i < payWelfare.Count; i++)
             {
