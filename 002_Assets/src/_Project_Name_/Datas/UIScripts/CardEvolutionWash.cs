@@ -207,6 +207,7 @@ public class CardEvolutionWash : MonoBehaviour {
         
         m_coins.text = string.Empty;
         m_washLevel.text = string.Empty;
+        m_strSkillNew = null;
     }
 
     void clearRightElement()
@@ -467,7 +468,7 @@ public class CardEvolutionWash : MonoBehaviour {
             return;
         }
 
-        if (UserData.Instance.Info.Coins < int.Parse(m_coins.text) && int.Parse(m_coins.text) > 0)
+        if (UserData.Instance.Info.Coins < ParseCoinsLabel() && ParseCoinsLabel() > 0)
         {
             UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", (GameObject layer) =>
             {
@@ -511,7 +512,7 @@ public class CardEvolutionWash : MonoBehaviour {
             return;
         }
 
-        if (UserData.Instance.Info.Coins < int.Parse(m_coins.text) && int.Parse(m_coins.text) > 0)
+        if (UserData.Instance.Info.Coins < ParseCoinsLabel() && ParseCoinsLabel() > 0)
         {
             UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", (GameObject layer) =>
             {
@@ -528,6 +529,13 @@ public class CardEvolutionWash : MonoBehaviour {
         form.AddField("UserCardId2", m_MaterialData.m_strIDs[0]);
         form.AddField("UserCardId1", m_SelectData.m_strIDs[0]);
         HttpClient.Instance.Request("evolution.php?do=Wash", form, OnAckWashCard);
+    }
+
+    private int ParseCoinsLabel()
+    {
+        int n32Coins;
+        int.TryParse(m_coins.text, out n32Coins);
+        return n32Coins;
     }
 
     void OnAckEvolutionCard(Response ret)
