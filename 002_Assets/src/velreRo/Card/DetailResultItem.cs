@@ -29,6 +29,8 @@ public class DetailResultItem : MonoBehaviour {
 		m_JsData= data;
 		if(data["Record"]["win"].Count!= 0 )
 		{
+			m_objLeftPerson.SetActive(true);
+			m_objLeftNone.SetActive(false);
 			m_labelLeftName.text = data["Record"]["win"]["NickName"].ToString();
 			ResourceSystem.Load(Common.GetCardHeadPath(data["Record"]["win"]["Avatar"].ToString(),data["Record"]["win"]["Sex"].ToString()),
 			                    (UnityEngine.Object texture)=>{
@@ -55,6 +57,8 @@ public class DetailResultItem : MonoBehaviour {
 		
 		if(data["Record"]["lose"].Count!= 0)
 		{
+			m_objRightPerson.SetActive(true);
+			m_objRightNone.SetActive(false);
 			m_labelRightName.text = data["Record"]["lose"]["NickName"].ToString();
 			ResourceSystem.Load(Common.GetCardHeadPath(data["Record"]["lose"]["Avatar"].ToString(),data["Record"]["lose"]["Sex"].ToString()),
 			                    (UnityEngine.Object texture)=>{
