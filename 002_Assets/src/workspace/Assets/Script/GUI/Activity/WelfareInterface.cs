@@ -122,6 +122,7 @@ public class WelfareInterface : MonoBehaviour
 
 		if (res.Data.Contains("LevelWelfare"))
 		{
+			m_JsDataLevel = res.Data["LevelWelfare"];
 			m_objs = new GameObject[res.Data["LevelWelfare"].Count];
 			for (int i = 0; i < res.Data["LevelWelfare"].Count; ++i)
 			{
