@@ -69,7 +69,10 @@ public class UICardPlaceMain : MonoBehaviour
                 if (usercardInfo == null && UserData.Instance.Cards != null)
                     usercardInfo = UserData.Instance.Cards.GetUserCardInfo(id.ToString());
                 if (usercardInfo == null)
+                {
                     DebugLog.LogError("usercardInfo == null---: " + id.ToString());
+                    return false;
+                }
                 CardInfo cardForId = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
                 if (cardForId.Star == 5 && UserData.Instance.Info.Level < 10 && !UserData.Instance.Info.hadCharged)
                 {

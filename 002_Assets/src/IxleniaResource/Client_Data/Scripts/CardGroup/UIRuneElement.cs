@@ -35,7 +35,7 @@ public class UIRuneElement : MonoBehaviour
             userRuneInfo = UserData.Instance.CardGroup.GetUserRuneInfo(id);
         if (userRuneInfo == null)
             DebugLog.LogError("usercardInfo == null---: " + id);
-        RuneInfo runeForId = Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId);
+        RuneInfo runeForId = userRuneInfo != null ? Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId) : null;
         this.m_n32ID = id;
         if (runeForId == null)
         {
