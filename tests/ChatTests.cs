@@ -5,9 +5,8 @@ public class ChatTests
 {
     const string L = "ChatUI/m_pobjGrid/Message(Clone)";
 
-    // The main scene with the chat open. Until the main scene's loads are answered (issue 8), the chat is made as
-    // ChatHintsAnimation does and logs in as MainInterface.OnGetUserInfo does; legion: the player's legion (world.json's
-    // legions), where the player is a chamberlain.
+    // The main scene with the chat open from its hints; legion: the player's legion (world.json's legions), where the
+    // player is a chamberlain.
     static Host.Player AtChat(string level = "10", string legion = "0")
     {
         var player = NewGame.Start();

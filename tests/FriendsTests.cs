@@ -289,7 +289,7 @@ public class FriendsTests
         Assert.Null(Tie(ann, me));
     }
 
-    // The battle's answer is the arena's (issue 15): here the call is seen.
+    // The battle's answer is the arena's: here the call is seen.
     [Fact]
     public void FightingAFriendStartsAFreeBattleAgainstThem()
     {
