@@ -65,11 +65,11 @@ public class UIRunePlaceElement : MonoBehaviour
         this.m_bIsLock = bLock;
         this.m_uitexRuneTex.gameObject.SetActive(false);
         if (bLock)
-            ResourceSystem.Load(Common.GetRuneFramePath("juanzhou_lockl"), (ResourceSystem.OnResourceLoad)(asset => this.m_utRuneFrame.mainTexture = asset as Texture));
+            ResourceSystem.Load(Common.GetRuneFramePath("juanzhou_lockl"), asset => this.m_utRuneFrame.mainTexture = asset as Texture);
         else
-            ResourceSystem.Load(Common.GetRuneFramePath("fuwen_bk"), (ResourceSystem.OnResourceLoad)(asset => this.m_utRuneFrame.mainTexture = asset as Texture));
+            ResourceSystem.Load(Common.GetRuneFramePath("fuwen_bk"), asset => this.m_utRuneFrame.mainTexture = asset as Texture);
         this.m_bEquipRune = false;
-        this.m_n32ID = (string)null;
+        this.m_n32ID = null;
     }
 
     public void setRuneID(string id)
@@ -80,15 +80,15 @@ public class UIRunePlaceElement : MonoBehaviour
         if (string.IsNullOrEmpty(id))
         {
             this.m_uitexRuneTex.gameObject.SetActive(false);
-            ResourceSystem.Load(Common.GetRuneFramePath("fuwen_bk"), (ResourceSystem.OnResourceLoad)(asset => this.m_utRuneFrame.mainTexture = asset as Texture));
+            ResourceSystem.Load(Common.GetRuneFramePath("fuwen_bk"), asset => this.m_utRuneFrame.mainTexture = asset as Texture);
             this.m_bEquipRune = false;
-            this.m_n32ID = (string)null;
+            this.m_n32ID = null;
         }
         else
         {
             this.m_bEquipRune = true;
             this.m_n32ID = id;
-            UserRuneInfo userRuneInfo = (UserRuneInfo)null;
+            UserRuneInfo userRuneInfo = null;
             if (UserData.Instance.CardGroup != null)
                 userRuneInfo = UserData.Instance.CardGroup.GetUserRuneInfo(this.m_n32ID);
             if (userRuneInfo == null && UserData.Instance.Runes != null)
@@ -100,11 +100,11 @@ public class UIRunePlaceElement : MonoBehaviour
             }
             this.gameObject.GetComponent<BoxCollider>().enabled = true;
             RuneInfo runeForId = Singleton<RuneDataBase>.Instance.GetRuneForID(userRuneInfo.RuneId);
-            ResourceSystem.Load(Common.GetRuneIconPath(userRuneInfo.RuneId), (ResourceSystem.OnResourceLoad)(asset =>
+            ResourceSystem.Load(Common.GetRuneIconPath(userRuneInfo.RuneId), asset =>
             {
                 this.m_uitexRuneTex.mainTexture = asset as Texture;
                 this.m_uitexRuneTex.gameObject.SetActive(true);
-            }));
+            });
             this.setProperty(runeForId.Property);
         }
     }
@@ -127,7 +127,7 @@ public class UIRunePlaceElement : MonoBehaviour
                 path = "juanzhou_red";
                 break;
         }
-        ResourceSystem.Load(Common.GetRuneFramePath(path), (ResourceSystem.OnResourceLoad)(asset => this.m_utRuneFrame.mainTexture = asset as Texture));
+        ResourceSystem.Load(Common.GetRuneFramePath(path), asset => this.m_utRuneFrame.mainTexture = asset as Texture);
     }
 
     private void OnRelease()
@@ -137,7 +137,7 @@ public class UIRunePlaceElement : MonoBehaviour
         {
             if (string.IsNullOrEmpty(this.m_n32ID))
                 return;
-            UserRuneInfo userRuneInfo = (UserRuneInfo)null;
+            UserRuneInfo userRuneInfo = null;
             if (UserData.Instance.Runes != null)
                 userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(this.m_n32ID.ToString());
             else if (UserData.Instance.CardGroup != null)
@@ -148,7 +148,7 @@ public class UIRunePlaceElement : MonoBehaviour
             {
                 if (btnid != 0)
                     return;
-                this.SendMessageUpwards("OnGUIUnEquipRune", (object)this.m_n32ID);
+                this.SendMessageUpwards("OnGUIUnEquipRune", this.m_n32ID);
             }));
         } else if (this.BeInTheAreaXYCoord())
         {
@@ -157,14 +157,14 @@ public class UIRunePlaceElement : MonoBehaviour
         else
         {
             this.DestroyDragRune();
-            this.SendMessageUpwards("OnGUIUnEquipRune", (object)this.m_n32ID);
+            this.SendMessageUpwards("OnGUIUnEquipRune", this.m_n32ID);
         }
     }
 
     private void DestroyDragRune() {
         this.ShowCardHead();
         UnityEngine.Object.Destroy((UnityEngine.Object)this.m_pobjDragRune);
-        this.m_pobjDragRune = (GameObject)null;
+        this.m_pobjDragRune = null;
     }
 
     private void DragCardBackToHead() {
@@ -188,7 +188,7 @@ public class UIRunePlaceElement : MonoBehaviour
     {
         if (!((UnityEngine.Object)this.m_pobjDragRune == (UnityEngine.Object)null) || string.IsNullOrEmpty(this.m_n32ID))
             return;
-        UserRuneInfo userruneInfo = (UserRuneInfo)null;
+        UserRuneInfo userruneInfo = null;
         if (UserData.Instance.Runes != null)
             userruneInfo = UserData.Instance.Runes.GetUserRuneInfo(this.m_n32ID.ToString());
         else if (UserData.Instance.CardGroup != null)
@@ -196,20 +196,20 @@ public class UIRunePlaceElement : MonoBehaviour
         if (userruneInfo == null)
             return;
         this.HideCardHead();
-        ResourceSystem.Load("GUI/CardGroup/DragRune", (ResourceSystem.OnResourceLoad)(layer =>
+        ResourceSystem.Load("GUI/CardGroup/DragRune", layer =>
         {
             this.m_pobjDragRune = UnityEngine.Object.Instantiate(layer) as GameObject;
             this.m_pobjDragRune.transform.parent = this.gameObject.transform.parent;
             this.m_pobjDragRune.transform.localScale = Vector3.one;
             this.m_pobjDragRune.transform.localPosition = new Vector3(0.0f, 0.0f, -500f);
             this.m_pobjDragRune.GetComponent<UIDragRune>().Init(userruneInfo.RuneId);
-        }));
+        });
     }
 
     private void HideCardHead()
     {
         this.m_uitexRuneTex.gameObject.SetActive(false);
-        ResourceSystem.Load(Common.GetRuneFramePath("juanzhou_lockl"), (ResourceSystem.OnResourceLoad)(asset => this.m_utRuneFrame.mainTexture = asset as Texture));
+        ResourceSystem.Load(Common.GetRuneFramePath("juanzhou_lockl"), asset => this.m_utRuneFrame.mainTexture = asset as Texture);
     }
 
     private void ShowCardHead()

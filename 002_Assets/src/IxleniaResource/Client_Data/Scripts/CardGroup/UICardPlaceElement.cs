@@ -92,7 +92,7 @@ public class UICardPlaceElement : MonoBehaviour
         this.m_labelNextLevel.gameObject.SetActive(false);
         this.m_CardQualityManager.gameObject.SetActive(false);
         this.m_bEquipCard = false;
-        this.m_n32ID = (string)null;
+        this.m_n32ID = null;
         this.m_n32Cost = 0;
     }
 
@@ -111,7 +111,7 @@ public class UICardPlaceElement : MonoBehaviour
             this.m_objCardHeadMsg.SetActive(false);
             this.m_CardQualityManager.gameObject.SetActive(false);
             this.m_bEquipCard = false;
-            this.m_n32ID = (string)null;
+            this.m_n32ID = null;
             this.m_n32Cost = 0;
         }
         else
@@ -123,7 +123,7 @@ public class UICardPlaceElement : MonoBehaviour
             this.m_objCardHeadMsg.SetActive(true);
             this.m_bEquipCard = true;
             this.m_n32ID = id;
-            UserCardInfo usercardInfo = (UserCardInfo)null;
+            UserCardInfo usercardInfo = null;
             if (UserData.Instance.CardGroup != null)
                 usercardInfo = UserData.Instance.CardGroup.GetUserCardInfo(this.m_n32ID.ToString());
             if (usercardInfo == null && UserData.Instance.Cards != null)
@@ -134,7 +134,7 @@ public class UICardPlaceElement : MonoBehaviour
                 this.m_n32Cost = 0;
                 this.m_CardQualityManager.gameObject.SetActive(false);
                 this.m_labelTimeWait.text = "0";
-                this.m_uitexCardTex.mainTexture = (Texture)null;
+                this.m_uitexCardTex.mainTexture = null;
                 return;
             }
             CardInfo cardForId = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
@@ -147,15 +147,15 @@ public class UICardPlaceElement : MonoBehaviour
                 this.m_CardQualityManager.gameObject.SetActive(true);
                 this.m_CardQualityManager.setCardQuality(cardForId.Star, CardQualityManager.IconSize.Null);
                 this.m_labelTimeWait.text = cardForId.Wait;
-                ResourceSystem.Load(Common.GetCardHeadPath(cardForId.CardId), (ResourceSystem.OnResourceLoad)(asset => this.m_uitexCardTex.mainTexture = asset as Texture));
+                ResourceSystem.Load(Common.GetCardHeadPath(cardForId.CardId), asset => this.m_uitexCardTex.mainTexture = asset as Texture);
             }
             else
             {
                 this.m_n32Cost = 0;
                 this.m_CardQualityManager.gameObject.SetActive(false);
                 this.m_labelTimeWait.text = "0";
-                this.m_uitexCardTex.mainTexture = (Texture)null;
-                UnityEngine.Debug.LogWarning((object)("cardInfo not find : " + usercardInfo.CardId.ToString()));
+                this.m_uitexCardTex.mainTexture = null;
+                UnityEngine.Debug.LogWarning("cardInfo not find : " + usercardInfo.CardId.ToString());
             }
         }
     }
@@ -167,7 +167,7 @@ public class UICardPlaceElement : MonoBehaviour
         {
             if (string.IsNullOrEmpty(this.m_n32ID))
                 return;
-            UserCardInfo usercardInfo = (UserCardInfo)null;
+            UserCardInfo usercardInfo = null;
             if (UserData.Instance.Cards != null)
                 usercardInfo = UserData.Instance.Cards.GetUserCardInfo(this.m_n32ID.ToString());
             else if (UserData.Instance.CardGroup != null)
@@ -178,7 +178,7 @@ public class UICardPlaceElement : MonoBehaviour
             {
                 if (btnid != 0)
                     return;
-                this.SendMessageUpwards("OnGUIUnEquipCard", (object)this.m_n32ID);
+                this.SendMessageUpwards("OnGUIUnEquipCard", this.m_n32ID);
             }));
         }
         else if (this.BeInTheAreaXYCoord())
@@ -186,7 +186,7 @@ public class UICardPlaceElement : MonoBehaviour
         else
         {
             this.DestroyDragCard();
-            this.SendMessageUpwards("OnGUIUnEquipCard", (object)this.m_n32ID);
+            this.SendMessageUpwards("OnGUIUnEquipCard", this.m_n32ID);
         }
     }
 
@@ -194,7 +194,7 @@ public class UICardPlaceElement : MonoBehaviour
     {
         this.ShowCardHead();
         UnityEngine.Object.Destroy((UnityEngine.Object)this.m_pobjDragCard);
-        this.m_pobjDragCard = (GameObject)null;
+        this.m_pobjDragCard = null;
     }
 
     private void DragCardBackToHead()
@@ -219,7 +219,7 @@ public class UICardPlaceElement : MonoBehaviour
     {
         if (!((UnityEngine.Object)this.m_pobjDragCard == (UnityEngine.Object)null) || string.IsNullOrEmpty(this.m_n32ID))
             return;
-        UserCardInfo usercardInfo = (UserCardInfo)null;
+        UserCardInfo usercardInfo = null;
         if (UserData.Instance.Cards != null)
             usercardInfo = UserData.Instance.Cards.GetUserCardInfo(this.m_n32ID.ToString());
         else if (UserData.Instance.CardGroup != null)
@@ -227,14 +227,14 @@ public class UICardPlaceElement : MonoBehaviour
         if (usercardInfo == null)
             return;
         this.HideCardHead();
-        ResourceSystem.Load("GUI/CardGroup/DragCard", (ResourceSystem.OnResourceLoad)(layer =>
+        ResourceSystem.Load("GUI/CardGroup/DragCard", layer =>
         {
             this.m_pobjDragCard = UnityEngine.Object.Instantiate(layer) as GameObject;
             this.m_pobjDragCard.transform.parent = this.gameObject.transform.parent;
             this.m_pobjDragCard.transform.localScale = Vector3.one;
             this.m_pobjDragCard.transform.localPosition = new Vector3(0.0f, 0.0f, -500f);
             this.m_pobjDragCard.GetComponent<UIDragCard>().Init(usercardInfo.CardId);
-        }));
+        });
     }
 
     private void HideCardHead()

@@ -63,7 +63,7 @@ public class UICardPlaceMain : MonoBehaviour
         {
             if (!this.m_UICardPlaceElements[index].IsLock && !this.m_UICardPlaceElements[index].IsEquipCard)
             {
-                UserCardInfo usercardInfo = (UserCardInfo)null;
+                UserCardInfo usercardInfo = null;
                 if (UserData.Instance.CardGroup != null)
                     usercardInfo = UserData.Instance.CardGroup.GetUserCardInfo(id.ToString());
                 if (usercardInfo == null && UserData.Instance.Cards != null)
@@ -76,11 +76,11 @@ public class UICardPlaceMain : MonoBehaviour
                 CardInfo cardForId = Singleton<CardDataBase>.Instance.GetCardForID(usercardInfo.CardId);
                 if (cardForId.Star == 5 && UserData.Instance.Info.Level < 10 && !UserData.Instance.Info.hadCharged)
                 {
-                    UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", (UISystem.OnLayerCreate)(layer =>
+                    UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", layer =>
                     {
                         Alpha_MsgBox component = layer.GetComponent<Alpha_MsgBox>();
                         component.Init("equipCard", "dialog_sclose");
-                    }));
+                    });
                     return false;
                 }
                 this.m_UICardPlaceElements[index].setCardID(id);
@@ -108,7 +108,7 @@ public class UICardPlaceMain : MonoBehaviour
                 this.m_uilabNowCost.color = Color.red;
             else
                 this.m_uilabNowCost.color = Color.white;
-            this.m_UICardPlaceElements[this.m_dicEquipCards[id]].setCardID((string)null);
+            this.m_UICardPlaceElements[this.m_dicEquipCards[id]].setCardID(null);
             return true;
         }
         DebugLog.LogWarning("UICardPlaceMain->UnEquipCard err....");

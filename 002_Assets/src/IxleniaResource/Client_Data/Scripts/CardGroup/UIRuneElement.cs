@@ -28,7 +28,7 @@ public class UIRuneElement : MonoBehaviour
 
     public void setRune(string id, int level, bool isSelect)
     {
-        UserRuneInfo userRuneInfo = (UserRuneInfo)null;
+        UserRuneInfo userRuneInfo = null;
         if (UserData.Instance.Runes != null)
             userRuneInfo = UserData.Instance.Runes.GetUserRuneInfo(id);
         else if (UserData.Instance.CardGroup != null)
@@ -46,7 +46,7 @@ public class UIRuneElement : MonoBehaviour
             this.m_uisprIsSelect.gameObject.SetActive(isSelect);
             this.m_usBlack.gameObject.SetActive(isSelect);
             this.m_bIsSelect = isSelect;
-            this.m_uitexRuneTex.mainTexture = (Texture)null;
+            this.m_uitexRuneTex.mainTexture = null;
         }
         else
         {
@@ -61,7 +61,7 @@ public class UIRuneElement : MonoBehaviour
             CardLoop component = this.transform.parent.GetComponent<CardLoop>();
             if ((UnityEngine.Object)component != (UnityEngine.Object)null)
                 this.m_CardLoopIWrapper = component.m_CardLoopIWrapper;
-            ResourceSystem.Load(Common.GetRuneIconPath(runeForId.RuneId), (ResourceSystem.OnResourceLoad)(asset => this.m_uitexRuneTex.mainTexture = asset as Texture));
+            ResourceSystem.Load(Common.GetRuneIconPath(runeForId.RuneId), asset => this.m_uitexRuneTex.mainTexture = asset as Texture);
         }
     }
 
@@ -87,7 +87,7 @@ public class UIRuneElement : MonoBehaviour
                 path = "fuwen_red_bk";
                 break;
         }
-        ResourceSystem.Load("Imgs/cardGroup/" + path, (ResourceSystem.OnResourceLoad)(texture => this.m_utFuwenBk.mainTexture = texture as Texture));
+        ResourceSystem.Load("Imgs/cardGroup/" + path, texture => this.m_utFuwenBk.mainTexture = texture as Texture);
     }
 
     private void OnClick()
@@ -97,7 +97,7 @@ public class UIRuneElement : MonoBehaviour
             this.m_bIsSelect = !this.m_bIsSelect;
             this.m_uisprIsSelect.gameObject.SetActive(this.m_bIsSelect);
             this.m_usBlack.gameObject.SetActive(this.m_bIsSelect);
-            this.SendMessageUpwards("OnEquipElement", (object)new CardLoop.EquipStruct()
+            this.SendMessageUpwards("OnEquipElement", new CardLoop.EquipStruct()
             {
                 id = this.m_n32ID,
                 equip = this.m_bIsSelect
