@@ -366,4 +366,26 @@ public class ShopTests
         Assert.Equal(0, Served(player, "shop.php/RecieveAward"));
         Assert.DoesNotContain("BonusShow", player.Show());
     }
+
+    // The server refuses an award taken meanwhile on another device: no bonus is shown for it.
+    [Fact]
+    public void AnAwardTheServerRefusesShowsNoBonus()
+    {
+        using var player = NewGame.AtMain(account =>
+        {
+            account.User["Level"] = "5";
+            NewGame.PastTheGuides(account);
+        });
+        player.Call("MainInterface", "OnClickActivity", null);
+        player.Until(() => player.Show().Contains("ActivityInterface/m_labelServerTime  2"), 3f);
+        player.Call("ActivityInterface", "OnClickWelfare", null);
+        Assert.True(player.Until(() => player.Show().Contains("WelfareInterface/m_LevelGrid/000/Back/Button/Label  Receive"), 2f));
+        Me(player).State["welfare"].AsArray().Add(2001);
+
+        player.Call("WelfareInterface/m_LevelGrid/000", "OnClickReceive", null);
+
+        Assert.True(player.Until(() => Served(player, "shop.php/RecieveAward") == 1, 2f));
+        player.Wait(0.5f);
+        Assert.DoesNotContain("Coins +2000", player.Show());
+    }
 }

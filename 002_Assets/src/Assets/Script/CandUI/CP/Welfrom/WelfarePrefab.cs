@@ -169,8 +169,6 @@ public class WelfarePrefab : MonoBehaviour {
 		form.AddField("id" , m_JsData["Id"].ToString()) ;
 		HttpClient.Instance.Request("shop.php?do=RecieveAward" , form, OnAckReceive) ;
 		UISystem.Instance.ShowLoading(gameObject) ;
-		
-		ShowReceivedAward(m_JsData["WelfareType"].ToString()) ;
 	}
 	
 	void OnAckReceive(Response res)
@@ -180,6 +178,8 @@ public class WelfarePrefab : MonoBehaviour {
 		{
 			return ;
 		}
+		
+		ShowReceivedAward(m_JsData["WelfareType"].ToString()) ;
 		
 		m_LabelButton.transform.parent.parent.parent.name = (int.Parse(m_LabelButton.transform.parent.parent.parent.name) + 100).ToString() ;
 		//按Id重排列
