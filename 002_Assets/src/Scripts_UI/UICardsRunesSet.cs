@@ -72,12 +72,12 @@ public class UICardsRunesSet : MonoBehaviour {
 		
 		OnGUISeeDetails(false);
 		
+		m_bIsFirstIn = true;
 		if (bShowCards) {
 			OnGUIGetUserCards();
 		} else {
 			OnGUIGetUserRunes();
 		}
-		m_bIsFirstIn = true;
 		m_UICardGroup = cardGroup;
 	}
 	
