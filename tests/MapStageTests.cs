@@ -116,6 +116,30 @@ public class MapStageTests
         Assert.Equal(energy - 2, Battle.Int(player.Server.Accounts.Values.First().User["Energy"]));
     }
 
+    // A log-out while a stage's notice shows ends that notice with the scene: the next stage won shows its own.
+    [Fact]
+    public void AfterALogOutDuringANoticeTheNextUnlockShowsItsNotice()
+    {
+        using var player = AtMap(NewGame.Archers);
+        WinTheFirstStage(player);
+        player.Call("MainInterface", "OnMenu", null);
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en") && !player.Show().Contains("LoadingUI")));
+        player.Call("GameMenu_en", "OnExitGame", null);
+        player.Click("Agree_Cancel_MsgBox/m_objAgree");
+        Assert.True(player.Until(() => player.Show().StartsWith("LoginRegisterUI"), 2f));
+        player.Wait(0.5f);
+        player.Click("LoginRegisterUI/m_objUIID");
+        if (player.Until(() => player.Show().Contains("ActivityInterface"), 10f))
+            player.Key(UnityEngine.KeyCode.Escape);
+        player.Call("MainInterface", "OnButtonMissson", null);
+        player.Until(() => player.Show().Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton"));
+        player.Click("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton");
+        player.Click("StageUI_en/m_pobjGrid/0");
+        PlayOut(player);
+        player.Call("Battle_Result_MsgBox", "OnSureButton", null);
+        Assert.True(player.Until(() => player.Show().Contains("NoticeUI(Clone)/m_pobjNoticeLabel  Herb Garden is unlocked!")));
+    }
+
     [Fact]
     public void OnlyTheNextLevelOfAStageTakesATap()
     {

@@ -214,6 +214,7 @@ public class UISystem
 		m_listLayers.Clear();
 
         m_pqueMessageBox.Clear();
+        m_queNotices.Clear();
 
         m_pobjLoadingUI = null;
         m_pobjQuitMessageBox = null;
@@ -691,6 +692,11 @@ public class UISystem
 	public void CreateScaleMessageBox(Layer layerIndex, OnLayerCreate cb)
 	{
 		_createScaleMessageBox(layerIndex, delegate(GameObject layer) {
+            if (null == layer)
+            {
+                return;
+            }
+
             Scalable_MsgBox box = layer.GetComponent<Scalable_MsgBox>();
             box.PlayAction();
 
@@ -715,6 +721,7 @@ public class UISystem
             {
                 DebugLog.LogWarning("GUI prefab GUI/CommonWindows/Scalable_MsgBox could not found!");
                 cb(null);
+                return;
             }
 
             GameObject pobjBox = UnityEngine.Object.Instantiate(prefab) as GameObject;
@@ -741,6 +748,12 @@ public class UISystem
 	public void CreateMessageBox(string path, Layer layerIndex, OnLayerCreate cb)
 	{
 		_createMessageBox(path, layerIndex, delegate(GameObject layer) {
+            if (null == layer)
+            {
+                cb(null);
+                return;
+            }
+
             MessageBox messageBox = layer.GetComponent<MessageBox>();
 			if (m_pqueMessageBox.Count > 0)
             {
@@ -775,6 +788,7 @@ public class UISystem
             {
                 DebugLog.LogWarning("GUI prefab GUI/" + path + " could not found!");
                 cb(null);
+                return;
             }
 
             GameObject pobjBox = UnityEngine.Object.Instantiate(prefab) as GameObject;
@@ -862,6 +876,7 @@ public class UISystem
             if (prefab == null)
             {
                 DebugLog.LogWarning("GUI prefab GUI/" + path + " could not found!");
+                EnableControl(true);
                 cb(null);
                 return;
             }
