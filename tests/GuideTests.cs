@@ -62,12 +62,7 @@ public class GuideTests
     // Logs out from the menu, registers a new account on this device and plays its opening.
     static void LogOutAndRegister(Host.Player player, string email)
     {
-        player.Call("MainInterface", "OnMenu", null);
-        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en") && !player.Show().Contains("LoadingUI")));
-        player.Call("GameMenu_en", "OnExitGame", null);
-        player.Click("Agree_Cancel_MsgBox/m_objAgree");
-        Assert.True(player.Until(() => player.Show().StartsWith("LoginRegisterUI"), 2f));
-        player.Wait(0.5f);
+        player.LogOut();
         player.Click("LoginRegisterUI/m_objAccount");
         Assert.True(player.Shows("\nAccountLogin\n"));
         player.Call("AccountLogin", "OnRegister", null);

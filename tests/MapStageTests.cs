@@ -14,6 +14,12 @@ public class MapStageTests
             NewGame.PastTheGuides(account);
             seed?.Invoke(account);
         });
+        return ToMap(player);
+    }
+
+    // From the main scene once its news is closed, the campaign map.
+    static Host.Player ToMap(Host.Player player)
+    {
         if (player.Until(() => player.Show().Contains("ActivityInterface"), 5f))
             player.Key(UnityEngine.KeyCode.Escape);
         player.Call("MainInterface", "OnButtonMissson", null);
@@ -122,17 +128,8 @@ public class MapStageTests
     {
         using var player = AtMap(NewGame.Archers);
         WinTheFirstStage(player);
-        player.Call("MainInterface", "OnMenu", null);
-        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en") && !player.Show().Contains("LoadingUI")));
-        player.Call("GameMenu_en", "OnExitGame", null);
-        player.Click("Agree_Cancel_MsgBox/m_objAgree");
-        Assert.True(player.Until(() => player.Show().StartsWith("LoginRegisterUI"), 2f));
-        player.Wait(0.5f);
-        player.Click("LoginRegisterUI/m_objUIID");
-        if (player.Until(() => player.Show().Contains("ActivityInterface"), 10f))
-            player.Key(UnityEngine.KeyCode.Escape);
-        player.Call("MainInterface", "OnButtonMissson", null);
-        player.Until(() => player.Show().Contains("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton"));
+        player.LogOut();
+        ToMap(player.QuickLogin());
         player.Click("MapUI_en/ChapterInstance/m_pobjContent/01ChapterButton");
         player.Click("StageUI_en/m_pobjGrid/0");
         PlayOut(player);

@@ -1,5 +1,6 @@
 using System.Text.Json.Nodes;
 using StandInServers;
+using Xunit;
 
 // The shared starts of the tests: each game runs on a device of its own (its own PlayerPrefs folder).
 static class NewGame
@@ -78,9 +79,26 @@ static class NewGame
     {
         player.Click("LogoScene");
         player.Wait(0.5f);
+        return player.QuickLogin();
+    }
+
+    // From the log-in screen: log in by the device, reach main.
+    public static Host.Player QuickLogin(this Host.Player player)
+    {
         player.Click("LoginRegisterUI/m_objUIID");
         player.Until(() => UserData.Instance.Info != null && player.Show().StartsWith("MainInterface") && !player.Show().Contains("LoadingUI"), 20f);
         return player;
+    }
+
+    // From the main scene's menu: log out, back at the log-in screen.
+    public static void LogOut(this Host.Player player)
+    {
+        player.Call("MainInterface", "OnMenu", null);
+        Assert.True(player.Until(() => player.Show().Contains("GameMenu_en") && !player.Show().Contains("LoadingUI")));
+        player.Call("GameMenu_en", "OnExitGame", null);
+        player.Click("Agree_Cancel_MsgBox/m_objAgree");
+        Assert.True(player.Until(() => player.Show().StartsWith("LoginRegisterUI"), 2f));
+        player.Wait(0.5f);
     }
 
     // Every guide of the main scene done.
